@@ -1,0 +1,351 @@
+using ZenroRix.Models;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.PlatformConfiguration;
+using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
+using SQLite;
+using System.Net.NetworkInformation;
+using Plugin.LocalNotification;
+
+namespace ZenroRix;
+
+public partial class ConsPedido : ContentPage
+{
+    private void ResetButtonFilter()
+    {
+        try
+        {
+            btAll.FontAttributes = FontAttributes.None;
+            btAll.FontSize = 12;
+
+            btPend.FontAttributes = FontAttributes.None;
+            btPend.FontSize = 12;
+
+            btEnv.FontAttributes = FontAttributes.None;
+            btEnv.FontSize = 12;
+        }
+        catch (Exception) { throw; }
+    }
+
+    /// <summary>
+    /// Builds and shows the per-order action menu. Returns silently if the order id is not in the
+    /// Pedido table; any exception while building the menu is swallowed, so no menu appears.
+    /// </summary>
+    private async Task MENU_PEDIDO(int _pedf_id)
+    {
+        try
+        {
+            // The order is read once here; every button handler below acts on this same instance,
+            // even after CARGA_PEDF reloads the list.
+            var _pedf = DB.GetTable<Pedido>().FirstOrDefault(fp => fp.pedf_id == _pedf_id);
+            if (_pedf is null)
+                return;
+            bool _isSend = _pedf.isSend;
+            bool _isNotSend = _pedf.isNotSend;
+            bool _isPending = _pedf.isPending;
+            // The schedule button's visibility is driven by the order's pending flag, so it
+            // appears exactly when Confirmar does.
+            bool _isSchedulade = _pedf.isPending;
+
+            // Create the popup
+            var _popup = new CommunityToolkit.Maui.Views.Popup();
+            _popup.CanBeDismissedByTappingOutsideOfPopup = true;
+
+            var btEDIT = new Button { ImageSource = "edit.png", Text = "Visualizar", Margin = 2 };
+            btEDIT.Clicked += async (s, e) =>
+            {
+                _popup.Close();
+                App.CLI = App.DBCLOUD.Table<Cliente>().Where(c => c.cli_id == _pedf.pedf_cli_id).FirstOrDefault() ?? null;
+                await Aplicacao.Funcoes.NavigateTo(new PedidoView(_pedf));
+            };
+
+            // Network-dependent actions are disabled rather than hidden when offline, so the user
+            // still sees the option exists.
+            var btSEND = new Button { ImageSource = "upload.png", Text = "Enviar", Margin = 2, IsEnabled = isConnected, IsVisible = _isNotSend };
+            btSEND.Clicked += async (s, e) =>
+            {
+                _popup.Close();
+                await App.PedidoSend(_pedf);
+                // Reload the list before the success alert so the order's new status is already
+                // shown when the alert is dismissed.
+                await CARGA_PEDF();                
+                await DisplayAlert("AVISO", "*** PEDIDO ENVIADO COM SUCESSO ***", "OK");
+            };            
+
+            var btCONFIRMAR = new Button { ImageSource = "check.png", Text = "Confirmar", Margin = 2, IsEnabled = isConnected, IsVisible = _isPending } ;
+            btCONFIRMAR.Clicked += async (s, e) =>
+            {
+                _popup.Close();
+
+                // Orders with negative-stock items are refused outright, before any receivable
+                // lookup or confirmation prompt.
+                if (_pedf.HasStkNeg)
+                    await DisplayAlert("AVISO", "*** OPERAÇÃO CANCELADA - CONTÉM ITENS COM ESTOQUE NEGATIVO ***", "OK");
+                else
+                {
+                    string sTMP = "";
+
+                    List<Titulo> titulos = new List<Titulo>();
+
+                    // A short-lived connection is opened just for this query and closed before the
+                    // prompt is awaited, so no connection stays open while the user decides.
+                    using (SQLiteConnection conn = new SQLiteConnection(App.DatabaseLocation, true))
+                    {
+                        // titulo financeiro
+                        titulos = conn.Query<Titulo>("select * from titulo where (titu_status = 'A' or titu_status = 'P') and titu_aut_07 = ?", _pedf.pedf_bra_id).ToList();
+
+                        foreach (var t in titulos)
+                        {
+                            // One line per receivable, e.g. "Nro Doc.: 123, Vencimento:
+                            // 05/03/2024, Valor: 1,250.00" followed by a line feed; the number
+                            // format follows the device culture.
+                            sTMP = sTMP + "Nro Doc.: " + t.titu_doc_07 + ", Vencimento: " + t.titu_venc_07.ToString("dd/MM/yyyy") + ", Valor: " + t.titu_valor.ToString("n2") + Convert.ToChar(10);
+                        }
+                    }
+
+                    string pergunta = "";
+                    // The receivables warning takes priority: a return order (pedf_nat "D") with
+                    // open receivables shows only the receivables list, not the return notice.
+                    if (titulos.Count > 0)
+                        pergunta = "Exitem a seguir títulos em aberto:" + Convert.ToChar(10) + sTMP + Convert.ToChar(10) + "Confirma o pedido?";
+                    else
+                    if (_pedf.pedf_nat == "D")
+                    {
+                        pergunta =
+                                $"Atenção!{Convert.ToChar(10)}" +
+                                $"Essa operação será do tipo DEVOLUCAO.{Convert.ToChar(10)}" +
+                                $"O respectivo documento original de compra DEVERÁ ser cadastrado, no aplicativo, na aba menu Devoluções -> Documento de Origem.{Convert.ToChar(10)}" +
+                                $"{Convert.ToChar(10)}" +
+                                $"Em caso de dúvidas entrar em contato pelo WhatsApp: 99 5555-0100";
+                    }
+                    else                        
+                        pergunta = "Confirma o pedido?";
+
+                    // Nothing is confirmed unless the user answers SIM; NÃO just closes the
+                    // prompt.
+                    var confirmado = await DisplayAlert("AVISO", pergunta, "SIM", "NÃO");
+
+                    if (confirmado)
+                    {
+                        await App.PedidoConfirmed(_pedf);
+                        await CARGA_PEDF();
+                        await DisplayAlert("AVISO", "*** PEDIDO CONFIRMADO COM SUCESSO ***", "OK");
+                    }
+                }
+            };            
+
+            var btSCHEDULE = new Button { ImageSource = "add_agenda.png", Text = "Agendar", Margin = 2, IsEnabled = isConnected, IsVisible = _isSchedulade };
+            btSCHEDULE.SetBinding(Button.CommandParameterProperty, "pedf_id");
+            btSCHEDULE.Clicked += async (s, e) =>
+            {
+                _popup.Close();
+                // Uses the globally selected client, not the order's client, so the phone comes
+                // from whatever App.CLI was last set to. Falls back to cli_fone1 when cli_cel is
+                // blank.
+                string sTEL = App.CLI.cli_cel;
+                if (sTEL.Trim() == "")
+                    sTEL = App.CLI.cli_fone1;
+
+                await App.ScheduleMSG(_pedf.cli_nome, sTEL, _pedf.pedf_data_entrega, _pedf.pedf_obs, _pedf.pedf_pcli, _pedf.pedf_pecom, _pedf.pedf_revenda);
+            };            
+
+            var btSHARE = new Button { ImageSource = "share.png", Text = "Compartilhar", Margin = 2, IsVisible = _isSend };
+            btSHARE.Clicked += async (s, e) =>
+            {
+                _popup.Close();
+                // The share target is a file in the cache directory named after pedf_qrCode; it
+                // must already exist there.
+                string fn = _pedf.pedf_qrCode;
+                string file = Path.Combine(FileSystem.CacheDirectory, fn);
+                await Aplicacao.Funcoes.Share(file);
+            };
+
+            var btTRACE = new Button { ImageSource = "shipping.png", Text = "Rastrear", Margin = 2, IsEnabled = isConnected, IsVisible = _isSend };
+            btTRACE.Clicked += async (s, e) =>
+            {
+                _popup.Close();
+                // Tracking is gated per order by the REGRA_VIEW_FRETE parameter; only "S" opens
+                // the tracking link.
+                if (_pedf.PARAMETRO("REGRA_VIEW_FRETE") == "S")
+                {
+                    string? sURL = _pedf.pedf_rastreamento;
+                    await Launcher.OpenAsync(sURL);
+                }
+                else await DisplayAlert("AVISO", "*** RASTREIO NÃO PERMITIDO ***", "OK");
+            };
+
+            var btCLONE = new Button { ImageSource = "clone.png", Text = "Clonar", Margin = 2 };
+            btCLONE.Clicked += async (s, e) =>
+            {
+                _popup.Close();
+                await CloneOrder(_pedf);                
+            };
+
+            var btPRINT = new Button { ImageSource = "report.png", Text = "Imprimir", Margin = 2 };
+            btPRINT.Clicked += async (s, e) =>
+            {
+                _popup.Close();
+                // Only sale ("V") and exchange ("C") orders print; any other nature does nothing.
+                if (_pedf.pedf_nat == "V")
+                    await DANFE.Imprimir_Pedido_Venda(_pedf);
+                if (_pedf.pedf_nat == "C")
+                    await DANFE.Imprimir_Pedido_Troca(_pedf);
+            };
+
+            var btDELETE = new Button { ImageSource = "delete.png", Text = "Excluir", Margin = 2 };
+            btDELETE.Clicked += async (s, e) =>
+            {
+                _popup.Close();
+                await DELETE_ORDER(_pedf);
+            };
+
+            // Layout
+            var layout = new VerticalStackLayout
+            {
+                Children = { btEDIT, btSEND, btCONFIRMAR, btSCHEDULE, btSHARE, btTRACE, btCLONE, btPRINT, btDELETE },
+                Spacing = 5,
+                Padding = new Thickness(5),
+                WidthRequest = 250,
+                VerticalOptions = LayoutOptions.Center
+            };
+
+            _popup.Content = layout;
+            Aplicacao.Funcoes.ShowPopupPage(_popup);
+        }
+        catch (Exception)
+        {
+            
+        }
+    }
+
+    /// <summary>
+    /// Rules and the sales-structure picker are loaded on every appearance; lInit is set last so
+    /// CONSULTAR ignores the picker and date events fired while loading.
+    /// </summary>
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+        try
+        {            
+            Get_REGRAS();
+            CarregarEC();
+            lInit = true;
+        }
+        catch (Exception) { }
+    }
+
+    private void CarregarEC()
+    {
+        try
+        {
+            using (SQLiteConnection conn = new SQLiteConnection(App.DatabaseLocation, true))
+            {
+                var _ec = conn.Table<EstrCom>().Where(c => c.ec_emp_id == App.EMP.emp_id && c.ec_tipo == 1).OrderBy(c => c.ec_descr).ToList();
+                _ec.Insert(0, new EstrCom { ec_id = 0, ec_descr = "TODOS" });
+                
+                dpEC.ItemsSource = _ec;
+                dpEC.ItemDisplayBinding = new Binding("ec_descr");
+                dpEC.SelectedIndex = 0;
+                dpEC.IsVisible = _ec.Count > 1;
+            }
+        }
+        catch (Exception) { }
+    }
+
+    /// <summary>
+    /// Each rule is read from the PMOB parameters of the current company. If any parameter row is
+    /// missing, the exception stops the remaining rules from loading and is swallowed.
+    /// </summary>
+    private void Get_REGRAS()
+    {
+        try
+        {
+            using (SQLiteConnection conn = new SQLiteConnection(App.DatabaseLocation, true))
+            {
+                sREGRA_SITUACAO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_SITUACAO").sys_valor);
+                sREGRA_TPRC = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_TPRC").sys_valor);
+                sREGRA_FORMA = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FORMA").sys_valor);
+                sREGRA_CVTO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_CVTO").sys_valor);
+                sREGRA_PRECO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_PRECO").sys_valor);
+                sREGRA_FRAC = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FRAC").sys_valor);
+                sREGRA_ABREV = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ABREV").sys_valor);
+                sREGRA_VIEW_FRETE = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_VIEW_FRETE").sys_valor);
+                sREGRA_BON = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_BON").sys_valor);
+                sREGRA_PGTO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_PGTO").sys_valor);
+                sREGRA_IMPOSTO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_IMPOSTO").sys_valor);
+                sREGRA_ESTOQUE = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTOQUE").sys_valor);
+                sMSG_FISCAL = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "MSG_FISCAL").sys_valor);
+            }
+        }
+        catch (Exception) { }
+    }
+
+    private void EdDTA_INI_DateSelected(object sender, DateChangedEventArgs e)
+    {
+        CONSULTAR();
+    }
+
+    private void EdDTA_FIM_DateSelected(object sender, DateChangedEventArgs e)
+    {
+        CONSULTAR();
+    }
+
+    private void EdFIND_TextChanged(object sender, TextChangedEventArgs e)
+    {
+        // Text search runs only above three characters, to avoid querying on every early
+        // keystroke; clearing the box also reruns the query so the full list returns.
+        if (edFIND.Text.Length > 3)
+            CONSULTAR();
+
+        if (edFIND.Text.Length == 0)
+            CONSULTAR();
+    }  
+    
+    private async void BtREFRESH_Clicked(object sender, EventArgs e)
+    {
+        await CARGA_PEDF();
+    }
+
+    private void BtNEW_Clicked(object sender, EventArgs e)
+    {
+    }
+    
+    public async Task NEW_PEDF()
+    {
+        try
+        {
+            App.CLI = new Cliente();
+            await Aplicacao.Funcoes.NavigateTo(new ConsCliente("", "pedido"));
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Does nothing until OnAppearing has finished loading. The structure filter is passed by
+    /// description, not id, with "" meaning no filter.
+    /// </summary>
+    public void CONSULTAR()
+    {
+        if (!lInit)            
+            return;
+        
+        try
+        {
+            string sEC = "";
+            if (dpEC.SelectedItem is not null)
+                sEC = (dpEC.SelectedItem as EstrCom).ec_descr;
+
+            if (sEC == "TODOS")
+                sEC = "";
+
+            Get_PEDF(edDTA_INI.Date, edDTA_FIM.Date, edFIND.Text, sEC);
+        }
+        catch (Exception)
+        {
+        }
+    }
+}

@@ -1,6 +1,5 @@
 using ZalveLio;
 using ZenroRix.Aplicacao;
-using ZenroRix.Helpers;
 using ZenroRix.Models;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using CommunityToolkit.Maui.Views;
+using Microsoft.Maui.Layouts;
 using ZenroRix.Aplicacao;
 using ZenroRix.Models;
 
@@ -796,7 +797,7 @@ await HideKeyboard();
                     conexao.Close();
                 }
 
-                Models.Totvs_Token token = new();
+                Models.Totvs.Totvs_Token token = new();
                 if (_type == "1")
                 {
                     token.token_type = "";
@@ -907,5 +908,18 @@ await HideKeyboard();
 
         return _ret;
 
+    }
+}
+
+/// <summary>
+/// The (view, column, row) form of a Grid's collection initializer, which MAUI no longer has.
+/// </summary>
+static class GridChildren
+{
+    public static void Add(this IList<IView> children, IView view, int column, int row)
+    {
+        children.Add(view);
+        Grid.SetColumn((BindableObject)view, column);
+        Grid.SetRow((BindableObject)view, row);
     }
 }

@@ -115,7 +115,7 @@ public partial class ConsCliente : ContentPage
                     };
                     _avatar.SetBinding(Label.TextProperty, "Avatar");
 
-                    _frame1.SetBinding(Frame.BackgroundColorProperty, "flag_cor");
+                    _frame1.SetBinding(VisualElement.BackgroundColorProperty, "flag_cor");
                     _frame1.Content = _avatar;
 
                     // The template runs when rows are realized, not when cvCLI is built, so it

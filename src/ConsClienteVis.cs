@@ -8,7 +8,6 @@ using Microsoft.Maui.Storage;
 using Newtonsoft.Json;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
-using Syncfusion.Pdf.Tables;
 using SQLite;
 using Image = Microsoft.Maui.Controls.Image;
 using PointF = Syncfusion.Drawing.PointF;

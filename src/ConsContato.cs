@@ -1,12 +1,9 @@
 using ZenroRix.Services;
 using ZenroRix.Aplicacao;
-using ZenroRix.Converts;
 using ZenroRix.Models;
 using System.Collections.Generic;
 
-using Plugin.LocalNotification;
 using System.ComponentModel.Design;
-using CommunityToolkit.Maui.Converters;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;

@@ -647,7 +647,7 @@ namespace ZenroRix
         {
             try
             {
-                Get_OS(_situacao_fil, edDTA_INI.Date, edDTA_FIM.Date, edFIND.Text);
+                Get_OS(_situacao_fil, edDTA_INI.Date.Value, edDTA_FIM.Date.Value, edFIND.Text);
 
             }
             catch (Exception ex)
@@ -1007,8 +1007,8 @@ namespace ZenroRix
                 // Download window starts on the first day of the month before the start picker's
                 // month. Example: start date 15/03/2024 gives "01/02/2024"; the end date is sent
                 // as picked.
-                string _dta_ini = edDTA_INI.Date.AddMonths(-1).ToString("01/MM/yyyy");
-                string _dta_fim = edDTA_FIM.Date.ToString("dd/MM/yyyy");
+                string _dta_ini = edDTA_INI.Date.Value.AddMonths(-1).ToString("01/MM/yyyy");
+                string _dta_fim = edDTA_FIM.Date.Value.ToString("dd/MM/yyyy");
                 string _sit = "";
 
                 conexao.DropTable<GrpBem>();

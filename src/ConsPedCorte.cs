@@ -369,7 +369,7 @@ namespace ZenroRix
                     {
                         Funcoes.ShowPopup("Aguarde. Enviando Cortes...", "", true, true);
 
-                        Retorno _ret = await _db.Enviar_PedidoCorte(_COLC);
+                        PedidoCorteRet _ret = await _db.Enviar_PedidoCorte(_COLC);
                         if (_ret.pedidocorte == null) { await Funcoes.Mensagem("ERRO NO ENVIO DO CORTE!!!", "ATENÇÃO"); _pedi = new List<PedidoItem>(); }
 
                         Funcoes.HidePopup();

@@ -5,14 +5,7 @@ using Microsoft.Maui.Controls;
 using ZenroRix.Aplicacao;
 using ZenroRix.Models;
 using ZenroRix.Services;
-using ZenroRix.Enums;
-using ZenroRix.Aplicacao.REST;
-using Syncfusion.Pdf;
-using Syncfusion.Pdf.Grid;
-using Syncfusion.Pdf.Graphics;
-using Syncfusion.Pdf.Lists;
 using Microsoft.Maui.Layouts;
-using Syncfusion.Licensing;
 
 
 #pragma warning disable CS8600, CS8602, CS8604, CS8618, CS4014, CS0612, CS8625

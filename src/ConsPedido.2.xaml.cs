@@ -169,12 +169,12 @@ public partial class ConsPedido : ContentPage
                     var _pedf_bonif = conn.Table<Pedido>().FirstOrDefault(p => p.pedf_emp_id == App.EMP.emp_id && p.pedf_cli_id == _cli.cli_id && p.pedf_nr_ctrl_vda== App.PEDF._token_org && p.pedf_situacao!="C");
                     if (_pedf_bonif != null)
                     {
-                        await Funcoes.Mensagem(message: "PEDIDO EXISTE VÍNCULOS DE BONIFICAÇÃO OU OUTROS !!!\nEDIÇÃO INVÁLIDA !!!", title: "ATENÇÃO");
+                        await Funcoes.Mensagem(_message: "PEDIDO EXISTE VÍNCULOS DE BONIFICAÇÃO OU OUTROS !!!\nEDIÇÃO INVÁLIDA !!!", _title: "ATENÇÃO");
                         return;
                     }
                     App.CLI = _cli;
                     bool _flg_esp = (App.PEDF.pedf_flg_esp == "S" ? true : false);
-                    await Funcoes.NavigateTo(new EditarPedido(new List<PedidoItem>(), _flg_esp, isEDIT: true));
+                    await Funcoes.NavigateTo(new EditarPedido(new List<PedidoItem>(), _flg_esp, true));
                 }
             }
         }
@@ -196,11 +196,11 @@ public partial class ConsPedido : ContentPage
                     var _s = await _db.Excluir_Pedido(_pedf.pedf_emp_id.ToString(), _pedf.pedf_pedf_id.ToString());
                     if (_s.status == "true")
                     {
-                        await Funcoes.Mensagem(message: _s.message, title: "ATENÇÃO");
+                        await Funcoes.Mensagem(_message: _s.message, _title: "ATENÇÃO");
                     }
                 }
                 var _pedf_itens = conexao.Table<PedidoItem>().ToList();
-                var _pedf_itens_f0 = _pedf_itens.Where(itm => Item_Do_Pedido(itm, _pedf)).ToList();
+                var _pedf_itens_f0 = _pedf_itens.Where(itm => itm.pedi_pedf_emp_id == _pedf.pedf_emp_id && itm.pedi_pedf_id == _pedf.pedf_id).ToList();
                 // Items are deleted before the order itself.
                 foreach (var _itm in _pedf_itens_f0.ToList()) { var _itm_pedf = _itm; DB.Delete(ref _itm_pedf); }
                 DB.Delete(ref _pedf);

@@ -4,7 +4,6 @@ using SQLite;
 using CommunityToolkit.Maui.Views;
 using System.Runtime.CompilerServices;
 using ZenroRix.Aplicacao;
-using static ZenroRix.Aplicacao.Sistema;
 using ZenroRix.Models;
 
 namespace ZenroRix;

@@ -1,7 +1,6 @@
 using ZenroRix.Services;
 using ZenroRix.Aplicacao;
 using ZenroRix.Models;
-using Plugin.LocalNotification;
 
 namespace ZenroRix;
 
@@ -252,7 +251,7 @@ public partial class ConsPedido : ContentPage
                     _ret = "PEDIDO SEM ITENS !!!";
                 }
 
-                Totvs_Token _token = new Totvs_Token();
+                Totvs.Totvs_Token _token = new Totvs.Totvs_Token();
                 // p_regra "1" means no auth type, "2" basic and "3" bearer. Only "3" requests a
                 // token.
                 if (p_regra == "1")

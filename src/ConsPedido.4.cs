@@ -10,9 +10,18 @@ namespace ZenroRix;
 
 public partial class ConsPedido : ContentPage
 {
+    // The per-order menu's handlers act on the page (bODY), the menu's popup and the order;
+    // MENU_PEDIDO fills these fields when it builds the menu, before any handler can run.
+    class MenuPedido
+    {
+        internal ConsPedido bODY;
+        internal CommunityToolkit.Maui.Views.Popup _popup;
+        internal int _pedf_id;
+        internal Pedido _pedf;
+
     #region PEDIDO
         
-        private async void ENVIAR_PEDIDO_CLICK(object sender, EventArgs e)
+        internal async void ENVIAR_PEDIDO_CLICK(object sender, EventArgs e)
         {
             if( await Funcoes.Sn("Atenção!!!","Confirma o Envio do Pedido?") == true)
             {
@@ -21,7 +30,7 @@ public partial class ConsPedido : ContentPage
             }
         }
 
-        private async void CONFIRMAR_PEDIDO_CLICK(object sender, EventArgs e)
+        internal async void CONFIRMAR_PEDIDO_CLICK(object sender, EventArgs e)
         {
             if( await Funcoes.Sn("Atenção!!!","Após a Confirmação o Pedido não poderá ser editado."+"\n"+
                                               "Confirma o Faturamento do Pedido?") == true)
@@ -31,7 +40,7 @@ public partial class ConsPedido : ContentPage
             }
         }
         
-        private async void VISUALIZAR_CLICK(object sender, EventArgs e)
+        internal async void VISUALIZAR_CLICK(object sender, EventArgs e)
         {
             _popup.Close();
 
@@ -79,7 +88,7 @@ public partial class ConsPedido : ContentPage
             }
         }
 
-        private async void AGENDAR_CLICK(object sender, EventArgs e)
+        internal async void AGENDAR_CLICK(object sender, EventArgs e)
         {
             _popup.Close();
             
@@ -111,7 +120,7 @@ public partial class ConsPedido : ContentPage
             }
         }
         
-        private async void CLONAR_CLICK(object sender, EventArgs e)
+        internal async void CLONAR_CLICK(object sender, EventArgs e)
         {
             if(await Funcoes.Sn("CLONAR PEDIDO", "Confirma a Clonagem do Pedido?"))
             {
@@ -218,7 +227,7 @@ public partial class ConsPedido : ContentPage
                 bODY.CONSULTAR();
             }
         }
-        private async void EXCLUIR_PEDIDO_CLICK(object sender, EventArgs e)
+        internal async void EXCLUIR_PEDIDO_CLICK(object sender, EventArgs e)
         {
             if(bODY.VER_PEDF_BONIFICACAO(_pedf))
             {
@@ -234,4 +243,5 @@ public partial class ConsPedido : ContentPage
         }
         
     #endregion
+    }
 }

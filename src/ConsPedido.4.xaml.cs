@@ -54,8 +54,8 @@ public partial class ConsPedido : ContentPage
             sHtml += "    <td class='fs-12 right'>Data Final</td>";
             sHtml += "  </tr>";
             sHtml += "  <tr>";
-            sHtml += "    <td class='fs-14 bold'>" + edDTA_INI.Date.ToString("dd/MM/yyyy") + "</td>";
-            sHtml += "    <td class='fs-14 bold right'>" + edDTA_FIM.Date.ToString("dd/MM/yyyy") + "</td>";
+            sHtml += "    <td class='fs-14 bold'>" + edDTA_INI.Date.Value.ToString("dd/MM/yyyy") + "</td>";
+            sHtml += "    <td class='fs-14 bold right'>" + edDTA_FIM.Date.Value.ToString("dd/MM/yyyy") + "</td>";
             sHtml += "  </tr>";
             sHtml += "</tbody>";
             sHtml += "</table>";
@@ -73,8 +73,8 @@ public partial class ConsPedido : ContentPage
 
                 // Each chosen date becomes a yyyyMMdd integer so that numeric order matches
                 // calendar order. For example, 25/03/2024 becomes 20240325.
-                int iDtaIni = int.Parse(edDTA_INI.Date.ToString("yyyyMMdd"));
-                int iDtaFim = int.Parse(edDTA_FIM.Date.ToString("yyyyMMdd"));
+                int iDtaIni = int.Parse(edDTA_INI.Date.Value.ToString("yyyyMMdd"));
+                int iDtaFim = int.Parse(edDTA_FIM.Date.Value.ToString("yyyyMMdd"));
 
                 // Operações
                 StringBuilder sSQL_OP = new StringBuilder();

@@ -255,12 +255,12 @@ public partial class ConsPedido : ContentPage
 
                 string s = string.Empty;
 
-                var data_Atu = edDTA_INI.Date;
+                var data_Atu = edDTA_INI.Date.Value;
                 data_Atu = data_Atu.AddMonths(-1);
                 // The literal "01" forces the first day of the month. For example, a start date of
                 // 20/05 becomes 01/04, one full month earlier from the first of that month.
                 var _dta_ini = data_Atu.ToString("01/MM/yyyy");
-                data_Atu = edDTA_FIM.Date;
+                data_Atu = edDTA_FIM.Date.Value;
                 var _dta_fim = data_Atu.ToString("dd/MM/yyyy");
 
                 var _situa = "";

@@ -7,7 +7,6 @@ using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
 using SQLite;
 using System.Net.NetworkInformation;
-using Plugin.LocalNotification;
 
 namespace ZenroRix;
 
@@ -37,8 +36,8 @@ public partial class ConsPedido : ContentPage
     {
         try
         {
-            // The order is read once here; every button handler below acts on this same instance,
-            // even after CARGA_PEDF reloads the list.
+            // The order is read once here; Visualizar, Clonar and Excluir act on this same instance,
+            // the other actions read the order again by its id.
             var _pedf = DB.GetTable<Pedido>().FirstOrDefault(fp => fp.pedf_id == _pedf_id);
             if (_pedf is null)
                 return;
@@ -52,126 +51,44 @@ public partial class ConsPedido : ContentPage
             // Create the popup
             var _popup = new CommunityToolkit.Maui.Views.Popup();
             _popup.CanBeDismissedByTappingOutsideOfPopup = true;
+            var _menu = new MenuPedido { bODY = this, _popup = _popup, _pedf_id = _pedf_id, _pedf = _pedf };
 
             var btEDIT = new Button { ImageSource = "edit.png", Text = "Visualizar", Margin = 2 };
             btEDIT.Clicked += async (s, e) =>
             {
                 _popup.Close();
-                App.CLI = App.DBCLOUD.Table<Cliente>().Where(c => c.cli_id == _pedf.pedf_cli_id).FirstOrDefault() ?? null;
-                await Aplicacao.Funcoes.NavigateTo(new PedidoView(_pedf));
+                App.CLI = DB.GetTable<Cliente>().Where(c => c.cli_id == _pedf.pedf_cli_id).FirstOrDefault() ?? null;
+                MONTAR_DET(_pedf);
             };
 
             // Network-dependent actions are disabled rather than hidden when offline, so the user
             // still sees the option exists.
             var btSEND = new Button { ImageSource = "upload.png", Text = "Enviar", Margin = 2, IsEnabled = isConnected, IsVisible = _isNotSend };
-            btSEND.Clicked += async (s, e) =>
-            {
-                _popup.Close();
-                await App.PedidoSend(_pedf);
-                // Reload the list before the success alert so the order's new status is already
-                // shown when the alert is dismissed.
-                await CARGA_PEDF();                
-                await DisplayAlert("AVISO", "*** PEDIDO ENVIADO COM SUCESSO ***", "OK");
-            };            
+            btSEND.Clicked += _menu.ENVIAR_PEDIDO_CLICK;
 
             var btCONFIRMAR = new Button { ImageSource = "check.png", Text = "Confirmar", Margin = 2, IsEnabled = isConnected, IsVisible = _isPending } ;
-            btCONFIRMAR.Clicked += async (s, e) =>
-            {
-                _popup.Close();
-
-                // Orders with negative-stock items are refused outright, before any receivable
-                // lookup or confirmation prompt.
-                if (_pedf.HasStkNeg)
-                    await DisplayAlert("AVISO", "*** OPERAÇÃO CANCELADA - CONTÉM ITENS COM ESTOQUE NEGATIVO ***", "OK");
-                else
-                {
-                    string sTMP = "";
-
-                    List<Titulo> titulos = new List<Titulo>();
-
-                    // A short-lived connection is opened just for this query and closed before the
-                    // prompt is awaited, so no connection stays open while the user decides.
-                    using (SQLiteConnection conn = new SQLiteConnection(App.DatabaseLocation, true))
-                    {
-                        // titulo financeiro
-                        titulos = conn.Query<Titulo>("select * from titulo where (titu_status = 'A' or titu_status = 'P') and titu_aut_07 = ?", _pedf.pedf_bra_id).ToList();
-
-                        foreach (var t in titulos)
-                        {
-                            // One line per receivable, e.g. "Nro Doc.: 123, Vencimento:
-                            // 05/03/2024, Valor: 1,250.00" followed by a line feed; the number
-                            // format follows the device culture.
-                            sTMP = sTMP + "Nro Doc.: " + t.titu_doc_07 + ", Vencimento: " + t.titu_venc_07.ToString("dd/MM/yyyy") + ", Valor: " + t.titu_valor.ToString("n2") + Convert.ToChar(10);
-                        }
-                    }
-
-                    string pergunta = "";
-                    // The receivables warning takes priority: a return order (pedf_nat "D") with
-                    // open receivables shows only the receivables list, not the return notice.
-                    if (titulos.Count > 0)
-                        pergunta = "Exitem a seguir títulos em aberto:" + Convert.ToChar(10) + sTMP + Convert.ToChar(10) + "Confirma o pedido?";
-                    else
-                    if (_pedf.pedf_nat == "D")
-                    {
-                        pergunta =
-                                $"Atenção!{Convert.ToChar(10)}" +
-                                $"Essa operação será do tipo DEVOLUCAO.{Convert.ToChar(10)}" +
-                                $"O respectivo documento original de compra DEVERÁ ser cadastrado, no aplicativo, na aba menu Devoluções -> Documento de Origem.{Convert.ToChar(10)}" +
-                                $"{Convert.ToChar(10)}" +
-                                $"Em caso de dúvidas entrar em contato pelo WhatsApp: 99 5555-0100";
-                    }
-                    else                        
-                        pergunta = "Confirma o pedido?";
-
-                    // Nothing is confirmed unless the user answers SIM; NÃO just closes the
-                    // prompt.
-                    var confirmado = await DisplayAlert("AVISO", pergunta, "SIM", "NÃO");
-
-                    if (confirmado)
-                    {
-                        await App.PedidoConfirmed(_pedf);
-                        await CARGA_PEDF();
-                        await DisplayAlert("AVISO", "*** PEDIDO CONFIRMADO COM SUCESSO ***", "OK");
-                    }
-                }
-            };            
+            btCONFIRMAR.Clicked += _menu.CONFIRMAR_PEDIDO_CLICK;
 
             var btSCHEDULE = new Button { ImageSource = "add_agenda.png", Text = "Agendar", Margin = 2, IsEnabled = isConnected, IsVisible = _isSchedulade };
             btSCHEDULE.SetBinding(Button.CommandParameterProperty, "pedf_id");
-            btSCHEDULE.Clicked += async (s, e) =>
-            {
-                _popup.Close();
-                // Uses the globally selected client, not the order's client, so the phone comes
-                // from whatever App.CLI was last set to. Falls back to cli_fone1 when cli_cel is
-                // blank.
-                string sTEL = App.CLI.cli_cel;
-                if (sTEL.Trim() == "")
-                    sTEL = App.CLI.cli_fone1;
-
-                await App.ScheduleMSG(_pedf.cli_nome, sTEL, _pedf.pedf_data_entrega, _pedf.pedf_obs, _pedf.pedf_pcli, _pedf.pedf_pecom, _pedf.pedf_revenda);
-            };            
+            btSCHEDULE.Clicked += _menu.AGENDAR_CLICK;
 
             var btSHARE = new Button { ImageSource = "share.png", Text = "Compartilhar", Margin = 2, IsVisible = _isSend };
             btSHARE.Clicked += async (s, e) =>
             {
                 _popup.Close();
-                // The share target is a file in the cache directory named after pedf_qrCode; it
-                // must already exist there.
-                string fn = _pedf.pedf_qrCode;
-                string file = Path.Combine(FileSystem.CacheDirectory, fn);
-                await Aplicacao.Funcoes.Share(file);
+                await COMPARTILHAR(_pedf.pedf_id);
             };
 
             var btTRACE = new Button { ImageSource = "shipping.png", Text = "Rastrear", Margin = 2, IsEnabled = isConnected, IsVisible = _isSend };
             btTRACE.Clicked += async (s, e) =>
             {
                 _popup.Close();
-                // Tracking is gated per order by the REGRA_VIEW_FRETE parameter; only "S" opens
-                // the tracking link.
-                if (_pedf.PARAMETRO("REGRA_VIEW_FRETE") == "S")
+                // Tracking is gated by the company's REGRA_VIEW_FRETE rule; only "S" opens the
+                // order's tracking page.
+                if (sREGRA_VIEW_FRETE == "S")
                 {
-                    string? sURL = _pedf.pedf_rastreamento;
-                    await Launcher.OpenAsync(sURL);
+                    _menu.VISUALIZAR_CLICK(s, e);
                 }
                 else await DisplayAlert("AVISO", "*** RASTREIO NÃO PERMITIDO ***", "OK");
             };
@@ -180,25 +97,21 @@ public partial class ConsPedido : ContentPage
             btCLONE.Clicked += async (s, e) =>
             {
                 _popup.Close();
-                await CloneOrder(_pedf);                
+                _menu.CLONAR_CLICK(s, e);
             };
 
             var btPRINT = new Button { ImageSource = "report.png", Text = "Imprimir", Margin = 2 };
             btPRINT.Clicked += async (s, e) =>
             {
                 _popup.Close();
-                // Only sale ("V") and exchange ("C") orders print; any other nature does nothing.
-                if (_pedf.pedf_nat == "V")
-                    await DANFE.Imprimir_Pedido_Venda(_pedf);
-                if (_pedf.pedf_nat == "C")
-                    await DANFE.Imprimir_Pedido_Troca(_pedf);
+                await COMPARTILHAR(_pedf.pedf_id);
             };
 
             var btDELETE = new Button { ImageSource = "delete.png", Text = "Excluir", Margin = 2 };
             btDELETE.Clicked += async (s, e) =>
             {
                 _popup.Close();
-                await DELETE_ORDER(_pedf);
+                _menu.EXCLUIR_PEDIDO_CLICK(s, e);
             };
 
             // Layout
@@ -342,7 +255,7 @@ public partial class ConsPedido : ContentPage
             if (sEC == "TODOS")
                 sEC = "";
 
-            Get_PEDF(edDTA_INI.Date, edDTA_FIM.Date, edFIND.Text, sEC);
+            Get_PEDF(edDTA_INI.Date.Value, edDTA_FIM.Date.Value, edFIND.Text, sEC);
         }
         catch (Exception)
         {

@@ -358,13 +358,13 @@ public class ConsVisita : ContentPage
                     gridLabelCliente.Add(lblCliente, 1, 0);
 
                     var lxO = new Label();
-                    lxO.SetBinding(Label.TextProperty, "vis_id", converter: null, "Número {0:000000}");
+                    lxO.SetBinding(Label.TextProperty, new Binding("vis_id", stringFormat: "Número {0:000000}"));
 
                     var lxPeriodo = new Label
                     {
                         HorizontalOptions = LayoutOptions.End
                     };
-                    lxPeriodo.SetBinding(Label.TextProperty, "vis_data", converter: null, "Data {0:dd/MM/yyyy}");
+                    lxPeriodo.SetBinding(Label.TextProperty, new Binding("vis_data", stringFormat: "Data {0:dd/MM/yyyy}"));
 
                     var gridDTP = new Grid();
                     gridDTP.RowDefinitions.Add(new RowDefinition());
@@ -583,7 +583,7 @@ public class ConsVisita : ContentPage
     {
         try
         {
-            Get_VIS(_situacao_fil, edDTA_INI.Date, edDTA_FIM.Date, edFIND.Text);
+            Get_VIS(_situacao_fil, edDTA_INI.Date.Value, edDTA_FIM.Date.Value, edFIND.Text);
         }
         catch (Exception)
         {
@@ -896,8 +896,8 @@ public class ConsVisita : ContentPage
             conexao.CreateTable<VisitaTipo>();
             #endregion
 
-            DateTime _dta_ini = edDTA_INI.Date.AddMonths(-1);
-            DateTime _dta_fim = edDTA_FIM.Date;
+            DateTime _dta_ini = edDTA_INI.Date.Value.AddMonths(-1);
+            DateTime _dta_fim = edDTA_FIM.Date.Value;
 
             StringBuilder sQuery = new StringBuilder();
 

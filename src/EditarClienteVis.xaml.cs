@@ -727,7 +727,7 @@ public class EditarClienteVis : TabbedPage
                             }
                             if (item is Microsoft.Maui.Controls.DatePicker)
                             {
-                                string d = (item as Microsoft.Maui.Controls.DatePicker).Date.ToString("dd/MM/yyyy");
+                                string d = (item as Microsoft.Maui.Controls.DatePicker).Date.Value.ToString("dd/MM/yyyy");
                                 d = d.Replace(";", "");
                                 d = d.Replace(":", "");
                                 sRet = sRet + item.AutomationId + ":" + d + ";";

@@ -10,8 +10,6 @@ using SQLite;
 using ZenroRix.Aplicacao;
 using ZenroRix.Models;
 using System.Linq;
-using Syncfusion.Licensing;
-using Segment = Microsoft.Maui.Controls.Shapes.Segment;
 using Newtonsoft.Json;
 using Microsoft.Maui.Platform;
 using System.Net;
@@ -432,7 +430,7 @@ public partial class EditarOrdemServ : TabbedPage
             // title. The titles must match the page titles exactly.
             int opft_id = (os_opft_id.SelectedItem as OperFat).opft_id;
             string opft_flg_vda = (os_opft_id.SelectedItem as OperFat).opft_flg_vda;
-            string opft_tipo_fat = (os_opft_id.SelectedItem as OperFat).opft_tipo_fat;
+            string opft_tipo_fat = (os_opft_id.SelectedItem as OperFat).opft_tipo_fat.ToString();
             string _page_name = this.CurrentPage.Title;
 
             if (_page_name == "Equipamentos")

@@ -3,7 +3,6 @@ using ZenroRix.Models;
 using SQLite;
 using System.Data;
 using System.Net.NetworkInformation;
-using System.Reflection.Emit;
 
 
 namespace ZenroRix;

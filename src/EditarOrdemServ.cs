@@ -1,7 +1,6 @@
 namespace ZenroRix;
 
 using CommunityToolkit.Maui.Views;
-using Plugin.LocalNotification.EventArgs;
 using System.IO.Pipes;
 
 public partial class EditarOrdemServ : TabbedPage

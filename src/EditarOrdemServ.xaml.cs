@@ -1,6 +1,5 @@
 using ZenroRix.Models;
 using ZenroRix.Services;
-using ZenroRix.Controls;
 using System.Collections.Generic;
 using Microsoft.Maui.Controls;
 namespace ZenroRix;

@@ -12,9 +12,6 @@ using ZenroRix.Services;
 using ZalveLio;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 using Microsoft.Maui.ApplicationModel;
-using Syncfusion.Pdf;
-using Syncfusion.Pdf.Grid;
-using Syncfusion.Pdf.Graphics;
 using System.Net.Http.Headers;
 using System.Net.Http;
 using Newtonsoft.Json;
@@ -25,10 +22,8 @@ using Microsoft.Maui.Controls.Internals;
 using static System.Net.WebRequestMethods;
 using Microsoft.Maui.Storage;
 using System.Web;
-using ZenroRix.Cli;
 using System.Collections.Immutable;
 using Microsoft.Maui.Devices;
-using static ZenroRix.Models.Usu_Representada;
 
 namespace ZenroRix
 {

@@ -9,8 +9,10 @@ public partial class EditarPedido : TabbedPage
     /// Sends the current order's items to the tax service, writes the returned rates and amounts
     /// back onto each stored item, then rebuilds the tax panel with order totals and a per-item
     /// breakdown. It does nothing unless there is a connection and sREGRA_IMPOSTO is "S".
+    /// With lRatearFrete, the order's freight total nVLR_TOT_FRETE_SIM is first split over the
+    /// items by RatearFrete, so each line goes out with its share (EVMEZA and DORVEVIO).
     /// </summary>
-    private async Task Get_Impostos()
+    private async Task Get_Impostos(bool lRatearFrete = false)
     {
         try
         {
@@ -36,6 +38,9 @@ public partial class EditarPedido : TabbedPage
                         await Aplicacao.Funcoes.Mensagem("PEDIDO SEM ITENS !!!", "ATENÇÃO");
                         return;
                     }
+
+                    if (lRatearFrete)
+                        _items = RatearFrete(_items, nVLR_TOT_FRETE_SIM);
 
                     List<PedidoImposto> _pedidoimposto = new();
 
@@ -330,5 +335,23 @@ public partial class EditarPedido : TabbedPage
             // updated keep their new values.
             System.Console.WriteLine(ex);
         }
+    }
+
+    /// <summary>
+    /// EVMEZA: the tax request of Get_Impostos, with the customer's share of the simulated freight
+    /// (nVLR_TOT_FRETE_SIM, left by Get_FreteSimulado just before) split over the items.
+    /// </summary>
+    private async Task Get_ImpostosEvmeZa()
+    {
+        await Get_Impostos(true);
+    }
+
+    /// <summary>
+    /// DORVEVIO: the tax request of Get_Impostos, with the per-package freight total
+    /// (nVLR_TOT_FRETE_SIM, left by Get_FreteEmbalagem just before) split over the items.
+    /// </summary>
+    private async Task Get_ImpostosDorveVio()
+    {
+        await Get_Impostos(true);
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Maui.Controls;
-using Syncfusion.Pdf;
 using SQLite;
 using System.Text;
 using System.Data;

@@ -7,7 +7,6 @@ using Microsoft.Maui.Graphics;
 using Microsoft.Maui.ApplicationModel;
 using SQLite;
 using ZenroRix.Models;
-using ZenroRix.CustomControls;
 using ZenroRix.Services;
 using Microsoft.Maui.Storage;
 

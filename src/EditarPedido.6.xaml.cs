@@ -1,6 +1,5 @@
 using ZenroRix.Aplicacao;
 using ZenroRix.Models;
-using INFRA.Services;
 using Microsoft.Maui.Devices.Sensors;
 using Newtonsoft.Json;
 using SQLite;
@@ -10,7 +9,6 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using _RelPedidoV;
 
 namespace ZenroRix;
 public partial class EditarPedido : TabbedPage

@@ -1,7 +1,5 @@
 using ZenroRix.Aplicacao;
-using ZenroRix.Layout.MenuPedido;
 using ZenroRix.Models;
-using ZenroRix.Models.EscritaJson;
 using CommunityToolkit.Maui.Alerts;
 using System.ComponentModel;
 

@@ -9,7 +9,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Accessibility;
-using static ZenroRix.Telas.TransmissaoPedidos;
 using static System.Net.WebRequestMethods;
 
 using System.Net.Http;

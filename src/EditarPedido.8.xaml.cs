@@ -9,7 +9,7 @@ public partial class EditarPedido : TabbedPage
 	/// Fills the item editor for App.ProdutoApp; any exception is only written to the console, so
 	/// the fields that were already set keep their values.
 	/// </summary>
-	async Task PRODUTO_CALCULA_PRECO()
+	async Task ATUALIZAR_ITEM()
     {
         try
         {                         

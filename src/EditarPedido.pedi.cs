@@ -73,7 +73,7 @@ public partial class EditarPedido : TabbedPage
             }
             
             await SALVAR_PEDI(_tprc_id, _prod_id, App.ProdutoApp.prod_ind_corte);
-            await pedi_vlr_unit.HideSoftInputAsync();
+            await pedi_vlr_unit.HideSoftInputAsync(default);
         }
         catch (Exception ex)
         {
@@ -87,9 +87,9 @@ public partial class EditarPedido : TabbedPage
         {
             if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
-                await pedi_qtde.HideSoftInputAsync();
-                await pedi_vlr_unit.HideSoftInputAsync();
-                await pedi_pc_desc.HideSoftInputAsync();
+                await pedi_qtde.HideSoftInputAsync(default);
+                await pedi_vlr_unit.HideSoftInputAsync(default);
+                await pedi_pc_desc.HideSoftInputAsync(default);
             }  
         }
         catch (Exception)

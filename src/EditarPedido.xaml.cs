@@ -1,5 +1,4 @@
 using ZenroRix.Aplicacao;
-using ZenroRix.Aplicacao.Rodape;
 using ZenroRix.Models;
 using ZenroRix.Services;
 using Microsoft.Maui.Controls;
@@ -226,7 +225,7 @@ namespace ZenroRix
                                 }
                                 if (ctrl is DatePicker)
                                 {
-                                    string result = (ctrl as DatePicker).Date.ToString("dd/MM/yyyy");
+                                    string result = (ctrl as DatePicker).Date?.ToString("dd/MM/yyyy");
                                     result = result.Replace(";", "");
                                     result = result.Replace(":", "");
                                     sCustomFields += ctrl.AutomationId + ":" + result + ";";

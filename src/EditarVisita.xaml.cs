@@ -521,7 +521,7 @@ public class EditarVisita : TabbedPage
             App.VIS.vis_tipo_descr = Funcoes.Get_Str(tipo_descr);
             App.VIS.vis_status = Funcoes.Get_Str(status);
             App.VIS.vis_cli_nome = App.VIS.vis_cli_nome;
-            App.VIS.vis_data = vis_data.Date;
+            App.VIS.vis_data = vis_data.Date.Value;
             // Accents are stripped from both note fields before they are stored.
             App.VIS.vis_obs = Funcoes.RemoverAcentuacao(vis_obs.Text);
             App.VIS.vis_obs_gestor = Funcoes.RemoverAcentuacao(vis_obs_gestor.Text);

@@ -1,6 +1,4 @@
 using SQLite;
-using Syncfusion.Compression.Zip;
-using Syncfusion.Licensing;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -131,7 +131,7 @@ namespace ZenroRix
                     xx.Children.Add(new Label
                     {
                         Text = "CHAVE DE NOTIFICAÇÕES",
-                        TextColor = Colors.Parse("DarkBlue"),
+                        TextColor = Color.Parse("DarkBlue"),
                     });
                     xx.Children.Add(new Label
                     {

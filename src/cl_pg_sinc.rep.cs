@@ -1,5 +1,3 @@
-using ZenroRix.process_import;
-using static ZenroRix.Layouts.clConfig;
 
 namespace ZenroRix;
 /// <summary>

@@ -11,7 +11,6 @@ using SQLite;
 
 using ZenroRix.Aplicacao;
 using ZenroRix.Services;
-using CommunityToolkit.Mvvm.Messaging;
 using System.Data.Common;
 
 namespace ZenroRix.Models

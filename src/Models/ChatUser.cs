@@ -1,4 +1,3 @@
-using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace ZenroRix.Models;
 

@@ -1,19 +1,12 @@
 using SQLite;
 using ZenroRix;
 using ZenroRix.Models;
-using ZenroRix.Views;
 using ZenroRix.Aplicacao;
-using System.Reflection.Emit;
 using System;
 using ZenroRix.Services;
-using Syncfusion.Maui.Core.Carousel;
-using Syncfusion.Licensing;
 using Newtonsoft.Json;
 using System.Net.Http;
 using Plugin.Fingerprint;
-using ZenroRix.Librarys;
-using ICSharpCode.SharpZipLib.Zip;
-using Syncfusion.XlsIO.Implementation.PivotAnalysis;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui;
@@ -22,8 +15,6 @@ using Microsoft.Maui.Graphics;
 using System.Text;
 using static System.Net.Mime.MediaTypeNames;
 using ZalveLio;
-using static Syncfusion.Pdf.Graphics.PdfTextWebLink;
-using CommunityToolkit.Mvvm.Messaging;
 using MailKit.Search;
 #if ANDROID
 using Android.OS;

@@ -1,0 +1,59 @@
+using System.Diagnostics;
+using Microsoft.Data.Sqlite;
+
+namespace ZenroRix.Tests;
+
+/// <summary>
+/// The sync-server stand-in on a free port of 127.0.0.1 over a new database made from its seed,
+/// started once for the tests of the "Servidor" collection.
+/// </summary>
+public sealed class ServerFixture : IDisposable
+{
+    readonly Process _server;
+    public int Port { get; } = AppRun.FreePort();
+    public string Db { get; } = Path.Combine(AppRun.NewData(), "server.db");
+    public string Url => $"http://127.0.0.1:{Port}";
+
+    /// <summary>Preferences that point the app at this server.</summary>
+    public string[] Prefs(params string[] more) => new[] { "ZenroRix:UrlBase=" + Url }.Concat(more).ToArray();
+
+    public ServerFixture()
+    {
+        var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+        foreach (var a in new[] { AppRun.Dll("Server", "ZenroRix.StubServer"), "--port", Port.ToString(), "--db", Db }) psi.ArgumentList.Add(a);
+        _server = Process.Start(psi)!;
+        _server.OutputDataReceived += (s, e) => { };
+        _server.ErrorDataReceived += (s, e) => { };
+        _server.BeginOutputReadLine();
+        _server.BeginErrorReadLine();
+        using var http = new HttpClient();
+        for (var i = 0; i < 100; i++)
+        {
+            try { http.GetAsync(Url + "/api/parametro").Wait(); return; }
+            catch { Thread.Sleep(200); }
+        }
+        throw new Exception("the server stand-in did not start");
+    }
+
+    /// <summary>Rows of a query run on the server's own database.</summary>
+    public List<object[]> Rows(string sql, params object[] args)
+    {
+        using var db = new SqliteConnection("Data Source=" + Db);
+        db.Open();
+        var cmd = db.CreateCommand();
+        cmd.CommandText = sql;
+        for (var i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("$" + (i + 1), args[i]);
+        using var r = cmd.ExecuteReader();
+        var rows = new List<object[]>();
+        while (r.Read()) { var v = new object[r.FieldCount]; r.GetValues(v); rows.Add(v); }
+        return rows;
+    }
+
+    public void Dispose()
+    {
+        try { _server.Kill(true); } catch { }
+    }
+}
+
+[CollectionDefinition("Servidor")]
+public class ServidorCollection : ICollectionFixture<ServerFixture> { }

@@ -24,7 +24,7 @@ public static class Program
   select N             select a list row (ItemSelected/ItemTapped, SelectionChanged)
   answer text          answer the open dialog (button text or number; a prompt's text; <cancel>)
   back                 the phone's back button (closes a popup that lets itself be dismissed)
-  wait [seconds]       let the app work (default 2 s)
+  wait [seconds]       let the app work (default 2 s; ends early when a dialog opens)
   quit                 end (so does the end of input)
 for type/pick/date/draw, a control named by several words goes in quotes: type ""Informe Senha"" 123
 lines starting with # or // are comments";
@@ -117,7 +117,7 @@ lines starting with # or // are comments";
             case "wait":
                 var secs = double.TryParse(rest.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? s : 2;
                 var sw = Stopwatch.StartNew();
-                while (sw.Elapsed.TotalSeconds < secs) _loop.RunOne(10);
+                while (sw.Elapsed.TotalSeconds < secs && _dialogs.Current == null) _loop.RunOne(10);
                 return null;
             case "answer":
                 if (_dialogs.Current == null) return "no dialog is open";

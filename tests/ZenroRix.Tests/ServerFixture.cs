@@ -35,6 +35,40 @@ public sealed class ServerFixture : IDisposable
         throw new Exception("the server stand-in did not start");
     }
 
+    /// <summary>The commands that log the seed's seller in again and open company 1's Menu.</summary>
+    public static readonly string[] Entrar = { "tap LOGIN", "tap DEMO DISTRIBUIDORA" };
+
+    string _carregado;
+
+    /// <summary>
+    /// A new data folder of a phone that created its database (Config), logged in as the seed's
+    /// seller, synced the companies and downloaded all data (Integracao "Receber") for company 1.
+    /// Made once through the app itself, then copied for each test.
+    /// </summary>
+    public string Carregado()
+    {
+        lock (this)
+        {
+            if (_carregado == null)
+            {
+                var data = AppRun.NewData();
+                var outp = AppRun.Run(data, Prefs(), "tap config", "tap CRIAR REPOSITÓRIO", "answer SIM", "answer OK", "back",
+                    "type edTenant demo", "type edUser vendedor@demo.example", "type edPass 1234", "tap LOGIN",
+                    "tap download", "tap DEMO DISTRIBUIDORA", "tap Sincronização", "tap Receber", "wait 60", "answer OK");
+                if (!outp.Contains("CARGA FINALIZADA")) throw new Exception("the download failed:\n" + outp);
+                _carregado = data;
+            }
+            var copy = AppRun.NewData();
+            foreach (var f in Directory.GetFiles(_carregado, "*", SearchOption.AllDirectories))
+            {
+                var dest = Path.Combine(copy, Path.GetRelativePath(_carregado, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(dest)!);
+                File.Copy(f, dest);
+            }
+            return copy;
+        }
+    }
+
     /// <summary>Rows of a query run on the server's own database.</summary>
     public List<object[]> Rows(string sql, params object[] args)
     {

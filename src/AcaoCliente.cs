@@ -379,7 +379,7 @@ public class AcaoCliente : ContentPage
             // construction, so the cut-order query gets the customer in service.
             await Navigation.PopAsync();
             App.CLI = _cliente_atendimento;
-            await Navigation.PushAsync(new ConsPedCorte(App.CLI.cli_id));
+            await Funcoes.NavigateTo(new ConsPedCorte(App.CLI.cli_id));
         };
 
         btMETA.Clicked += (sender, e) =>
@@ -864,12 +864,7 @@ public class AcaoCliente : ContentPage
             }
 
             App.CLIV = new ClienteVis();
-            // The next local id is the highest existing _id plus 1. An empty table gives 0, so the
-            // first record gets 1.
-            int _codigo = Funcoes.Get_Int(DB.GetTable<ClienteVis>().Select(x => x._id).DefaultIfEmpty(0).Max());
-            _codigo++;
-
-            App.CLIV._id = _codigo;
+            // _id stays 0, so EditarClienteVis.SALVAR inserts the new local row.
             App.CLIV.cli_emp_id = App.CLI.cli_emp_id;
             // The copy is a new visit record, with cli_id 0 and status 2, plus a new token; the
             // fields below are copied from App.CLI.

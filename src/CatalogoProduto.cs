@@ -127,6 +127,7 @@ public class CatalogoProduto : TabbedPage
         // runs. Changing the price table afterwards does not rebuild rows already realized.
         lstPROD = new CollectionView
         {
+            SelectionMode = SelectionMode.Single,
             ItemTemplate = new DataTemplate(() =>
             {
                 var stackLayoutMain = new VerticalStackLayout();
@@ -188,6 +189,7 @@ public class CatalogoProduto : TabbedPage
                 {
                     var grdPROD = new Grid { Margin = new Thickness(0, 0), HorizontalOptions = LayoutOptions.Fill };
                     grdPROD.RowDefinitions.Add(new RowDefinition());
+                    grdPROD.ColumnDefinitions.Add(new ColumnDefinition());
                     grdPROD.ColumnDefinitions.Add(new ColumnDefinition());
                     grdPROD.ColumnDefinitions.Add(new ColumnDefinition());
                     grdPROD.ColumnDefinitions.Add(new ColumnDefinition());
@@ -716,6 +718,7 @@ await HideKeyboard();
             }
             DB.UpdateAll<Produto>(ref _lista);
 
+                Aplicacao.Funcoes.HidePopup();
                 Aplicacao.Funcoes.ShowPopup("Sincronizar Imagens", "Aguarde...", true, true);
                 List<DocArq> _doc = Aplicacao.Utils.DatatableToList<DocArq>(await _db.Query($"SELECT * FROM DOC_ARQ WHERE DOC_LNK_TIPO = 'PRODUTO'"));
                 conexao.DropTable<DocArq>();
@@ -865,8 +868,8 @@ await HideKeyboard();
 
     /// <summary>
     /// Sends the stock request and writes each returned balance onto the matching local product. It
-    /// returns "" on success, when offline, or on an exception, and returns the message only when
-    /// the server sends no rows.
+    /// returns "" on success, when offline, or on an exception, and returns the message when the
+    /// server sends no rows or the call fails.
     /// </summary>
     private async Task<string> GET_ESTOQUE_PROD(List<ProdutoEstoque> _prod_estq)
     {

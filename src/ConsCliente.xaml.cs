@@ -340,6 +340,8 @@ public partial class ConsCliente : ContentPage
 
                 int iVend = 0;
 
+                if (cboDIA.SelectedItem != null) idDOW = Funcoes.Get_Int(cboDIA.SelectedItem.ToString().Substring(0, 1));
+
                 if (idDOW == 0)
                 {
                     parametro3 = "1";
@@ -354,8 +356,6 @@ public partial class ConsCliente : ContentPage
                 List<object> args = new List<object>();
 
                 if (cboVEND.SelectedItem != null) iVend = ((EstrCom)cboVEND.SelectedItem).ec_id;
-
-                if (cboDIA.SelectedItem != null) idDOW = Funcoes.Get_Int(cboDIA.SelectedItem.ToString().Substring(0, 1));
 
                 //
                 // COM FILTRO

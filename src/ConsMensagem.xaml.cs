@@ -127,7 +127,7 @@ public partial class ConsMensagem : ContentPage
             msgs = msgs.OrderByDescending(o => o.msg_dta_cad).ToList();
             lstMSG.ItemsSource = msgs;
         }
-        catch (Exception ex) { await Funcoes.Aviso("ATENÇÃO", ex.Message); }
+        catch (Exception ex) { await Funcoes.Aviso(ex.Message, "ATENÇÃO"); }
     }
 
     /// <summary>

@@ -140,6 +140,7 @@ namespace ZenroRix
                     ColumnDefinitions =
                     {
                         new ColumnDefinition{ Width = new GridLength(1, GridUnitType.Star)},
+                        new ColumnDefinition{ Width = new GridLength(1, GridUnitType.Star)},
                     },
                 };
                
@@ -852,6 +853,7 @@ namespace ZenroRix
                 // again, and is then uploaded right away with the new status and close date.
                 _os.os_situacao = "E";
                 _os.os_status = _status;
+                _os.os_status_descr = DB.GetTable<TabGen>().FirstOrDefault(x => x.tb_tipo == "OS_STATUS" && x.tb_id == _status)?.tb_descr;
                 _os.os_flg_send = "N";
                 // Close date is stored as text in dd/MM/yyyy HH:mm:ss, the same style the list
                 // binds to os_dta_enc.

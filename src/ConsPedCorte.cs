@@ -66,12 +66,12 @@ namespace ZenroRix
                             var _nSel = oPEDC.Count(x => x._flag_sel);
 
                             await Navigation.PopAsync();
-                            await Navigation.PushAsync(new EditarPedido(_pedi, false, _nAll != _nSel));
+                            await Funcoes.NavigateTo(new EditarPedido(_pedi, false, _nAll != _nSel));
                         }
                         else
                         {
                             await Navigation.PopAsync();
-                            await Navigation.PushAsync(new EditarPedido(new List<PedidoItem>(), false, true));
+                            await Funcoes.NavigateTo(new EditarPedido(new List<PedidoItem>(), false, true));
                         }
 
                     }

@@ -29,6 +29,8 @@ public partial class ConsPedido : ContentPage
             .Where(p =>
                DateTime.Parse(p.pedf_dta_emis) >= dta_ini
             && DateTime.Parse(p.pedf_dta_emis) <= dta_fim).ToList();
+            // The company's orders of the period, as the daily sales report (MONTAR_RDV) lists them.
+            _pedf = _lstPEDF;
             if (!Funcoes.Vazio(nome.Trim())){
                 // This first pass always checks the legal name, so when the view rule matches on
                 // the trade name, orders whose legal name lacks the text are already gone before
@@ -69,7 +71,7 @@ public partial class ConsPedido : ContentPage
                 , p.pedf_flg_send
                 , p.pedf_flg_int
                 , p.flag_cor
-                , flg_cor_cli = c.cli_situacao == 1 ? "Green" : "DarkRed"
+                , flag_cor_sit = c.cli_situacao == 1 ? "Green" : "DarkRed"
                     ,c.cli_situacao
                 , cor = p.margem_cor
                 , img_int = p.img_int
@@ -77,7 +79,7 @@ public partial class ConsPedido : ContentPage
                 , isNotSend = p.isNotSend
                 , isPending = p.isPending
                 , isScheduling = p.isScheduling
-                , observacoes = c.cli_detalhe
+                , cli_detalhe = c.cli_detalhe
 
 
 

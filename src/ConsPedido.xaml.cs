@@ -58,7 +58,7 @@ public partial class ConsPedido : ContentPage
             {
                 _popup.Close();
                 App.CLI = DB.GetTable<Cliente>().Where(c => c.cli_id == _pedf.pedf_cli_id).FirstOrDefault() ?? null;
-                MONTAR_DET(_pedf);
+                EDITAR_PEDF(_pedf.pedf_id);
             };
 
             // Network-dependent actions are disabled rather than hidden when offline, so the user

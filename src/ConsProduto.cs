@@ -119,6 +119,7 @@ public class ConsProduto : ContentPage
             #region //Produtos
             lstPROD = new CollectionView
             {
+                SelectionMode = SelectionMode.Single,
                 ItemTemplate = new DataTemplate(() =>
                 {
                     var stack = new VerticalStackLayout { };
@@ -227,6 +228,7 @@ public class ConsProduto : ContentPage
 
                         };
                         grid3.RowDefinitions.Add(new RowDefinition());
+                        grid3.ColumnDefinitions.Add(new ColumnDefinition());
                         grid3.ColumnDefinitions.Add(new ColumnDefinition());
                         grid3.ColumnDefinitions.Add(new ColumnDefinition());
                         grid3.ColumnDefinitions.Add(new ColumnDefinition());
@@ -678,7 +680,7 @@ public class ConsProduto : ContentPage
                 string sAU = "";
                 string sURL = "";
 
-                Totvs_Token _tk;
+                Totvs.Totvs_Token _tk;
 
                 using (var conexao = new SQLiteConnection(App.DatabaseLocation, true))
                 {
@@ -690,7 +692,7 @@ public class ConsProduto : ContentPage
                     sURL = Funcoes.Get_Str(conexao.Table<Parametro>().Where(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "URL_ESTOQUE").FirstOrDefault().sys_valor);
                     conexao.Close();
                 }
-                _tk = new Totvs_Token();
+                _tk = new Totvs.Totvs_Token();
 
                 if (sAU == "1") { _tk.token_type = ""; }
                 if (sAU == "2") { _tk.token_type = "basic"; }

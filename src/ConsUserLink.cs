@@ -182,7 +182,7 @@ public class ConsUserLink : ContentPage
 
         catch (Exception ex)
         {
-            Funcoes.Aviso("ATENÇÃO", ex.Message);
+            Funcoes.Aviso(ex.Message, "ATENÇÃO");
         }
         // These lines run after both success and failure because the catch above does not rethrow,
         // so the indicator is always cleared.

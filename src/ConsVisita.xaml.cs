@@ -112,6 +112,7 @@ public class ConsVisita : ContentPage
             grdData.RowDefinitions.Add(new RowDefinition());
 
             grdData.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+            grdData.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
             grdData.Add(
                 new Label
@@ -597,7 +598,7 @@ public class ConsVisita : ContentPage
 
             SQLiteConnection conexao = new SQLiteConnection(App.DatabaseLocation);
 
-            var _vis = conexao.Table<Visita>().ToList();
+            var _vis = DB.GetTable<Visita>();
 
             if (!Funcoes.Vazio(dta_ini))
             {

@@ -294,6 +294,7 @@ namespace ZenroRix
                 CreateTable<Models.Parametro>();
                 CreateTable<Models.TabGen>();
                 CreateTable<Models.Mensagem>();
+                CreateTable<Models.UserLink>();
 
                 CreateTable<Models.Empresa>();
                 CreateTable<Models.Filial>();
@@ -363,6 +364,8 @@ namespace ZenroRix
                 CreateTable<Models.OrdemServD>();
                 CreateTable<Models.OrdemServE>();
                 CreateTable<Models.OrdemServM>();
+                CreateTable<Models.OrdemServP>();
+                CreateTable<Models.OrdemServT>();
 
                 CreateTable<Models.Comodato>();
                 CreateTable<Models.ComodatoE>();

@@ -105,7 +105,7 @@ namespace ZenroRix
                             var _destinatario = App.CLI.cli_email;
                             var _subject = "XML NFe " + mvda.mvda_chave_nfe;
                             var _mensagem = $"Segue anexo sua NFe referente NF {mvda.mvda_origem} de {mvda.mvda_dta_emis}.";
-                            await Funcoes.Mensagem(EmailService.SendEmail(_destinatario, _subject, _mensagem, filePath).Result, "ATENÇÃO");
+                            await Funcoes.Mensagem(await EmailService.SendEmail(_destinatario, _subject, _mensagem, filePath), "ATENÇÃO");
                         }
                     }
                     catch (Exception ex)

@@ -90,11 +90,12 @@ public partial class EditarPedido : TabbedPage
 
                     Funcoes.ShowPopup("Aguarde. Verificando Margem", "", true, true);
 
-                    // A null reply is treated as a network or server failure. Nothing local is
-                    // changed in that case.
+                    // A reply without a margin (Enviar_PedidoMargem answers an empty
+                    // PedidoMargemRet on failure) is treated as a network or server failure.
+                    // Nothing local is changed in that case.
                     PedidoMargemRet _pedm_ret = await _db.Enviar_PedidoMargem(pedidomargem);
 
-                    if (_pedm_ret == null)
+                    if (_pedm_ret?.pedidomargem == null)
                     {
                         await Funcoes.Mensagem("MARGEM NÃO CALCULADA\nVERIFIQUE SUA INTERNET OU ENTRE EM CONTATO COM O DEPTO DE TI !", "ATENÇÃO");
 

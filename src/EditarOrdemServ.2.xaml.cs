@@ -23,6 +23,8 @@ public partial class EditarOrdemServ : TabbedPage
     protected override async void OnDisappearing()
     {
         base.OnDisappearing();
+        // A page pushed over the editor (the signature screen) is not leaving it.
+        if (Navigation.NavigationStack.LastOrDefault() != this) return;
         try
         {
             // A zero total means nothing was charged. The order is deleted only when the REGRA_VLR
@@ -56,8 +58,8 @@ public partial class EditarOrdemServ : TabbedPage
     {
         try
         {
-            // Child rows are removed before the order itself, so no OrdemServB or OrdemServM row
-            // is left pointing at a deleted order id.
+            // Child rows are removed before the order itself, so no OrdemServB, M, E, D or P row
+            // is left pointing at a deleted order id (a later new order may take the same id).
             using (SQLiteConnection db = new SQLiteConnection(App.DatabaseLocation, true))
             {
                 // The whole table is loaded into memory and then filtered by order id. The cost
@@ -75,6 +77,10 @@ public partial class EditarOrdemServ : TabbedPage
                     var d = x;
                     DB.Delete(ref d);
                 }
+
+                foreach (var x in db.Table<OrdemServE>().ToList().Where(i => i.ose_os_id == App.OS.os_id).ToList()) { var d = x; DB.Delete(ref d); }
+                foreach (var x in db.Table<OrdemServD>().ToList().Where(i => i.osd_os_id == App.OS.os_id).ToList()) { var d = x; DB.Delete(ref d); }
+                foreach (var x in db.Table<OrdemServP>().ToList().Where(i => i.osp_os_id == App.OS.os_id).ToList()) { var d = x; DB.Delete(ref d); }
 
                 // This call receives App.OS by reference, so the shared current order may be
                 // changed by the delete.

@@ -158,9 +158,10 @@ public partial class EditarOrdemServ : TabbedPage
                     ((EditarOrdemServ)this).os_vend_id.IsEnabled = false;
                 }
 
-                // Loads the labour items, which also recomputes the order total that SALVAR_OS
-                // checks when closing.
+                // Loads the labour and product items, which also recompute the order total that
+                // SALVAR_OS checks when closing.
                 await ATUALIZAR_MAOB();
+                await ATUALIZAR_PROD();
             }
             else
             {
@@ -298,7 +299,9 @@ public partial class EditarOrdemServ : TabbedPage
             // The id is assigned before writing, so child rows saved afterwards can reference it.
             App.OS.os_id = dCODIGO;
             App.OS.os_tipo = Funcoes.Get_Int(os_tipo);
+            App.OS.os_tipo_descr = ((OrdemServT)((EditarOrdemServ)this).os_tipo.SelectedItem).ost_descr;
             App.OS.os_status = Funcoes.Get_Int(os_status);
+            App.OS.os_status_descr = ((TabGen)((EditarOrdemServ)this).os_status.SelectedItem).tb_descr;
             App.OS.os_cli_emp_id = App.EMP.emp_id;
             App.OS.os_cli_id = App.CLI.cli_id;
             App.OS.os_cli_nome = App.CLI.cli_fantasia;
@@ -532,6 +535,16 @@ public partial class EditarOrdemServ : TabbedPage
         // ticked entries are inserted again. Unticked entries therefore end up removed.
         try
         {
+            // CONTROLE INSERT
+            if (App.OS.os_id == 0)
+            {
+                // As for equipment and labour, the action rows need a stored parent id.
+                if (!await SALVAR_OS(false))
+                {
+                    return;
+                }
+            }
+
             // CONTROLE EXPORTAÇÃO
             if (App.OS.os_flg_send == "S" && App.USR.usr_nivel_serv == "1")
             {

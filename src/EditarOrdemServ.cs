@@ -405,9 +405,10 @@ public partial class EditarOrdemServ : TabbedPage
 
                        if (_r)
                        {
+                           // Level "1" users cannot leave through cancel on an order already sent.
                            // The level is compared here as the raw string "1", not through Get_Int
                            // as elsewhere. A stored value such as "01" would not match.
-                           if (App.OS.os_flg_send == "S" && App.USR.usr_nivel_serv == "1")
+                           if (!(App.OS.os_flg_send == "S" && App.USR.usr_nivel_serv == "1"))
                            {
                                await Navigation.PopAsync();
                            }
@@ -1174,7 +1175,7 @@ public partial class EditarOrdemServ : TabbedPage
                 grid.Add(checkBoxCOL, 1, 0);
 
                 var labelQt = new Label { FontAttributes = FontAttributes.Bold, HorizontalOptions = LayoutOptions.Start };
-                labelQt.SetBinding(Label.TextProperty, "oso_qtde", stringFormat: "Qt {0:#0}");
+                labelQt.SetBinding(Label.TextProperty, "osp_qtde", stringFormat: "Qt {0:#0}");
 
                 var labelUn = new Label { FontAttributes = FontAttributes.Bold, HorizontalOptions = LayoutOptions.Center };
                 labelUn.SetBinding(Label.TextProperty, "osp_vlr_unit", stringFormat: "Un {0:#0.00}");

@@ -228,7 +228,9 @@ namespace ZenroRix
                  * CONFIG LISTA ITENS PEDIDO
                  * 
                 */
-                lstPEDI = new CollectionView();
+                // A line is picked for editing through SelectionChanged, which fires only when
+                // the list selects (CollectionView's default is SelectionMode.None).
+                lstPEDI = new CollectionView() { SelectionMode = SelectionMode.Single };
                 lstPEDI.ItemTemplate = new DataTemplate(() =>
                 {
                     var _stk_item = new VerticalStackLayout();

@@ -40,7 +40,12 @@ public partial class EditarPedido : TabbedPage
                     }
 
                     if (lRatearFrete)
+                    {
+                        // RatearFrete gives each line its share of the total; an item's
+                        // pedi_vlr_frete is freight per unit (pedi_vlr_item = qty x (unit + frete)).
                         _items = RatearFrete(_items, nVLR_TOT_FRETE_SIM);
+                        _items.ForEach(i => i.pedi_vlr_frete = i.pedi_qtde != 0 ? i.pedi_vlr_frete / i.pedi_qtde : 0);
+                    }
 
                     List<PedidoImposto> _pedidoimposto = new();
 

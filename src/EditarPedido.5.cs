@@ -271,7 +271,7 @@ namespace ZenroRix
                         // fields here do.
                         if (App.ProdutoApp.prod_fator_cx > _item.pedi_qtde)
                         {
-                            pedi_qtde.Text = App.ProdutoApp.prod_fator_cx.ToString().Replace(".", ",") + ",00";
+                            pedi_qtde.Text = App.ProdutoApp.prod_fator_cx.ToString("#0.00");
                         }
                         else
                         {

@@ -326,7 +326,8 @@ public partial class EditarPedido : TabbedPage
             _pedi.pedi_und_vda = p.prod_und_vda;
             _pedi.pedi_qtde = _qtde;
             _pedi.pedi_vlr_tprc = _vlr_tprc;
-            _pedi.pedi_vlr_unit = _vlr_unit;
+            // ObterPreco includes the freight; the line keeps its unit net of it, as SALVAR_PEDI does.
+            _pedi.pedi_vlr_unit = _vlr_unit - _vlr_frete;
             _pedi.pedi_pc_desc = 0;
             _pedi.pedi_vlr_desc = 0;
             _pedi.pedi_vlr_frete = _vlr_frete;

@@ -48,7 +48,7 @@ public partial class EditarPedido : TabbedPage
             // the field shows "12,00".
             if (App.ProdutoApp.prod_fator_cx > qtde)
             {
-                pedi_qtde.Text = App.ProdutoApp.prod_fator_cx.ToString().Replace(".", ",") + ",00";
+                pedi_qtde.Text = App.ProdutoApp.prod_fator_cx.ToString("#0.00");
             }
             else
             {

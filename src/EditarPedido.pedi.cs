@@ -37,7 +37,8 @@ public partial class EditarPedido : TabbedPage
 
     private async Task SALVAR_ITEM()
     {
-        if (App.ProdutoApp == null)
+        // Get_PROD and New_PEDF clear the choice with an empty Produto (prod_id 0).
+        if (App.ProdutoApp == null || App.ProdutoApp.prod_id == 0)
         {
             await Funcoes.Mensagem("SELECIONE PRODUTO", "ATENÇÃO");
             return;
@@ -430,6 +431,8 @@ public partial class EditarPedido : TabbedPage
          
                     double vlr_frete    = ObterFrete(prod_id, false);
                     double vlr_frete_kg = ObterFrete(prod_id, true);
+                    // The line keeps its unit net of freight, as SALVAR_PEDI stores it.
+                    vlr_unit = vlr_tprc - vlr_frete;
             
                     if (pc_desc > 0)
                     {

@@ -442,7 +442,7 @@ public class EditarVisita : TabbedPage
             {
                 // The id is shown padded to six digits, so 42 displays as "000042".
                 vis_id.Text = App.VIS.vis_id.ToString("000000");
-                edFIND_CLI.Text = App.VIS.vis_cli_id;
+                edFIND_CLI.Text = App.VIS.vis_cli_nome;
                 vis_data.Date = App.VIS.vis_data.Date;
 
                 // The check-out date is loaded only for level-3 users and only when the stored

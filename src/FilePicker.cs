@@ -148,7 +148,7 @@ public class FilePicker : ContentPage
         {
             Dictionary<DevicePlatform, IEnumerable<string>> platformFileType = new Dictionary<DevicePlatform, IEnumerable<string>> {
             { DevicePlatform.iOS, new[] { "public.my.comic.extension", ".pdf", ".png", ".jpeg", ".jpg" } },
-            { DevicePlatform.Android, new[] { "application/pdf", "application/jpeg", "application/jpg", "application/png" } },
+            { DevicePlatform.Android, new[] { "application/pdf", "image/jpeg", "image/png" } },
                     { DevicePlatform.WinUI, new[] { ".pdf", ".png", ".jpeg", ".jpg" } }
                 };
 

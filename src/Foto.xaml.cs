@@ -53,6 +53,7 @@ namespace ZenroRix
         /// </summary>
         MemoryStream oIMG_STREAM = new MemoryStream();
         string _file_name = "";
+        List<FileStorage> _album = new List<FileStorage>();
         /// <summary>
         /// origemFoto is the short origin code matched against literal strings throughout the page.
         /// descrFoto is passed unchanged to the server on upload.
@@ -367,6 +368,7 @@ namespace ZenroRix
                         list_album = list_album.Where(x => x.fsto_lnk_tipo == "orc" && x.fsto_hash == App.PEDF.pedf_pedf_id.ToString() && x.fsto_lnk_id == App.PEDF.pedf_pedf_id.ToString()).ToList();
                     if (_origem_foto == "vis")
                         list_album = list_album.Where(x => x.fsto_lnk_tipo == "vis" && x.fsto_hash == App.VIS.vis_id.ToString() && x.fsto_lnk_id == App.VIS.vis_id.ToString()).ToList();
+                    _album = list_album;
 
                     foreach (var item in list_album)
                     {
@@ -614,8 +616,9 @@ namespace ZenroRix
         }
 
         /// <summary>
-        /// Uploads stored image rows one by one. A row and its file are removed only after the
-        /// server reports success, so rows that fail stay in place and are tried again next time.
+        /// Uploads the image rows of the current album one by one. A row and its file are removed
+        /// only after the server reports success, so rows that fail stay in place and are tried
+        /// again next time.
         /// </summary>
         async Task ENVIAR_FOTO()
         {
@@ -624,7 +627,7 @@ namespace ZenroRix
                 int _ct = 0;
                 using (SQLiteConnection conn = new SQLiteConnection(App.DatabaseLocation, true))
                 {
-                    var _files = conn.Table<FileStorage>().ToList();
+                    var _files = _album.ToList();
 
                     foreach (var _file in _files)
                     {
@@ -707,6 +710,8 @@ namespace ZenroRix
                         list_album = list_album.Where(x => x.fsto_lnk_tipo == "orc" && x.fsto_hash == App.PEDF.pedf_pedf_id.ToString()).ToList();
                     if (_origem_foto == "os")
                         list_album = list_album.Where(x => x.fsto_lnk_tipo == "os" && x.fsto_hash == App.OS.os_os_id.ToString()).ToList();
+                    if (_origem_foto == "vis")
+                        list_album = list_album.Where(x => x.fsto_lnk_tipo == "vis" && x.fsto_hash == App.VIS.vis_id.ToString()).ToList();
                     foreach (var item in list_album)
                     {
                         // Each file is deleted before its row, so a row is removed only once its

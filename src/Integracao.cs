@@ -342,7 +342,7 @@ public class Integracao : ContentPage
                 conexao.Insert(_usr);
             }
 
-            await Aplicacao.Funcoes.Mensagem("INTEGRAÇÃO", "*** CARGA FINALIZADA ***");
+            await Aplicacao.Funcoes.Mensagem("*** CARGA FINALIZADA ***", "INTEGRAÇÃO");
             Aplicacao.Funcoes.HidePopup();
             App.lSincronizando = false;
         }
@@ -363,7 +363,7 @@ public class Integracao : ContentPage
             if (await Aplicacao.Funcoes.Sn("BACKUP DATABASE", "Confirma o Backup do Dispositivo?"))
             {
                 byte[] _archiveContents;
-                _archiveContents = System.IO.File.ReadAllBytes(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "zenrorix.db3"));
+                _archiveContents = System.IO.File.ReadAllBytes(App.DatabaseLocation);
                 Models.StatusService _supd = new();
                 _supd = await _db.Send_Backup(App.USR.usr_nome, _archiveContents);
 

@@ -332,6 +332,7 @@ public partial class MainPage : ContentPage
                 }
                 else
                 {
+                    Funcoes.HidePopup();
                     await Funcoes.Mensagem("ACESSO NEGADO. VERIRIQUE SUAS CREDENCIAIS !", "ATENÇÃO");
                 }
             }

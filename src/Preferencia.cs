@@ -205,7 +205,7 @@ namespace ZenroRix
 
                 dp04.PosicionaPicker(Preferences.Default.Get<string>("cli_nome", "01.Razão Social"));
 
-                dp05.PosicionaPicker(Preferences.Default.Get<string>("pedf_view_canc", "02.NÃO"));
+                dp05.PosicionaPicker(Preferences.Default.Get<string>("pedf_view_canc", "02.Não"));
 
                 dp06.PosicionaPicker(Preferences.Default.Get<string>("pedf_inc_prod", "01.SIM"));
 

@@ -1498,9 +1498,9 @@ namespace ZenroRix.Aplicacao
         }
 
         /// <summary>
-        /// Sets IsEnabled and IsVisible from the "S" flags for each menu entry of the form,
-        /// compared without case. In layouts, it looks only at direct child Buttons whose
-        /// AutomationId matches. On pages, it matches by name.
+        /// Disables or hides a button whose "S" flag is off for its menu entry of the form,
+        /// compared without case; a flag "S" keeps what the page set. In layouts, it looks only at
+        /// direct child Buttons whose AutomationId matches. On pages, it matches by name.
         /// </summary>
         public static void DisableButtons(object _obj, string _form)
         {
@@ -1515,8 +1515,8 @@ namespace ZenroRix.Aplicacao
                             var control = (_obj as ContentPage).FindByName<Button>(item.appm_obj);
                             if (control != null)
                             {
-                                control.IsEnabled = Funcoes.Get_Str(item.appm_ativo) == "S" ? true : false;
-                                control.IsVisible = Funcoes.Get_Str(item.appm_visivel) == "S" ? true : false;
+                                control.IsEnabled = control.IsEnabled && Funcoes.Get_Str(item.appm_ativo) == "S";
+                                control.IsVisible = control.IsVisible && Funcoes.Get_Str(item.appm_visivel) == "S";
                             }
                         }
 
@@ -1528,8 +1528,8 @@ namespace ZenroRix.Aplicacao
                                 {
                                     if ((item2 as Button).AutomationId == Funcoes.Get_Str(item.appm_obj))
                                     {
-                                        (item2 as Button).IsEnabled = Funcoes.Get_Str(item.appm_ativo) == "S" ? true : false;
-                                        (item2 as Button).IsVisible = Funcoes.Get_Str(item.appm_visivel) == "S" ? true : false;
+                                        (item2 as Button).IsEnabled = (item2 as Button).IsEnabled && Funcoes.Get_Str(item.appm_ativo) == "S";
+                                        (item2 as Button).IsVisible = (item2 as Button).IsVisible && Funcoes.Get_Str(item.appm_visivel) == "S";
                                     }
                                 }
                             }
@@ -1543,8 +1543,8 @@ namespace ZenroRix.Aplicacao
                                 {
                                     if ((item2 as Button).AutomationId == Funcoes.Get_Str(item.appm_obj))
                                     {
-                                        (item2 as Button).IsEnabled = Funcoes.Get_Str(item.appm_ativo) == "S" ? true : false;
-                                        (item2 as Button).IsVisible = Funcoes.Get_Str(item.appm_visivel) == "S" ? true : false;
+                                        (item2 as Button).IsEnabled = (item2 as Button).IsEnabled && Funcoes.Get_Str(item.appm_ativo) == "S";
+                                        (item2 as Button).IsVisible = (item2 as Button).IsVisible && Funcoes.Get_Str(item.appm_visivel) == "S";
                                     }
                                 }
                             }
@@ -1558,8 +1558,8 @@ namespace ZenroRix.Aplicacao
                                 {
                                     if ((item2 as Button).AutomationId == Funcoes.Get_Str(item.appm_obj))
                                     {
-                                        (item2 as Button).IsEnabled = Funcoes.Get_Str(item.appm_ativo) == "S" ? true : false;
-                                        (item2 as Button).IsVisible = Funcoes.Get_Str(item.appm_visivel) == "S" ? true : false;
+                                        (item2 as Button).IsEnabled = (item2 as Button).IsEnabled && Funcoes.Get_Str(item.appm_ativo) == "S";
+                                        (item2 as Button).IsVisible = (item2 as Button).IsVisible && Funcoes.Get_Str(item.appm_visivel) == "S";
                                     }
                                 }
                             }

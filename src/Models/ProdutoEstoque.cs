@@ -5,7 +5,7 @@ namespace ZenroRix.Models
     /// </summary>
     public class ProdutoEstoqueRet
     {
-        public List<ProdutoEstoque> produtoestoque { get; set; }
+        public List<ProdutoEstoque> produtoestoque { get; set; } = new List<ProdutoEstoque>();
     }
     
     public class ProdutoEstoque

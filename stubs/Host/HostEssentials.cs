@@ -136,8 +136,10 @@ namespace ZenroRixHost
 
     public sealed class HostConnectivity : IConnectivity
     {
-        public IEnumerable<ConnectionProfile> ConnectionProfiles => new[] { ConnectionProfile.WiFi };
-        public NetworkAccess NetworkAccess => NetworkAccess.Internet;
+        /// <summary>Airplane mode: the phone has no network (--offline).</summary>
+        public static bool Offline;
+        public IEnumerable<ConnectionProfile> ConnectionProfiles => Offline ? Array.Empty<ConnectionProfile>() : new[] { ConnectionProfile.WiFi };
+        public NetworkAccess NetworkAccess => Offline ? NetworkAccess.None : NetworkAccess.Internet;
         public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged { add { } remove { } }
     }
 

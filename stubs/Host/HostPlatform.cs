@@ -258,7 +258,12 @@ public sealed class HostServiceProvider : IServiceProvider, IKeyedServiceProvide
 // Stand-in handlers: no platform view, empty property mappers.
 public sealed class HostViewHandler : ViewHandler<IView, object>
 {
-    public HostViewHandler() : base(new PropertyMapper<IView, HostViewHandler>()) { }
+    // A focus request (Entry.Focus()) is granted, as a device does.
+    static readonly CommandMapper<IView, HostViewHandler> Cmds = new(ViewCommandMapper)
+    {
+        [nameof(IView.Focus)] = (h, v, arg) => (arg as FocusRequest)?.TrySetResult(true),
+    };
+    public HostViewHandler() : base(new PropertyMapper<IView, HostViewHandler>(), Cmds) { }
     protected override object CreatePlatformView() => new object();
 }
 

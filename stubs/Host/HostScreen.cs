@@ -264,6 +264,7 @@ public sealed class HostScreen
             {
                 Label l => LabelText(l),
                 Entry en => en.Text,
+                AvatarView av => $"[avatar {av.Text} {Source((av.Content as Image)?.Source)}]",
                 _ => null,
             })
             .Where(s => !string.IsNullOrWhiteSpace(s));

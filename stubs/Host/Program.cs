@@ -49,7 +49,8 @@ lines starting with # or // are comments";
                 if (eq <= 0) { Console.Error.WriteLine("--pref takes key=value"); return 2; }
                 prefs.Add((kv[..eq], kv[(eq + 1)..]));
             }
-            else { Console.Error.WriteLine("usage: Host [--data DIR] [--pref key=value]... < commands\n\n" + Help); return 2; }
+            else if (args[i] == "--offline") HostConnectivity.Offline = true;
+            else { Console.Error.WriteLine("usage: Host [--data DIR] [--pref key=value]... [--offline] < commands\n\n" + Help); return 2; }
         }
 
         var culture = new CultureInfo("pt-BR");

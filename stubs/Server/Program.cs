@@ -933,7 +933,8 @@ namespace ZenroRix.StubServer
         /// <summary>POST pedidomargem/?usuario=&empresa=  PedidoMargem -> {pedidomargem: PedidoMargem}.
         /// Rule: cost = PRODUTO.prod_custo of (company, prod_id_org); item margin % =
         /// (unit - cost) / unit x 100; order margin = sum qty x (unit - cost) / sum qty x unit x 100;
-        /// colour: >= 20 % green #2E7D32, >= 10 % amber #F9A825, below red #C62828.</summary>
+        /// colour: >= 20 % green #2E7D32, >= 10 % orange #FF9800, below red #F00C14 (the colours the
+        /// editor's save gate compares: red blocks, orange asks).</summary>
         public async Task<IResult> PedidoMargem(HttpContext ctx)
         {
             var m = await Objeto(ctx, "pedidomargem"); if (m == null) return Json(new { pedidomargem = (object)null }, 400);
@@ -953,7 +954,7 @@ namespace ZenroRix.StubServer
             m["pedf_prc_margem"] = total; m["pedf_margem_color"] = Cor(total);
             return Texto(new JObject { ["pedidomargem"] = m }.ToString(Formatting.None));
         }
-        private static string Cor(double margem) => margem >= 20 ? "#2E7D32" : margem >= 10 ? "#F9A825" : "#C62828";
+        private static string Cor(double margem) => margem >= 20 ? "#2E7D32" : margem >= 10 ? "#FF9800" : "#F00C14";
 
         /// <summary>POST produtoestoque/?usuario=&empresa=  [ProdutoEstoque] -> {produtoestoque:[...]}:
         /// prod_saldo = stock of ESTOQUE for (company, prod_id_org[, prod_fil_id_org]); the quantity the
@@ -1083,7 +1084,7 @@ namespace ZenroRix.StubServer
             byte[] bytes;
             try { bytes = await Base64Multipart(ctx); } catch (Exception) { return Status("false", "ARQUIVO INVÁLIDO (BASE64)"); }
             string hash = Cab(ctx, "Hash");
-            if (string.IsNullOrWhiteSpace(hash) || Seguro(hash) != hash) return Status("false", "HASH INVÁLIDO");
+            if (string.IsNullOrWhiteSpace(hash) || Seguro(hash.Replace(' ', '_')) != hash.Replace(' ', '_')) return Status("false", "HASH INVÁLIDO");   // ShareContent's hash holds a space
             var id = GravarArquivo(ctx, "sendfile", "FILES", "", Path.GetExtension(hash).TrimStart('.'), hash, hash, bytes);
             return Status("true", $"ARQUIVO {hash} DISPONÍVEL EM /Files/{hash}", hash, id);
         }
@@ -1100,7 +1101,7 @@ namespace ZenroRix.StubServer
 
         public IResult Arquivo(string hash)
         {
-            if (string.IsNullOrWhiteSpace(hash) || Seguro(hash) != hash) return Results.NotFound();
+            if (string.IsNullOrWhiteSpace(hash) || Seguro(hash.Replace(' ', '_')) != hash.Replace(' ', '_')) return Results.NotFound();
             var cheio = Path.Combine(_op.Files, hash);
             if (!File.Exists(cheio)) return Results.NotFound();
             var tipo = Path.GetExtension(hash).ToLowerInvariant() switch

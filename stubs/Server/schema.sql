@@ -1364,7 +1364,8 @@ CREATE TABLE ORDEM_SERV (
     os_flg_end TEXT,
     os_usr_id INTEGER,
     os_usr_id_enc INTEGER,
-    os_dta_cad TEXT
+    os_dta_cad TEXT,
+    os_situacao TEXT
 );
 
 -- ORDEM_SERV_B: columns = properties of Models/OrdemServB.cs

@@ -160,7 +160,7 @@ INSERT INTO PAR_SYS (sys_emp_id,sys_tabela,sys_campo,sys_descr,sys_valor) VALUES
  (1,'PCRM','PCRM_REGRA_AUTH_CAD','Termo de autorizacao','Eu, @NOME, inscrito no CNPJ/CPF @CNPJ, autorizo o cadastro dos meus dados em @DATA.'),
  (1,'SERV','REGRA_STATUS','Status inicial da OS','1'),
  (1,'SERV','REGRA_TIPO','Tipo padrao da OS','1'),
- (1,'SERV','REGRA_VLR','S = exige valor na OS','S'),
+ (1,'SERV','REGRA_VLR','S = OS pode ficar sem valor','N'),
  (2,'PMOB','REGRA_JORNADA','Regra de jornada','1'),
  (2,'PMOB','REGRA_SUG_PEDF','1 = novo pedido sem exigir meta','1'),
  (2,'PMOB','REGRA_MARGEM','S = pedido especial com margem','N'),
@@ -265,6 +265,9 @@ INSERT INTO REDE_REGRA (redr_rede_emp_id,redr_rede_id,redr_id,redr_fpg_id,redr_c
 
 -- ---------------------------------------------------------------------------------------------------
 -- Customers (cli_vend_id = ESTR_COM.ec_id of the seller; cli_id_org = ERP code + store, e.g. 000001+01)
+-- Customers area: cli_tipo 1 = pessoa física (CPF), 2 = pessoa jurídica (CNPJ), as EditarClienteVis reads
+-- it in CLIENTE and CLIENTE_VIS (AcaoCliente "Atualizar Cliente" copies it across). Customer 4 is
+-- visited weekly on Thursdays (cli_freq_vis 2, cli_dia_vis 5), for ConsCliente's visit-day filter.
 -- ---------------------------------------------------------------------------------------------------
 INSERT INTO CLIENTE (cli_emp_id,cli_id,cli_id_org,cli_fil_id_org,cli_cnpj,cli_ie,cli_cpf,cli_nome,cli_fantasia,cli_email,cli_contato,cli_fone_com,cli_fone_cel,cli_dta_nasc,
   cli_cep,cli_logradouro,cli_nr,cli_compl,cli_bairro,cli_cidade,cli_uf,cli_ref_id,cli_situacao,cli_tipo,cli_vend_id,cli_rot_id,cli_grp_id,cli_seg_id,cli_seg_descr,
@@ -272,25 +275,25 @@ INSERT INTO CLIENTE (cli_emp_id,cli_id,cli_id_org,cli_fil_id_org,cli_cnpj,cli_ie
   cli_flg_nc,cli_flg_pos,cli_flg_pesq,cli_flg_com,cli_flg_icms,cli_flg_pref,cli_flg_revenda,cli_flg_fazenda,cli_flg_constr,cli_flg_habil,cli_flg_fis,cli_flg_frete,cli_flg_cad,
   cli_lim_cred,cli_dta_ult_compra,cli_dta_ult_atu,cli_dta_inat,cli_lat,cli_lng,cli_dta_cad,cli_usr_id) VALUES
  (1,1,'00000101','01','11.222.333/0001-81','244.555.666.111','','MERCADO BOA VISTA LTDA','MERCADO BOA VISTA','compras@boavista.example','MARIA SOUZA','(19) 3232-1000','(19) 99876-1000','',
-  '13010-000','RUA BARAO DE JAGUARA','1000','','CENTRO','CAMPINAS','SP',0,1,1,10,1,1,1,'SUPERMERCADO',1,'COMERCIO VAREJISTA',1,2,2,1,0,2,1,0,1,0,
+  '13010-000','RUA BARAO DE JAGUARA','1000','','CENTRO','CAMPINAS','SP',0,1,2,10,1,1,1,'SUPERMERCADO',1,'COMERCIO VAREJISTA',1,2,2,1,0,2,1,0,1,0,
   'N','S','N','N','S','N','S','N','N','S','S','N','N',15000.0,strftime('%d/%m/%Y','now','localtime','-10 days'),'02/01/2024','',-22.9056,-47.0608,'02/01/2024',1),
  (1,2,'00000201','01','22.333.444/0001-81','244.555.666.222','','PADARIA SOL NASCENTE LTDA','PADARIA SOL NASCENTE','contato@solnascente.example','JOAO PEREIRA','(19) 3232-2000','(19) 99876-2000','',
-  '13015-100','AVENIDA ANDRADE NEVES','250','LOJA 2','BOTAFOGO','CAMPINAS','SP',0,1,1,10,1,1,2,'PADARIA',1,'COMERCIO VAREJISTA',1,1,1,1,0,3,1,0,2,0,
+  '13015-100','AVENIDA ANDRADE NEVES','250','LOJA 2','BOTAFOGO','CAMPINAS','SP',0,1,2,10,1,1,2,'PADARIA',1,'COMERCIO VAREJISTA',1,1,1,1,0,3,1,0,2,0,
   'N','N','N','N','S','N','S','N','N','S','S','N','S',5000.0,strftime('%d/%m/%Y','now','localtime','-40 days'),'02/01/2024','',-22.8990,-47.0700,'02/01/2024',1),
  (1,3,'00000301','01','33.444.555/0001-81','244.555.666.333','','COMERCIAL ESTRELA LTDA','ESTRELA ATACADO','financeiro@estrela.example','ANA LIMA','(19) 3232-3000','','',
-  '13040-000','RUA DAS ESTRELAS','77','','JARDIM DO LAGO','CAMPINAS','SP',0,2,1,10,1,2,1,'SUPERMERCADO',2,'COMERCIO ATACADISTA',2,2,2,1,0,4,1,0,3,0,
+  '13040-000','RUA DAS ESTRELAS','77','','JARDIM DO LAGO','CAMPINAS','SP',0,2,2,10,1,2,1,'SUPERMERCADO',2,'COMERCIO ATACADISTA',2,2,2,1,0,4,1,0,3,0,
   'N','N','N','N','S','N','S','N','N','N','N','N','N',0.0,'','02/01/2024',strftime('%d/%m/%Y','now','localtime','-90 days'),-22.9200,-47.0800,'02/01/2024',1),
  (1,4,'00000401','01','','','123.456.789-09','JOSE DA SILVA','EMPORIO DO JOSE','jose@emporio.example','JOSE DA SILVA','(11) 3000-4000','(11) 98765-4000','15/05/1975',
-  '01310-100','AVENIDA PAULISTA','1500','SALA 10','BELA VISTA','SAO PAULO','SP',0,1,2,10,2,1,1,'SUPERMERCADO',1,'COMERCIO VAREJISTA',2,1,1,2,0,5,1,0,1,0,
+  '01310-100','AVENIDA PAULISTA','1500','SALA 10','BELA VISTA','SAO PAULO','SP',0,1,1,10,2,1,1,'SUPERMERCADO',1,'COMERCIO VAREJISTA',2,1,1,2,0,5,2,0,1,0,
   'N','N','N','N','N','N','N','N','S','S','S','N','N',2000.0,strftime('%d/%m/%Y','now','localtime','-5 days'),'02/01/2024','',-23.5614,-46.6559,'02/01/2024',1),
  (1,5,'00000501','02','44.555.666/0001-81','244.555.666.555','','LOJA PLANTAO LTDA','LOJA PLANTAO','loja@plantao.example','CARLOS DIAS','(11) 3000-5000','','',
-  '01000-000','RUA DIREITA','10','','SE','SAO PAULO','SP',0,1,1,11,2,1,1,'SUPERMERCADO',1,'COMERCIO VAREJISTA',1,1,1,2,0,6,1,0,1,0,
+  '01000-000','RUA DIREITA','10','','SE','SAO PAULO','SP',0,1,2,11,2,1,1,'SUPERMERCADO',1,'COMERCIO VAREJISTA',1,1,1,2,0,6,1,0,1,0,
   'N','N','N','N','S','N','S','N','N','S','S','N','N',1000.0,'','02/01/2024','',-23.5500,-46.6333,'02/01/2024',1),
  (2,1,'00000601','01','55.666.777/0001-81','244.555.666.666','','INDUSTRIA HORIZONTE LTDA','HORIZONTE INDUSTRIA','manutencao@horizonte.example','PAULO ROCHA','(19) 3400-6000','(19) 99800-6000','',
-  '13060-000','RODOVIA ANHANGUERA KM 100','S/N','GALPAO 3','DISTRITO INDUSTRIAL','CAMPINAS','SP',0,1,1,10,1,1,1,'INDUSTRIA',1,'INDUSTRIA',1,1,1,1,0,2,1,0,1,0,
+  '13060-000','RODOVIA ANHANGUERA KM 100','S/N','GALPAO 3','DISTRITO INDUSTRIAL','CAMPINAS','SP',0,1,2,10,1,1,1,'INDUSTRIA',1,'INDUSTRIA',1,1,1,1,0,2,1,0,1,0,
   'N','N','N','N','S','N','N','N','N','S','S','N','N',20000.0,'','02/01/2024','',-22.8500,-47.1000,'02/01/2024',1),
  (2,2,'00000701','01','','','987.654.321-00','MARIA OLIVEIRA','MARIA OLIVEIRA','maria@oliveira.example','MARIA OLIVEIRA','','(19) 99700-7000','20/10/1980',
-  '13020-000','RUA CONCEICAO','300','APTO 12','CENTRO','CAMPINAS','SP',0,1,2,10,1,1,1,'INDUSTRIA',1,'INDUSTRIA',1,1,1,1,0,3,1,0,2,0,
+  '13020-000','RUA CONCEICAO','300','APTO 12','CENTRO','CAMPINAS','SP',0,1,1,10,1,1,1,'INDUSTRIA',1,'INDUSTRIA',1,1,1,1,0,3,1,0,2,0,
   'N','N','N','N','N','N','N','N','N','S','S','N','N',500.0,'','02/01/2024','',-22.9000,-47.0600,'02/01/2024',1);
 
 INSERT INTO CLIENTE_DESC (cdes_cli_emp_id,cdes_cli_id,cdes_tprc_emp_id,cdes_tprc_id,cdes_lin_emp_id,cdes_lin_id,cdes_pc_desc,cdes_usr_id,cdes_dta_cad) VALUES
@@ -304,10 +307,10 @@ INSERT INTO CLIENTE_JORNADA (clij_cli_emp_id,clij_cli_id,clij_cli_nome,clij_tipo
 INSERT INTO CLIENTE_VIS (cli_emp_id,cli_id,cli_guid,cli_tipo,cli_situacao,cli_origem,cli_cnpj,cli_ie,cli_cpf,cli_nome,cli_fantasia,cli_email,cli_contato,cli_fone_com,cli_fone_cel,
   cli_cep,cli_logradouro,cli_nr,cli_compl,cli_bairro,cli_cidade,cli_uf,cli_vend_id,cli_vend_descr,cli_rot_id,cli_rot_descr,cli_seg_id,cli_seg_descr,cli_ratv_id,cli_ratv_descr,
   cli_freq_vis,cli_dia_vis,cli_sem_vis,cli_seq_vis,cli_lat,cli_lng,cli_obs,cli_flg_send,cli_flg_vis,cli_flg_pesq,cli_hash_pesq,cli_custom_fields,cli_usr_id,cli_dta_cad) VALUES
- (1,1,'PRSP0001',1,3,'APP','66.777.888/0001-81','','','CASA DE CARNES TOURO LTDA','ACOUGUE TOURO','contato@touro.example','RICARDO','(19) 3255-0001','(19) 99111-0001',
+ (1,1,'PRSP0001',2,3,'APP','66.777.888/0001-81','','','CASA DE CARNES TOURO LTDA','ACOUGUE TOURO','contato@touro.example','RICARDO','(19) 3255-0001','(19) 99111-0001',
   '13030-000','RUA GUSTAVO AMBRUST','45','','NOVA CAMPINAS','CAMPINAS','SP',10,'VENDEDOR DEMO',1,'ROTA CAMPINAS CENTRO',1,'SUPERMERCADO',1,'COMERCIO VAREJISTA',
   1,3,1,1,-22.9100,-47.0500,'INTERESSE EM BEBIDAS','S','N','N','','AREA_M2:120;',2,strftime('%d/%m/%Y %H:%M:%S','now','localtime','-3 days')),
- (1,2,'PRSP0002',2,2,'APP','','','111.444.777-35','ANTONIO FERREIRA','BAR DO TONHO','tonho@bar.example','ANTONIO','','(19) 99111-0002',
+ (1,2,'PRSP0002',1,2,'APP','','','111.444.777-35','ANTONIO FERREIRA','BAR DO TONHO','tonho@bar.example','ANTONIO','','(19) 99111-0002',
   '13031-000','RUA DOS BANDEIRANTES','900','','CAMBUI','CAMPINAS','SP',10,'VENDEDOR DEMO',1,'ROTA CAMPINAS CENTRO',2,'PADARIA',1,'COMERCIO VAREJISTA',
   1,4,1,2,-22.8950,-47.0450,'','S','N','N','','',2,strftime('%d/%m/%Y %H:%M:%S','now','localtime','-2 days'));
 
@@ -593,3 +596,50 @@ INSERT INTO SD2060 (D2_FILIAL,D2_DOC,D2_SERIE,D2_CLIENTE,D2_LOJA,D2_COD,D2_LOTEC
  ('01','000903','1','000002','01','P0001','L2025001','20271231',7,'501',strftime('%Y%m%d','now','localtime','-20 days'),' ',5);
 INSERT INTO SD1060 (D1_FILIAL,D1_DOC,D1_SERIE,D1_FORNECE,D1_LOJA,D1_COD,D1_LOTECTL,D1_DTVALID,D1_QUANT,D1_TES,D1_EMISSAO,D_E_L_E_T_,R_E_C_N_O_) VALUES
  ('01','000050','1','000001','01','P0001','L2025001','20271231',3,'001',strftime('%Y%m%d','now','localtime','-10 days'),' ',1);
+
+-- ---------------------------------------------------------------------------------------------------
+-- Order editor (issue 7): the first operation in the editor's list (REMESSA EM CONSIGNACAO, type 1)
+-- takes payment forms, so a new order's defaults (forma of the customer, condition) can settle.
+-- ---------------------------------------------------------------------------------------------------
+INSERT INTO OPER_FAT_F (opfp_opft_emp_id,opfp_opft_id,opfp_fpg_emp_id,opfp_fpg_id,opfp_usr_id,opfp_dta_cad) VALUES
+ (1,4,1,1,1,'02/01/2024'),(1,4,1,2,1,'02/01/2024');
+
+-- ---------------------------------------------------------------------------------------------------
+-- Sales history, invoice detail, consignment (issue 10): more consignment movements for customer
+-- 000001/01. P0004/L2025004: two equal shipments of 4, one return of 4 (balance 4). P0003/L2025013:
+-- shipped 2, returned 2 (balance 0). P0099/L2025099: shipped, but no such product in PRODUTO.
+-- ---------------------------------------------------------------------------------------------------
+INSERT INTO SD2060 (D2_FILIAL,D2_DOC,D2_SERIE,D2_CLIENTE,D2_LOJA,D2_COD,D2_LOTECTL,D2_DTVALID,D2_QUANT,D2_TES,D2_EMISSAO,D_E_L_E_T_,R_E_C_N_O_) VALUES
+ ('01','000904','1','000001','01','P0004','L2025004','20271231',4,'501',strftime('%Y%m%d','now','localtime','-15 days'),' ',6),
+ ('01','000905','1','000001','01','P0004','L2025004','20271231',4,'501',strftime('%Y%m%d','now','localtime','-15 days'),' ',7),
+ ('01','000906','1','000001','01','P0003','L2025013','20271231',2,'501',strftime('%Y%m%d','now','localtime','-15 days'),' ',8),
+ ('01','000907','1','000001','01','P0099','L2025099','20271231',1,'501',strftime('%Y%m%d','now','localtime','-15 days'),' ',9);
+INSERT INTO SD1060 (D1_FILIAL,D1_DOC,D1_SERIE,D1_FORNECE,D1_LOJA,D1_COD,D1_LOTECTL,D1_DTVALID,D1_QUANT,D1_TES,D1_EMISSAO,D_E_L_E_T_,R_E_C_N_O_) VALUES
+ ('01','000051','1','000001','01','P0004','L2025004','20271231',4,'001',strftime('%Y%m%d','now','localtime','-5 days'),' ',2),
+ ('01','000052','1','000001','01','P0003','L2025013','20271231',2,'001',strftime('%Y%m%d','now','localtime','-5 days'),' ',3);
+
+-- ---------------------------------------------------------------------------------------------------
+-- Service orders (issue 9): a service payment form (the OS editor offers only fpg_tipo 90 or
+-- COMODATO) with its due conditions, and a level-1 service user (NIVEL_SERV 1, seller 10's customers).
+-- ---------------------------------------------------------------------------------------------------
+INSERT INTO FORMA_PGTO (fpg_emp_id,fpg_id,fpg_descr,fpg_tipo,fpg_usr_id,fpg_dta_cad) VALUES
+ (1,4,'FATURA DE SERVICO',90,1,'02/01/2024'),(2,3,'FATURA DE SERVICO',90,1,'02/01/2024');
+INSERT INTO COND_VCTO_F (cvfp_cvto_emp_id,cvfp_cvto_id,cvfp_fpg_emp_id,cvfp_fpg_id,cvfp_usr_id,cvfp_dta_cad) VALUES
+ (1,1,1,4,1,'02/01/2024'),(1,2,1,4,1,'02/01/2024'),(2,1,2,3,1,'02/01/2024');
+INSERT INTO USUARIO (ID_USUARIO,TENANT_ID,GRPU_ID,ROLE_ID,NOME,LOGIN,EMAIL,SENHA,TOKEN_LOGIN,TOKEN_PUSH,TELEFONE,CARGO,EQUIPE,
+  IS_ADMINISTRADOR,NIVEL_EC,ID_EC,USR_PES_ID,NIVEL_EST,NIVEL_LOG,NIVEL_SERV,EMP_DEFAULT,FIL_DEFAULT,TURNO,
+  USR_FLG_2FA,USR_FLG_JORN,USR_FLG_FIN,USR_FLG_ESTQ,USR_FLG_DESC,ATIVO,CAMINHO_FOTO) VALUES
+ (9,'DEMO',2,'2','TECNICO DEMO','tecnico','tecnico@demo.example','03ac674216f3e15c761ee1a5e255f067953623c8b388b4459e13f978d7c846f4','','','(19) 99999-0009','TECNICO','EQUIPE CAMPINAS',
+  '0','1',10,NULL,'1','1','1','1','1',1,'N','N','N','N','N',1,'');
+INSERT INTO USUARIO_DIREITO (ID_USUARIO,TIPO,NIVEL,ID_DIREITO) VALUES (9,1,1,1);
+-- Custom fields of the order (the editor reads FormCfg rows of table ORC_VDA).
+INSERT INTO FORM_CFG (fcfg_table,fcfg_field,fcfg_rotulo,fcfg_tipo,fcfg_size,fcfg_valor,fcfg_default,fcfg_flg_req,fcfg_mascara,fcfg_ordem,fcfg_class,fcfg_help,fcfg_folder) VALUES
+ ('ORC_VDA','CONTATO_REC','Contato no recebimento','C',30,'','','S','','01','','Quem recebe a mercadoria','ENTREGA'),
+ ('ORC_VDA','TIPO_ENTREGA','Tipo de entrega','L',20,'1-NORMAL;2-URGENTE','1','N','','02','','Prioridade da entrega','ENTREGA');
+INSERT INTO FORM_FOLDER (FOLD_TABLE,FOLD_DESCR,FOLD_FLG_ATIVO) VALUES ('ORC_VDA','ENTREGA','S');
+-- The basket combo also gives a bonus line (operation 2, BONIFICACAO): 1 AGUA MINERAL per multiple.
+INSERT INTO TAB_COMBO_P (cbop_cbo_emp_id,cbop_cbo_id,cbop_prod_emp_id,cbop_prod_id,cbop_nivel,cbop_grp_emp_id,cbop_grp_id,cbop_opft_emp_id,cbop_opft_id,cbop_qtde,cbop_usr_id,cbop_dta_cad) VALUES
+ (1,1,1,2,1,1,2,1,2,1,1,'02/01/2024');
+-- 30 DIAS is also open to DINHEIRO: an operation change (a cut order's injection) falls back to the
+-- first payment form of the operation, and the retail table (tprc_cvto_id 2) forces 30 DIAS.
+INSERT INTO COND_VCTO_F (cvfp_cvto_emp_id,cvfp_cvto_id,cvfp_fpg_emp_id,cvfp_fpg_id,cvfp_usr_id,cvfp_dta_cad) VALUES (1,2,1,1,1,'02/01/2024');

@@ -10,9 +10,14 @@ namespace ZenroRix.Tests;
 public sealed class ServerFixture : IDisposable
 {
     readonly Process _server;
+    readonly Process _smtp;
     public int Port { get; } = AppRun.FreePort();
     public string Db { get; } = Path.Combine(AppRun.NewData(), "server.db");
     public string Url => $"http://127.0.0.1:{Port}";
+
+    /// <summary>Maildir of the SMTP server (Debian's python3-aiosmtpd) that the server's EMPRESA rows
+    /// are pointed at: each message that arrived is a file in Mail/new.</summary>
+    public string Mail { get; } = Path.Combine(AppRun.NewData(), "mail");
 
     /// <summary>Preferences that point the app at this server.</summary>
     public string[] Prefs(params string[] more) => new[] { "ZenroRix:UrlBase=" + Url }.Concat(more).ToArray();
@@ -26,10 +31,12 @@ public sealed class ServerFixture : IDisposable
         _server.ErrorDataReceived += (s, e) => { };
         _server.BeginOutputReadLine();
         _server.BeginErrorReadLine();
+        var smtpPort = AppRun.FreePort();
+        _smtp = Process.Start("/usr/bin/python3", new[] { "-m", "aiosmtpd", "-n", "-l", $"127.0.0.1:{smtpPort}", "-c", "aiosmtpd.handlers.Mailbox", Mail })!;
         using var http = new HttpClient();
         for (var i = 0; i < 100; i++)
         {
-            try { http.GetAsync(Url + "/api/parametro").Wait(); return; }
+            try { http.GetAsync(Url + "/api/parametro").Wait(); Rows("UPDATE EMPRESA SET SMTP_PORT = $1", smtpPort); return; }
             catch { Thread.Sleep(200); }
         }
         throw new Exception("the server stand-in did not start");
@@ -86,6 +93,7 @@ public sealed class ServerFixture : IDisposable
     public void Dispose()
     {
         try { _server.Kill(true); } catch { }
+        try { _smtp.Kill(true); } catch { }
     }
 }
 

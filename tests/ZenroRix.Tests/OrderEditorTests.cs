@@ -1,0 +1,137 @@
+using Microsoft.Data.Sqlite;
+
+namespace ZenroRix.Tests;
+
+/// <summary>The order editor (EditarPedido), from a customer's actions on the seller's loaded phone.</summary>
+[Collection("Servidor")]
+public class OrderEditorTests(ServerFixture server)
+{
+    static readonly string Frete = Par("REGRA_FRETE", 2), Prazo = Par("REGRA_PRAZO", 2);
+    static string Par(string campo, int v) => $"UPDATE Parametro SET sys_valor='{v}' WHERE sys_campo='{campo}';";
+    const string P = "tap Produtos", Inc = "tap INCLUIR", Ok = "answer OK", Refri = "tap REFRIGERANTE COLA 2L", Novo = "tap Novo Pedido";
+    static readonly string[] Arroz = { P, "tap ARROZ TIPO 1 5KG", Inc };
+    string _data;
+
+    /// <summary>cmds from customer cli's actions; sql first changes the phone's data.</summary>
+    string Run(string cli, string sql, params object[] cmds)
+    {
+        _data = server.Carregado();
+        if (sql != null) Local(sql);
+        var ini = new[] { "tap Clientes", "type edCNPJ " + cli, "tap " + (cli == "EMPORIO" ? "JOSE DA SILVA" : "MERCADO BOA VISTA LTDA") };
+        return AppRun.Run(_data, server.Prefs(), ServerFixture.Entrar.Concat(ini).Concat(cmds.SelectMany(x => x as string[] ?? new[] { (string)x })).ToArray());
+    }
+
+    List<object[]> Local(string sql)
+    {
+        using var db = new SqliteConnection($"Data Source={_data}/zenrorix.db3;Pooling=False");
+        db.Open();
+        using var r = new SqliteCommand(sql, db).ExecuteReader();
+        var rows = new List<object[]>();
+        while (r.Read()) { var v = new object[r.FieldCount]; r.GetValues(v); rows.Add(v); }
+        return rows;
+    }
+
+    static void InOrder(string outp, params string[] texts)
+    {
+        var at = 0;
+        foreach (var t in texts) { at = outp.IndexOf(t, at, StringComparison.Ordinal); Assert.True(at >= 0, t); at += t.Length; }
+    }
+
+    [Fact]
+    public void NovoPedido_DefaultsItemTotals_LeavingKeepsADraft()
+    {
+        var o = Run("MERCADO", null, Novo, Arroz, "tap Total", "back", Novo, "back");
+        InOrder(o, "\"NOVO\" (pedf_id)", "[Cesta]  #5 [ENTREGA]  #6 [Impostos]", "873,00\" (pedf_vlr_tot)", "\"181,800\" (pedf_peso_brt)",
+            "BOLETO BANCARIO\" (pedf_fpg_id)", "(pedf_cvto_id)  {1:30 DIAS}", "> back", "> back", "*** PEDIDO SEM ITENS ***");
+        Assert.Single(o.Split("PEDIDO SEM ITENS").Skip(1));
+        Assert.Equal(new object[] { 6.0, 145.5, 145.5, "P", "N" }, // a box of 6, 150,00 less the term's 3 %; a draft
+            Local("SELECT pedi_qtde, pedi_vlr_tprc, pedi_vlr_unit, pedf_situacao, pedf_flg_end FROM PedidoItem, Pedido")[0]);
+    }
+
+    [Fact]
+    public void PedidoEspecial_ServerMargin_RedBlocks_OrangeAsks()
+    {
+        var o = Run("MERCADO", null, "tap Pedido Especial", P, "tap ARROZ TIPO 1 5KG", "type pedi_vlr_unit 120", Inc, "tap Total", "tap GRAVAR PEDIDO", Ok,
+            P, Refri, Inc, "tap Total", "tap GRAVAR PEDIDO", "answer NÃO", "tap GRAVAR PEDIDO", "answer SIM", Ok);
+        InOrder(o, "MELHORE A MARGEM DO PEDIDO", "PEDIDO PODE NÃO SER APROVADO", "PEDIDO PODE NÃO SER APROVADO", "*** PEDIDO SALVO ***");
+        Assert.Equal(new object[] { "#FF9800", "S", "S" }, Local("SELECT pedf_margem_cor, pedf_flg_esp, pedf_flg_end FROM Pedido")[0]);
+        Assert.Equal(new[] { "#F00C14", "#2E7D32" }, Local("SELECT pedi_margem_cor FROM PedidoItem ORDER BY pedi_prod_id DESC").Select(r => r[0]));
+    }
+
+    [Fact]
+    public void PedidoDeCorte_Prefills_RaisesToTheBox_RefusesAFraction()
+    {
+        var o = Run("MERCADO", null, "tap Pedido de Corte", "wait 3", "tap GERAR PEDIDO", "answer SIM", Ok, "tap Cesta");
+        InOrder(o, "VENDA FRACIONADA INVÁLIDA", "> tap Cesta", "AGUA MINERAL 500ML |", "VlUnit | 24,00 | R$  17,46", "ARROZ TIPO 1 5KG |", "VlUnit | 6,00");
+        Assert.DoesNotContain("REFRIGERANTE", AppRun.Last(o)); // 10 of a box of 6
+    }
+
+    [Fact]
+    public void Frete_TipoCidadeTransportadora_PriceWithTermAndFreight()
+    {
+        var o = Run("EMPORIO", Frete + Prazo + "UPDATE TabFreteLoc SET tflo_tipo_frete=3 WHERE tflo_cidade='SAO PAULO'; UPDATE TabPrazo SET tprz_pc_acresc=10 WHERE tprz_id=1;",
+            Novo, "pick pedf_tprc_id TABELA VAREJO SP", "pick pedf_cidade SAO PAULO", P, Refri, "tap Pedido", "pick pedf_tfre_id CIF TERCEIRO", P, Refri,
+            "tap Pedido", "pick pedf_tfre_id FOB", "pick dpPrazo 30 DIAS", P, Refri);
+        InOrder(o, "(pedf_cidade)  {}", "(pedf_cidade)  {1:CAMPINAS | 2:SAO PAULO}", "{1:CIF PRÓPRIO | 2:CIF TERCEIRO | 3:FOB | 4:FOB RETIRA}",
+            "\"54,37\" () (pedi_vlr_tprc)", "{1:RETIRA NO LOCAL}", "\"55,00\" () (pedi_vlr_tprc)", // 48 -3 % +10 %, + 12,6 kg x 0,25 | 0,30
+            "{1:RETIRA NO LOCAL}", "\"48,00\" () (pedi_vlr_tprc)");
+    }
+
+    [Fact]
+    public void Produtos_SearchPick_LastPurchases_CityAverage_ServerTaxes()
+    {
+        var o = Run("MERCADO", null, Novo, P, "pick dpLin BEBIDAS", "type edPROD_DESCR 2", "enter edPROD_DESCR", "type edPROD_DESCR arroz",
+            "pick dpLin -- TODAS --", "type edPROD_DESCR refri", Refri, "tap Compras", Ok, "tap Preço Médio", "show", "back", "type pedi_qtde 12", Inc, "tap Impostos");
+        InOrder(o, "(lstPROD): 2 items", "1 items\n    #14 · AGUA", "(lstPROD): 0 items", "1 items\n    #14 · ARROZ", "#14 · REFRIGERANTE",
+            "\"45,63\" () (pedi_vlr_unit)\n  #14 entry \"46,56\"", "\"2,00\" () (pedi_pc_desc)",
+            "Últimas Compras", "10 x R$ 46,00 = R$ 460,00", "Preço Médio\\nR$ 46,00",
+            "> tap Impostos", "Mercadoria\"", "\"R$ 547,56\"", "Impostos\"", "\"R$ 87,61\"", "Total Pedido\"", "\"R$ 635,17\""); // IPI 4 % + ST 12 %
+        Assert.Equal(new object[] { 18.0, 98.56, 635.17 }, Local("SELECT pedi_aliq_icms, pedi_vlr_icms, round(pedi_vlr_imposto,2) FROM PedidoItem")[0]);
+    }
+
+    [Fact]
+    public void Itens_BoxesPriceDiscountLimits_EditALine_RemoveAnother()
+    {
+        var o = Run("MERCADO", Prazo + "UPDATE Produto SET prod_preco_bloq=140 WHERE prod_id=3; UPDATE OperFat SET opft_orcp_prod_uk='N';", Novo, "tap Cesta", Inc, Ok, P, "tap ARROZ TIPO 1 5KG",
+            "type pedi_qtde_st 3", "type pedi_pc_desc 10", Inc, Ok, "type pedi_vlr_unit 138,23", Inc, Ok, "type pedi_vlr_unit 142",
+            "type pedi_qtde 7", Inc, Ok, "type pedi_qtde 3", Inc, Ok, "type pedi_qtde 0", Inc, Ok, "type pedi_qtde 12", Inc,
+            "select ARROZ TIPO 1 5KG", "type pedi_qtde 18", Inc, "answer SIM", P, Refri, Inc, "check 26", "tap Excluir");
+        InOrder(o, "SELECIONE PRODUTO", "\"18,00\" () (pedi_qtde)", "\"130,95\" () (pedi_vlr_unit)", "DESCONTO PERMITIDO 5,00 %",
+            "\"5,00\" () (pedi_pc_desc)", "MAIOR QUE VALOR DE BLOQUEIO 140,00", "FRACIONADA INVÁLIDA", "[Fator Caixa: 6]", "QUANTIDADE MAIOR QUE ZERO",
+            "> select", "\"12,00\" () (pedi_qtde)\n  #13 entry \"142,00\"", "ITEM JÁ EXISTE NO PEDIDO", "> tap Excluir", "(lstPEDI): 1 items");
+        Assert.Equal(new object[] { 18.0, 142.0, 2.41 }, Assert.Single(Local("SELECT pedi_qtde, pedi_vlr_unit, round(pedi_pc_desc,2) FROM PedidoItem")));
+    }
+
+    [Fact]
+    public void Gravar_Validates_CustomFields_Combo_FlagsTheCustomer()
+    {
+        var o = Run("MERCADO", Frete, Novo, "tap Total", "tap GRAVAR PEDIDO", Ok, "tap Pedido", "pick pedf_opft_id VENDA", Arroz, P, "tap FEIJAO CARIOCA 1KG", Inc,
+            "tap ENTREGA", "type Contato JOANA", "pick 1-NORMAL 2-URGENTE", "tap Total", "tap GRAVAR PEDIDO");
+        InOrder(o, "PEDIDO ZERADO OU SEM ITENS", "(AcaoCliente)", "PEDIDO SALVO E COMBOS CRIADOS");
+        var p = Local("SELECT pedf_id, pedf_opft_descr, pedf_flg_end, pedf_custom_fields, pedf_nr_ctrl_vda, _token_org, pedf_id_pai FROM Pedido ORDER BY pedf_id");
+        Assert.Equal(new object[] { "VENDA DE MERCADORIA", "S", "CONTATO_REC:JOANA;TIPO_ENTREGA:2;" }, p[0][1..4]);
+        Assert.Equal(new[] { "BONIFICACAO", p[0][5], p[0][0] }, new[] { p[1][1], p[1][4], p[1][6] }); // linked to the sale
+        Assert.Equal(new object[] { 2L, 3.0, 18.0, 0.96 }, // min(6/2, 10/2) at 18,00, freight 6,4 kg x 0,15 apart
+            Local($"SELECT pedi_prod_id, pedi_qtde, round(pedi_vlr_unit,2), round(pedi_vlr_frete,2) FROM PedidoItem WHERE pedi_pedf_id={p[1][0]}")[0]);
+        Assert.Equal("S", Local("SELECT cli_flg_pos FROM Cliente WHERE cli_id=1")[0][0]);
+    }
+
+    [Fact]
+    public void Descontos_ByGroup_VolumeBandsOnSave()
+    {
+        const string Agua = "tap AGUA MINERAL 500ML";
+        var o = Run("MERCADO", Par("TABELA_DESC", 2) + "UPDATE TabDescFX SET tdfx_vlr_desc=tdfx_fx_ini/48.0;", Novo, P, Agua, "type pedi_qtde 24", Inc, P, Agua, "type pedi_qtde 48", Inc);
+        Assert.Contains("\"1,50\" () (pedi_pc_desc)", o); // by group; bands 24-47 take 0,50, 48- take 1,00
+        Assert.Equal(new object[] { 16.7, 16.2 }, Local("SELECT round(pedi_vlr_unit,2) FROM PedidoItem ORDER BY _id").Select(r => r[0]));
+    }
+
+    [Fact]
+    public void TabelaFormaOperacao_NarrowConditions_TableChangeReprices_FreightOnce()
+    {
+        var o = Run("EMPORIO", Frete, Novo, "pick pedf_cidade SAO PAULO", "tap Total", "pick pedf_fpg_id BOLETO BANCARIO", P, "tap ARROZ TIPO 1 5KG", Inc,
+            "tap Pedido", "pick pedf_tprc_id TABELA VAREJO SP", "pick pedf_cidade SAO PAULO", "tap Cesta", "tap Pedido", "pick pedf_opft_id BONIFICACAO", "tap Total");
+        InOrder(o, "\"DINHEIRO\" (pedf_fpg_id)", "(pedf_cvto_id) (disabled)  {}", "(pedf_cvto_id)  {1:30/60 DIAS}", // ATACADO takes 30/60
+            "R$  137,75 | R$  7,58", "R$  145,50 | R$  7,58 | R$  153,08", "PEDIDO RECALCULADO", "{1:DINHEIRO}", "{1:30 DIAS}");
+        Assert.Equal(new object[] { 1L, 145.5, 7.575, 918.45 }, Local("SELECT pedi_tprc_id, pedi_vlr_unit, pedi_vlr_frete, round(pedi_qtde*(pedi_vlr_unit+pedi_vlr_frete),2) FROM PedidoItem")[0]);
+    }
+}

@@ -134,4 +134,27 @@ public class OrderEditorTests(ServerFixture server)
             "R$  137,75 | R$  7,58", "R$  145,50 | R$  7,58 | R$  153,08", "PEDIDO RECALCULADO", "{1:DINHEIRO}", "{1:30 DIAS}");
         Assert.Equal(new object[] { 1L, 145.5, 7.575, 918.45 }, Local("SELECT pedi_tprc_id, pedi_vlr_unit, pedi_vlr_frete, round(pedi_qtde*(pedi_vlr_unit+pedi_vlr_frete),2) FROM PedidoItem")[0]);
     }
+
+    [Fact]
+    public void Existente_DaLista_AbreEAltera()
+    {
+        var o = Run("MERCADO", null, Novo, Arroz, "tap Total", "pick pedf_fpg_id DINHEIRO", "tap GRAVAR PEDIDO", Ok, "back", "back", "tap Pedidos", "tap Orçamento 000001",
+            "tap Visualizar", P, Refri, "type pedi_qtde 12", Inc, "tap Total", "pick pedf_fpg_id BOLETO BANCARIO", "tap GRAVAR PEDIDO", Ok);
+        InOrder(o, "\"000001\" (pedf_id)", "(lstPEDI): 1 items", "(lstPEDI): 2 items", "= \"DINHEIRO\" (pedf_fpg_id)", "PEDIDO SALVO");
+        Assert.Equal(new object[] { "BOLETO BANCARIO", "N", 1420.56, 2L }, // 873,00 + 12 x 45,63
+            Assert.Single(Local("SELECT pedf_fpg_descr, pedf_flg_send, round(pedf_vlr_tot,2), (SELECT COUNT(*) FROM PedidoItem) FROM Pedido")));
+    }
+
+    [Fact]
+    public void Existente_EnviadoBloqueado_PendenteExcluido()
+    {
+        _data = server.Carregado(); // 71 integrated and sent, 72 unsent; a line each
+        Local("INSERT INTO Pedido (_token_org,pedf_emp_id,pedf_id,pedf_situacao,pedf_flg_send,pedf_flg_end,pedf_pedf_id,pedf_cli_id,pedf_dta_emis,pedf_dta_entr,pedf_opft_id," +
+            "pedf_tprc_descr) SELECT 'I7B'||n,1,n,s,e,'S',72-n,1,d,d,1,'TABELA VAREJO SP' FROM (SELECT 71 n,'F' s,'S' e UNION SELECT 72,'P','N'), (SELECT strftime('%d/%m/%Y'," +
+            "'now','localtime') d); INSERT INTO PedidoItem (pedi_pedf_emp_id,pedi_pedf_id,pedi_prod_emp_id,pedi_prod_id,pedi_qtde) SELECT 1,pedf_id,1,1,6 FROM Pedido");
+        var o = AppRun.Run(_data, server.Prefs(), ServerFixture.Entrar.Concat(new[] { "tap Pedidos", "tap Orçamento 000071", "tap Visualizar", P, Refri, Inc, Ok,
+            "tap Total", "back", "tap Orçamento 000072", "tap Visualizar", "tap Total", "tap EXCLUIR PEDIDO", "answer SIM" }).ToArray());
+        InOrder(o, "PEDIDO JÁ INTEGRADO", "(btEXCLUIR) (disabled)", "> tap Orçamento 000072", "(btEXCLUIR)\n", "> answer SIM\n=== Pedidos");
+        Assert.Equal(new object[] { 71L, 1L }, Assert.Single(Local("SELECT pedf_id, (SELECT COUNT(*) FROM PedidoItem) FROM Pedido")));
+    }
 }

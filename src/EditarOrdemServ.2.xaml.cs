@@ -78,9 +78,12 @@ public partial class EditarOrdemServ : TabbedPage
                     DB.Delete(ref d);
                 }
 
-                foreach (var x in db.Table<OrdemServE>().ToList().Where(i => i.ose_os_id == App.OS.os_id).ToList()) { var d = x; DB.Delete(ref d); }
-                foreach (var x in db.Table<OrdemServD>().ToList().Where(i => i.osd_os_id == App.OS.os_id).ToList()) { var d = x; DB.Delete(ref d); }
-                foreach (var x in db.Table<OrdemServP>().ToList().Where(i => i.osp_os_id == App.OS.os_id).ToList()) { var d = x; DB.Delete(ref d); }
+                var tE = db.Table<OrdemServE>().ToList().Where(i => i.ose_os_id == App.OS.os_id).ToList();
+                DB.DeleteAll(ref tE);
+                var tD = db.Table<OrdemServD>().ToList().Where(i => i.osd_os_id == App.OS.os_id).ToList();
+                DB.DeleteAll(ref tD);
+                var tP = db.Table<OrdemServP>().ToList().Where(i => i.osp_os_id == App.OS.os_id).ToList();
+                DB.DeleteAll(ref tP);
 
                 // This call receives App.OS by reference, so the shared current order may be
                 // changed by the delete.

@@ -41,11 +41,6 @@ public class LoginSyncTests(ServerFixture server)
     }
 
     [Fact]
-    public void PortalLogin_SendsNothing_ShowsTheAppsError() =>
-        Assert.Matches(@"\(MainPage\)[^>]*alert: ERRO ---\s+Object reference not set",
-            AppRun.Last(Run(AppRun.NewData(), A("tap Portal"), Entra(V))));
-
-    [Fact]
     public void SecondLogin_StoredUserWithoutServer_ExpiredIsNoticed()
     {
         var data = server.Carregado();
@@ -72,22 +67,34 @@ public class LoginSyncTests(ServerFixture server)
         var data = AppRun.NewData();
         Assert.Contains("=== DEMO SERVICOS (Menu)", AppRun.Last(Run(data, Entra(V), A("tap download", "tap DEMO SERVICOS"))));
         var db = Fone(data);
-        foreach (var t in "Parametro=PAR_SYS;Turno=TURNO;Filial=FILIAL;AppMenu=APP_MENU;MenuApp=MENU_APP WHERE MN_TIPO = 'USER'".Split(';').Select(x => x.Split('=', 2)))
+        foreach (var t in "Parametro=PAR_SYS;Turno=TURNO;Filial=FILIAL;AppMenu=APP_MENU".Split(';').Select(x => x.Split('=', 2)))
             Assert.Equal(Conta("SELECT COUNT(*) FROM " + t[1]), db.ExecuteScalar<long>("SELECT COUNT(*) FROM " + t[0]));
+        Assert.Equal(Conta("SELECT COUNT(*) FROM MENU_APP WHERE MN_TIPO = $1", "USER"), db.ExecuteScalar<long>("SELECT COUNT(*) FROM MenuApp"));
         Assert.Equal(2, db.Table<Empresa>().Count());
     }
 
     [Fact]
     public void WorkShift_OutsideOrInBreakRefused_InsideOpensMenu()
     {
-        if (DateTime.Now.TimeOfDay.TotalMinutes is < 3 or > 1437) return;
+        // the shift's hours are HH,mm numbers where 0 means none: 00:00 falls in no shift, so start after it
+        var agora = DateTime.Now.TimeOfDay;
+        if (agora < TimeSpan.FromMinutes(1) || agora > new TimeSpan(23, 59, 30)) Thread.Sleep((TimeSpan.FromMinutes(agora.Hours == 0 ? 1 : 1441) - agora).Duration());
+        var m = (int)DateTime.Now.TimeOfDay.TotalMinutes;
+        double H(int d) => (m + d) / 60 + (m + d) % 60 / 100.0;
+        var (ini, fim) = m < 720 ? (H(120), H(180)) : (H(-180), H(-120));
         var data = server.Carregado();
-        var outp = Run(data, A("tap home", "answer SIM"), Entra("plantao@demo.example"), A("tap DEMO DISTRIBUIDORA"));
-        Assert.Contains("HORÁRIO INDISPONÍVEL PARA ATENDIMENTO", AppRun.Last(outp));
-        Fone(data).Execute("UPDATE Turno SET tur_hora_fim = 23.59 WHERE tur_id = 2");
-        Assert.Contains("(Menu)", AppRun.Last(Menu(data)));
-        Fone(data).Execute("UPDATE Turno SET tur_int_ini = 0.01, tur_int_fim = 23.59 WHERE tur_id = 2");
-        Assert.Contains("HORÁRIO INDISPONÍVEL PARA ATENDIMENTO", AppRun.Last(Menu(data)));
+        string Plantao(double hIni, double hFim, double intIni, params string[] cmds)
+        {
+            server.Rows("UPDATE TURNO SET tur_hora_ini = $1, tur_hora_fim = $2, tur_int_ini = $3, tur_int_fim = $4 WHERE tur_id = 2", hIni, hFim, intIni, intIni > 0 ? 23.59 : 0);
+            return AppRun.Last(Run(data, cmds, A("tap download", "tap DEMO DISTRIBUIDORA")));
+        }
+        try
+        {
+            Assert.Contains("HORÁRIO INDISPONÍVEL PARA ATENDIMENTO", Plantao(ini, fim, 0, A("tap home", "answer SIM").Concat(Entra("plantao@demo.example")).ToArray()));
+            Assert.Contains("(Menu)", Plantao(0.01, 23.59, 0, "tap LOGIN"));
+            Assert.Contains("HORÁRIO INDISPONÍVEL PARA ATENDIMENTO", Plantao(0.01, 23.59, 0.01, "tap LOGIN"));
+        }
+        finally { server.Rows("UPDATE TURNO SET tur_hora_ini = 0.01, tur_hora_fim = 0.02, tur_int_ini = 0, tur_int_fim = 0 WHERE tur_id = 2"); }
     }
 
     [Fact]

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Text.Json;
 
 namespace ZenroRix.Tests;
@@ -85,9 +87,14 @@ public class StartTests
     [Fact]
     public void Login_WithEmptyField_DoesNothing_AndWithNoServer_ShowsTheAppsError()
     {
-        var prefs = new[] { $"ZenroRix:UrlBase=http://127.0.0.1:{AppRun.FreePort()}" };
+        var server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        var prefs = new[] { $"ZenroRix:UrlBase=http://127.0.0.1:{((IPEndPoint)server.LocalEndpoint).Port}" };
         var outp = AppRun.Run(AppRun.NewData(), prefs, "type edTenant demo", "type edUser vendedor@demo.example", "tap LOGIN");
         Assert.DoesNotContain("---", AppRun.Last(outp));
+        Assert.Contains("(MainPage)", AppRun.Last(outp));
+        Assert.False(server.Pending());
+        server.Stop();
 
         outp = AppRun.Run(AppRun.NewData(), prefs, "type edTenant demo", "type edUser vendedor@demo.example", "type edPass 1234", "tap LOGIN");
         Assert.Contains("ACESSO NEGADO", AppRun.Last(outp));

@@ -305,7 +305,7 @@ public partial class MainPage : ContentPage
 
                     if (!Funcoes.Vazio(_tenant.USR.usr_emp_default))
                     {
-                        var __emps_default = await new UsuarioApp(_db).GetEmps(Funcoes.Get_Int(_tenant.USR.usr_emp_default));
+                        var __emps_default = await new UsuarioApp(_db).GetEmpById(_tenant.USR.usr_emp_default);
                         if (__emps_default.Any())
                         {
                             _tenant.EMP = __emps_default.FirstOrDefault();

@@ -30,6 +30,17 @@ public class LoginSyncTests(ServerFixture server)
     }
 
     [Fact]
+    public void UserLogin_CompanyPageOffersOnlyTheCompaniesOfTheUsersRights()
+    {
+        var data = AppRun.NewData();
+        var tela = AppRun.Last(Run(data, Entra("plantao@demo.example")));
+        var direitos = server.Rows("SELECT d.ID_DIREITO FROM USUARIO_DIREITO d JOIN USUARIO u ON u.ID_USUARIO = d.ID_USUARIO WHERE u.EMAIL = $1", "plantao@demo.example");
+        Assert.Equal(direitos.Select(r => Convert.ToInt32(r[0])), Fone(data).Table<Empresa>().Select(e => e.emp_id));
+        Assert.Contains("(ConsEmpresa)", tela);
+        Assert.DoesNotContain("DEMO SERVICOS", tela);
+    }
+
+    [Fact]
     public void CustomerLogin_SyncsAndShowsTheCustomerMenu()
     {
         var data = AppRun.NewData();

@@ -23,6 +23,8 @@ public class Menu : ContentPage
 
         // Rights of the buttons of each form, read by Funcoes.DisableButtons.
         App.APPM = DB.GetTable<AppMenu>();
+        // Branch of the session (sent with the stock requests): the user's default branch of this company.
+        App.FIL = DB.GetTable<Filial>().FirstOrDefault(f => f.fil_emp_id == emp.emp_id && f.fil_id == Funcoes.Get_Int(App.USR.usr_fil_default)) ?? new Filial();
 
         lstMENU = new ListView();
         lstMENU.ItemTemplate = new DataTemplate(() =>

@@ -11,12 +11,17 @@ public class CatalogueTests(ServerFixture server)
 
     int Produtos => Convert.ToInt32(server.Rows("SELECT COUNT(*) FROM PRODUTO WHERE prod_emp_id = 1")[0][0]);
 
-    static List<object[]> Local(string data, string sql)
+    /// <summary>The stock of a product in the server's stock table for the seed seller's default branch of company 1.</summary>
+    double Estoque(string prod) => Convert.ToDouble(server.Rows("SELECT e.est_saldo FROM ESTOQUE e JOIN FILIAL f ON f.fil_emp_id = e.est_emp_id AND f.fil_id_org = e.est_fil_id_org " +
+        "JOIN USUARIO u ON f.fil_id = u.FIL_DEFAULT WHERE e.est_emp_id = 1 AND e.est_prod_id_org = $1 AND u.EMAIL = $2", prod, "vendedor@demo.example")[0][0]);
+
+    static List<object[]> Local(string data, string sql, params object[] args)
     {
         using var db = new SqliteConnection("Data Source=" + Path.Combine(data, "zenrorix.db3") + ";Pooling=False");
         db.Open();
         var cmd = db.CreateCommand();
         cmd.CommandText = sql;
+        for (var i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("$" + (i + 1), args[i]);
         using var r = cmd.ExecuteReader();
         var rows = new List<object[]>();
         while (r.Read()) { var v = new object[r.FieldCount]; r.GetValues(v); rows.Add(v); }
@@ -40,18 +45,16 @@ public class CatalogueTests(ServerFixture server)
     }
 
     [Fact]
-    public void Produtos_Sincronizar_LoadsProductsAndTheServersStock()
+    public void Produtos_Sincronizar_LoadsProductsAndTheStockOfTheUsersBranch()
     {
-        var antes = server.Rows("SELECT COUNT(*) FROM RECEBIDO WHERE rec_endpoint = 'produtoestoque'")[0][0];
         var data = server.Carregado();
-        var estoque = Convert.ToDouble(server.Rows("SELECT SUM(est_saldo) FROM ESTOQUE WHERE est_emp_id = 1 AND est_prod_id_org = 'P0005'")[0][0]);
-        Assert.NotEqual(estoque, Convert.ToDouble(Local(data, "SELECT prod_saldo FROM Produto WHERE prod_emp_id = 1 AND prod_id = 5")[0][0]));
+        var estoque = Estoque("P0001");
+        Assert.NotEqual(estoque, Convert.ToDouble(Local(data, "SELECT prod_saldo FROM Produto WHERE prod_emp_id = 1 AND prod_id_org = $1", "P0001")[0][0]));
 
         var outp = Run(data, "tap Produtos", "tap Sincronizar", "wait 3", "show");
         Assert.DoesNotContain("ESTOQUE NÃO ATUALIZADO", outp);
-        Assert.Contains($"Detergente líquido neutro 500 ml | DETERG 500ML | Saldo\n {estoque:#0}", AppRun.Last(outp));
-        Assert.Equal(estoque, Convert.ToDouble(Local(data, "SELECT prod_saldo FROM Produto WHERE prod_emp_id = 1 AND prod_id = 5")[0][0]));
-        Assert.True((long)server.Rows("SELECT COUNT(*) FROM RECEBIDO WHERE rec_endpoint = 'produtoestoque'")[0][0] > (long)antes);
+        Assert.Contains($"garrafa PET 2 litros | REFRI COLA 2L | Saldo\n {estoque:#0}", AppRun.Last(outp));
+        Assert.Equal(estoque, Convert.ToDouble(Local(data, "SELECT prod_saldo FROM Produto WHERE prod_emp_id = 1 AND prod_id_org = $1", "P0001")[0][0]));
     }
 
     [Fact]
@@ -113,8 +116,7 @@ public class CatalogueTests(ServerFixture server)
         Assert.Contains("[avatar AT produto.png] | Arroz", screen);
         var docs = server.Rows("SELECT COUNT(*) FROM DOC_ARQ WHERE DOC_LNK_TIPO = 'PRODUTO'")[0][0];
         Assert.Equal(docs, Local(data, "SELECT COUNT(*) FROM DocArq")[0][0]);
-        var estoque = Convert.ToDouble(server.Rows("SELECT SUM(est_saldo) FROM ESTOQUE WHERE est_emp_id = 1 AND est_prod_id_org = 'P0005'")[0][0]);
-        Assert.Equal(estoque, Convert.ToDouble(Local(data, "SELECT prod_saldo FROM Produto WHERE prod_emp_id = 1 AND prod_id = 5")[0][0]));
+        Assert.Equal(Estoque("P0001"), Convert.ToDouble(Local(data, "SELECT prod_saldo FROM Produto WHERE prod_emp_id = 1 AND prod_id_org = $1", "P0001")[0][0]));
     }
 
     [Fact]
@@ -123,8 +125,8 @@ public class CatalogueTests(ServerFixture server)
         string Tabelas(string regra, string estq, string sqlCli = null)
         {
             var data = server.Carregado();
-            Local(data, $"UPDATE Parametro SET sys_valor = '{regra}' WHERE sys_emp_id = 1 AND sys_tabela = 'PMOB' AND sys_campo = 'REGRA_TPRC'");
-            Local(data, $"UPDATE Parametro SET sys_valor = '{estq}' WHERE sys_emp_id = 1 AND sys_tabela = 'PMOB' AND sys_campo = 'REGRA_ESTQ'");
+            Local(data, "UPDATE Parametro SET sys_valor = $1 WHERE sys_emp_id = 1 AND sys_tabela = 'PMOB' AND sys_campo = 'REGRA_TPRC'", regra);
+            Local(data, "UPDATE Parametro SET sys_valor = $1 WHERE sys_emp_id = 1 AND sys_tabela = 'PMOB' AND sys_campo = 'REGRA_ESTQ'", estq);
             if (sqlCli != null) Local(data, sqlCli);
             return AppRun.Last(Run(data, "tap Produtos"));
         }

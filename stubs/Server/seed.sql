@@ -605,18 +605,14 @@ INSERT INTO OPER_FAT_F (opfp_opft_emp_id,opfp_opft_id,opfp_fpg_emp_id,opfp_fpg_i
  (1,4,1,1,1,'02/01/2024'),(1,4,1,2,1,'02/01/2024');
 
 -- ---------------------------------------------------------------------------------------------------
--- Sales history, invoice detail, consignment (issue 10): more consignment movements for customer
--- 000001/01. P0004/L2025004: two equal shipments of 4, one return of 4 (balance 4). P0003/L2025013:
--- shipped 2, returned 2 (balance 0). P0099/L2025099: shipped, but no such product in PRODUTO.
+-- Sales history, invoice detail, consignment (issue 10): more movements for customer 000001/01.
+-- P0004/L2025004: shipped on consignment (TES 501). P0003/L2025013: sold (TES 502), not shipped on
+-- consignment. P0099/L2025099: shipped, but no such product in PRODUTO.
 -- ---------------------------------------------------------------------------------------------------
 INSERT INTO SD2060 (D2_FILIAL,D2_DOC,D2_SERIE,D2_CLIENTE,D2_LOJA,D2_COD,D2_LOTECTL,D2_DTVALID,D2_QUANT,D2_TES,D2_EMISSAO,D_E_L_E_T_,R_E_C_N_O_) VALUES
  ('01','000904','1','000001','01','P0004','L2025004','20271231',4,'501',strftime('%Y%m%d','now','localtime','-15 days'),' ',6),
- ('01','000905','1','000001','01','P0004','L2025004','20271231',4,'501',strftime('%Y%m%d','now','localtime','-15 days'),' ',7),
- ('01','000906','1','000001','01','P0003','L2025013','20271231',2,'501',strftime('%Y%m%d','now','localtime','-15 days'),' ',8),
+ ('01','000906','1','000001','01','P0003','L2025013','20271231',2,'502',strftime('%Y%m%d','now','localtime','-15 days'),' ',8),
  ('01','000907','1','000001','01','P0099','L2025099','20271231',1,'501',strftime('%Y%m%d','now','localtime','-15 days'),' ',9);
-INSERT INTO SD1060 (D1_FILIAL,D1_DOC,D1_SERIE,D1_FORNECE,D1_LOJA,D1_COD,D1_LOTECTL,D1_DTVALID,D1_QUANT,D1_TES,D1_EMISSAO,D_E_L_E_T_,R_E_C_N_O_) VALUES
- ('01','000051','1','000001','01','P0004','L2025004','20271231',4,'001',strftime('%Y%m%d','now','localtime','-5 days'),' ',2),
- ('01','000052','1','000001','01','P0003','L2025013','20271231',2,'001',strftime('%Y%m%d','now','localtime','-5 days'),' ',3);
 
 -- ---------------------------------------------------------------------------------------------------
 -- Service orders (issue 9): a service payment form (the OS editor offers only fpg_tipo 90 or

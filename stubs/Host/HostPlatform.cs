@@ -264,7 +264,9 @@ public sealed class HostViewHandler : ViewHandler<IView, object>
         [nameof(IView.Focus)] = (h, v, arg) => (arg as FocusRequest)?.TrySetResult(true),
     };
     public HostViewHandler() : base(new PropertyMapper<IView, HostViewHandler>(), Cmds) { }
-    protected override object CreatePlatformView() => new object();
+    // A text input gets no platform view: MAUI's HideSoftInputAsync / IsSoftInputShowing then answer
+    // false, as a phone with no keyboard shown does (on plain net10.0 a platform view makes them throw).
+    protected override object CreatePlatformView() => VirtualView is ITextInput ? null : new object();
 }
 
 public sealed class HostElementHandler : ElementHandler<IElement, object>

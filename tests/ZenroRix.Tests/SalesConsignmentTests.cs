@@ -107,6 +107,7 @@ public class SalesConsignmentTests(ServerFixture server)
         Assert.Contains("#2 entry \"P0002L2025\"", Tela(outp, "type edScan P0002L2025"));
         Assert.Contains("#2 entry \"\" (código + lote) (edScan)", Tela(outp, "tap Limpar COLETA"));
         Assert.Contains("OK EMAIL ENVIADO COM SUCESSO", outp);
+        Assert.Contains("(Menu) stack 3", AppRun.Last(outp));
         var mail = Assert.Single(Mensagens(), m => m.StartsWith("COLETA CONSIGNADO\n"));
         Assert.Contains("<p>1;00000101;P0001;REFRIGERANTE COLA 2L;L2025001;1</p><p>2;00000101;P0002;AGUA MINERAL 500ML;L2025002;1</p>", mail);
         Assert.DoesNotContain("P0099", mail);
@@ -115,8 +116,8 @@ public class SalesConsignmentTests(ServerFixture server)
     [Fact]
     public void Consignment_ScanAddsOnlyExactCodesWithABalance()
     {
-        // Balances: P0004/L2025004 sent 4 + 4 (two equal lines), returned 4; P0003/L2025013 sent 2,
-        // returned 2; P0003/L2025003 sent on a deleted line.
+        // The consignment query lists P0004/L2025004 (sent on consignment), not P0003/L2025013 (sold,
+        // not sent on consignment) nor P0003/L2025003 (sent on a deleted line).
         var outp = Run(server.Carregado(), Coleta.Concat(new[] {
             "type edScan P0004L2025004", "type edScan P0003L2025013", "type edScan P0003L2025003", "type edScan P0001L202500" }).ToArray());
         Assert.Contains(@"""P0004L2025004\nFEIJAO CARIOCA 1KG""", Tela(outp, "type edScan P0004L2025004"));

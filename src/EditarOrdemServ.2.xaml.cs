@@ -286,7 +286,9 @@ public partial class EditarOrdemServ : TabbedPage
 
             dpProd.ItemsSource = tbProd.Take(100).ToList();
             dpProd.ItemDisplayBinding = new Binding("prod_descr");
-            // Selects the first product. An empty result leaves nothing to select.
+            // Selects the first product, through -1 so that the price follows even when the index
+            // was already 0. An empty result leaves nothing to select.
+            dpProd.SelectedIndex = -1;
             dpProd.SelectedIndex = 0;
         }
         catch (Exception ex)

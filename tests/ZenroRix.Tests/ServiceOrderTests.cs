@@ -65,9 +65,10 @@ public class ServiceOrderTests(ServerFixture server)
         var o = Run(data, Nova, A("pick os_tipo INSTALACAO", "type os_obs i9 nova"), Forma,
             A("tap Equipamentos", "type edEQPT_DESCR COMPRESSOR", "tap COMPRESSOR PARAFUSO 20HP", "tap Incluir", "tap Ações", "check 9", "check 13", "tap Confirmar",
               "tap Mão-Obra", "pick dpMaob TECNICO MECANICO", "type maob_qtde 2", "tap Incluir"), Arroz,
-            A("type prod_qtde 3", "tap Incluir", "tap Total", "tap SALVAR OS", "answer OK"));
-        Assert.Contains("\"R$ 666,00\" (os_vlr_tot)", After(o, "tap Total", 1));
-        Assert.Equal("INSTALACAO|666|S|2", Local<string>(data, "SELECT os_tipo_descr || '|' || CAST(os_vlr_tot AS INT) || '|' || os_flg_end || '|' || "
+            A("type prod_qtde 3", "tap Incluir", "type edPROD_DESCR AGUA", "tap Incluir", "tap Total", "tap SALVAR OS", "answer OK"));
+        Assert.Contains("AGUA MINERAL 500ML | Qt 1 | Un 16,50", After(o, "tap Incluir", 3));   // each product searched takes its own price
+        Assert.Contains("\"R$ 682,50\" (os_vlr_tot)", After(o, "tap Total", 1));
+        Assert.Equal("INSTALACAO|682|S|2", Local<string>(data, "SELECT os_tipo_descr || '|' || CAST(os_vlr_tot AS INT) || '|' || os_flg_end || '|' || "
             + "(SELECT COUNT(*) FROM OrdemServD WHERE osd_os_id = os_id) FROM OrdemServ WHERE os_obs = 'i9 nova'"));
     }
 

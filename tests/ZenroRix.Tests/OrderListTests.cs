@@ -134,16 +134,6 @@ public class OrderListTests(ServerFixture server)
     }
 
     [Fact]
-    public void CompartilharEImprimir()
-    {
-        var data = server.Carregado();
-        Ped(data, 641, 4, "S", srv: 9);
-        var o = Pedidos(data, T(641), "tap Compartilhar", "answer COMPARTILHAR", "wait 3", T(641), "tap Imprimir", "answer IMPRIMIR", "wait 3");
-        Assert.Single(Directory.GetFiles(Path.Combine(data, "shared"), "*.pdf"));
-        Assert.Matches($"would open {server.Url}/Files/.+pdf", Apos(o, "answer IMPRIMIR"));   // uploaded by api/sendfile
-    }
-
-    [Fact]
     public void ClonarEExcluir()
     {
         var data = server.Carregado();

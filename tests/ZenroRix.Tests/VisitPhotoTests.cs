@@ -152,7 +152,8 @@ public class VisitPhotoTests(ServerFixture server)
         var outp = Run(data, [.. Pedido, "tap Compartilhar", "answer COMPARTILHAR"]);
         Assert.Contains("share \"PEDIDO DE VENDA\"", outp);
         var texto = Pdf(File.ReadAllBytes(Directory.GetFiles(Path.Combine(data, "shared"), "*.pdf").Single()));
-        foreach (var s in new[] { @"(000001 \(123\))", "(MERCADO BOA VISTA LTDA)", "(AGUA MINERAL 500ML)", "(DETERGENTE NEUTRO 500ML)", "(977,20)" })
+        foreach (var s in new[] { @"(000001 \(123\))", "(MERCADO BOA VISTA LTDA)", "(AGUA MINERAL 500ML)", "(DETERGENTE NEUTRO 500ML)", "(977,20)",
+                                    "(DOCUMENTO GERADO COM UMA CÓPIA SEM LICENÇA DA BIBLIOTECA DE PDF)" })   // the PDF library is unlicensed
             Assert.Contains(s, texto);
     }
 

@@ -24,7 +24,8 @@ namespace Syncfusion.Drawing
 namespace Syncfusion.Pdf.Graphics
 {
     /// <summary>Draws on one page through a PDFsharp XGraphics. Coordinates are in points from the
-    /// top-left corner inside the page margins; a text point is the top-left of its first line.</summary>
+    /// top-left corner inside the page margins; a text point is the top-left of its first line. A page made
+    /// while the library is unlicensed (always, here) carries the licence stand-in's notice in its bottom margin.</summary>
     public class PdfGraphics
     {
         private readonly XPdfPage _pagina;
@@ -34,6 +35,9 @@ namespace Syncfusion.Pdf.Graphics
         {
             _pagina = pagina;
             _gfx = XGraphics.FromPdfPage(pagina);
+            if (!Syncfusion.Licensing.SyncfusionLicenseProvider.Licenciado)   // the notice, in the page's bottom margin
+                _gfx.DrawString(Syncfusion.Licensing.SyncfusionLicenseProvider.Aviso, new PdfStandardFont(PdfFontFamily.Helvetica, 6).XFont, XBrushes.Black,
+                    new XRect(0, pagina.Height.Point - 14, pagina.Width.Point, 14), XStringFormats.Center);
             _gfx.TranslateTransform(margem, margem);
         }
 

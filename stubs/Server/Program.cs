@@ -642,6 +642,16 @@ namespace ZenroRix.StubServer
                 ("@t", tipo), ("@u", r[0].Value), ("@e", destino), ("@h", (string)a["Hash"]), ("@k", tk), ("@d", Agora()));
             int at = destino.IndexOf('@');
             var mascarado = at > 1 ? destino[0] + new string('*', at - 1) + destino[at..] : destino;
+            try   // through the SMTP server of the tenant's first company, as its EMPRESA row names it
+            {
+                var smtp = Banco.Linhas(c, "SELECT SMTP_SERVER, SMTP_PORT, SMTP_SSL, SMTP_AUTH, SMTP_USER, SMTP_PASS FROM EMPRESA WHERE upper(TENANT_ID)=upper(@t) ORDER BY ID_EMPRESA",
+                    ("@t", tenant)).First().Select(x => Convert.ToString(x.Value, Inv) ?? "").ToArray();
+                using var cliente = new System.Net.Mail.SmtpClient(smtp[0], int.Parse(smtp[1], Inv)) { EnableSsl = smtp[2] == "S" };
+                if (smtp[3] == "S") cliente.Credentials = new System.Net.NetworkCredential(smtp[4], smtp[5]);
+                cliente.Send(smtp[4], destino, "ZenroRix - Recuperação de senha",
+                    $"Foi pedida a recuperação da senha de {email} na hospedagem {tenant.ToUpperInvariant()}.\n\nCódigo para redefinir a senha: {tk}\n\nSe não foi você, ignore esta mensagem.");
+            }
+            catch (Exception ex) { return Status("false", $"FALHA AO ENVIAR O E-MAIL DE RECUPERAÇÃO DE SENHA PARA {mascarado}: {ex.GetBaseException().Message}"); }
             return Status("true", $"E-MAIL DE RECUPERAÇÃO DE SENHA ENVIADO PARA {mascarado}");
         }
 

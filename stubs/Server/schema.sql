@@ -107,7 +107,7 @@ CREATE TABLE AUTH_TOKEN (
     EXPIRATION TEXT
 );
 
--- Requests made through api/recoverpass (the mail the server would send is kept here).
+-- Requests made through api/recoverpass (the token the recovery e-mail sends is kept here).
 CREATE TABLE SENHA_RECUPERACAO (
     ID         INTEGER PRIMARY KEY AUTOINCREMENT,
     TIPO       TEXT,

@@ -67,7 +67,6 @@ app.MapPost("/api/mensagem", H(api.Mensagem));
 app.MapPost("/api/uploadpedido", H(api.UploadPedido));
 app.MapPost("/api/pedidostatus", H(api.PedidoStatus));
 app.MapDelete("/api/orcvda", api.ExcluirPedido);
-app.MapPost("/api/cargapedido", H(api.CargaPedido));
 app.MapPost("/api/pedidoimposto", H(api.PedidoImposto));
 app.MapPost("/api/pedidomargem", H(api.PedidoMargem));
 app.MapPost("/api/produtoestoque", H(api.ProdutoEstoque));
@@ -75,8 +74,6 @@ app.MapPost("/api/pedidocorte", H(api.PedidoCorte));
 app.MapPost("/api/clientegps", H(api.ClienteGps));
 app.MapPost("/api/clientecont", H(api.ClienteCont));
 app.MapPost("/api/clientevis", H(api.ClienteVis));
-app.MapPost("/api/usuariojornada", H(api.UsuarioJornada));
-app.MapPost("/api/clienteatv", H(api.ClienteAtv));
 app.MapPost("/api/uploados", H(api.UploadOS));
 app.MapPost("/api/uploadvis", H(api.UploadVis));
 app.MapPost("/api/uploadfile", H(api.UploadFile));
@@ -627,7 +624,6 @@ namespace ZenroRix.StubServer
         public async Task<IResult> RecoverPass(HttpContext ctx)
         {
             var corpo = await Corpo(ctx);
-            Registrar(ctx, "recoverpass", corpo);
             JObject a;
             try { a = JObject.Parse(corpo); } catch (Exception) { return Status("false", "DADOS INVÁLIDOS"); }
             string tenant = (string)a["TenantId"] ?? "", email = ((string)a["Email"] ?? "").Trim(), tipo = (string)a["Tipo"] ?? "USER";
@@ -660,7 +656,7 @@ namespace ZenroRix.StubServer
         // ============================================================================================
         public async Task<IResult> Mensagem(HttpContext ctx)
         {
-            var m = await Objeto(ctx, "mensagem"); if (m == null) return Status("false", "MENSAGEM INVÁLIDA");
+            var m = await Objeto(ctx); if (m == null) return Status("false", "MENSAGEM INVÁLIDA");
             using var c = _db.Abrir();
             long id = (long?)m["msg_id"] ?? 0;
             string lida = (string)m["msg_lida"] ?? "S";
@@ -713,7 +709,7 @@ namespace ZenroRix.StubServer
 
         public async Task<IResult> UploadPedido(HttpContext ctx)
         {
-            var up = await Objeto(ctx, "uploadpedido");
+            var up = await Objeto(ctx);
             var cab = up?["cabecalho"] as JObject;
             var itens = up?["itens"] as JArray;
             if (cab == null) return Status("false", "PEDIDO INVÁLIDO");
@@ -753,7 +749,7 @@ namespace ZenroRix.StubServer
 
         public async Task<IResult> PedidoStatus(HttpContext ctx)
         {
-            var s = await Objeto(ctx, "pedidostatus"); if (s == null) return Status("false", "STATUS INVÁLIDO");
+            var s = await Objeto(ctx); if (s == null) return Status("false", "STATUS INVÁLIDO");
             long emp = (long?)s["orcs_orc_emp_id"] ?? 0, id = (long?)s["orcs_orc_id"] ?? 0;
             using var c = _db.Abrir();
             if (Banco.Valor(c, "SELECT 1 FROM ORC_VDA WHERE orc_emp_id=@e AND orc_id=@i", ("@e", emp), ("@i", id)) == null)
@@ -768,7 +764,6 @@ namespace ZenroRix.StubServer
         public IResult ExcluirPedido(HttpContext ctx)
         {
             var q = ctx.Request.Query;
-            Registrar(ctx, "orcvda", ctx.Request.QueryString.Value);
             if (!long.TryParse(q["empresa"], out var emp) || !long.TryParse(q["id"], out var id)) return Status("false", "INFORME EMPRESA E ID");
             lock (_db.Trava)
             {
@@ -781,38 +776,9 @@ namespace ZenroRix.StubServer
             }
         }
 
-        public async Task<IResult> CargaPedido(HttpContext ctx)
-        {
-            var o = await Objeto(ctx, "cargapedido"); if (o == null) return Status("false", "CARGA INVÁLIDA");
-            using var c = _db.Abrir();
-            Banco.Inserir(c, "CARGA_PEDIDO", o, new Dictionary<string, object> { ["carg_usr_id"] = Usuario(ctx), ["carg_dta_rec"] = Agora() });
-            return Status("true", $"CARGA DO PEDIDO {(long?)o["pedf_id"] ?? 0} RECEBIDA", null, (long?)o["pedf_id"] ?? 0);
-        }
-
-        public async Task<IResult> UsuarioJornada(HttpContext ctx)
-        {
-            var corpo = await Corpo(ctx); Registrar(ctx, "usuariojornada", corpo);
-            JArray l; try { l = JArray.Parse(corpo); } catch (Exception) { return Status("false", "JORNADA INVÁLIDA"); }
-            using var c = _db.Abrir();
-            foreach (var o in l.OfType<JObject>()) Banco.Inserir(c, "USUARIO_JORNADA", o, new Dictionary<string, object> { ["USRJ_FLG_SEND"] = "S", ["usrj_dta_rec"] = Agora() });
-            return Status("true", $"{l.Count} REGISTROS DE JORNADA RECEBIDOS", null, l.Count);
-        }
-
-        public async Task<IResult> ClienteAtv(HttpContext ctx)
-        {
-            var o = await Objeto(ctx, "clienteatv"); if (o == null) return Status("false", "ATIVIDADE INVÁLIDA");
-            lock (_db.Trava)
-            {
-                using var c = _db.Abrir();
-                long id = Convert.ToInt64(Banco.Valor(c, "SELECT IFNULL(MAX(clia_id),0)+1 FROM CLIENTE_ATV"));
-                Banco.Inserir(c, "CLIENTE_ATV", o, new Dictionary<string, object> { ["clia_id"] = id, ["clia_flg_send"] = "S" });
-                return Status("true", $"ATIVIDADE {id} RECEBIDA", null, id);
-            }
-        }
-
         public async Task<IResult> ClienteGps(HttpContext ctx)
         {
-            var o = await Objeto(ctx, "clientegps"); if (o == null) return Status("false", "CLIENTE INVÁLIDO");
+            var o = await Objeto(ctx); if (o == null) return Status("false", "CLIENTE INVÁLIDO");
             using var c = _db.Abrir();
             int n = Banco.Exec(c, "UPDATE CLIENTE SET cli_lat=@a, cli_lng=@o, cli_dta_ult_atu=@d WHERE cli_emp_id=@e AND cli_id=@i",
                 ("@a", (double?)o["cli_lat"] ?? 0), ("@o", (double?)o["cli_lng"] ?? 0), ("@d", DateTime.Now.ToString("dd/MM/yyyy", Inv)),
@@ -822,7 +788,7 @@ namespace ZenroRix.StubServer
 
         public async Task<IResult> ClienteCont(HttpContext ctx)
         {
-            var o = await Objeto(ctx, "clientecont"); if (o == null) return Status("false", "CLIENTE INVÁLIDO");
+            var o = await Objeto(ctx); if (o == null) return Status("false", "CLIENTE INVÁLIDO");
             using var c = _db.Abrir();
             var campos = new[] { "cli_contato", "cli_email", "cli_fone_com", "cli_fone_cel", "cli_freq_vis", "cli_sem_vis", "cli_dia_vis", "cli_seq_vis", "cli_lat", "cli_lng", "cli_usr_id" };
             var ps = campos.Where(f => o[f] is JValue).Select(f => ("@" + f, Banco.Simples((JValue)o[f]))).ToList();
@@ -834,7 +800,7 @@ namespace ZenroRix.StubServer
 
         public async Task<IResult> ClienteVis(HttpContext ctx)
         {
-            var o = await Objeto(ctx, "clientevis"); if (o == null) return Status("false", "CLIENTE INVÁLIDO");
+            var o = await Objeto(ctx); if (o == null) return Status("false", "CLIENTE INVÁLIDO");
             if (string.IsNullOrWhiteSpace((string)o["cli_nome"])) return Status("false", "INFORME O NOME DO CLIENTE");
             lock (_db.Trava)
             {
@@ -853,7 +819,7 @@ namespace ZenroRix.StubServer
 
         public async Task<IResult> UploadOS(HttpContext ctx)
         {
-            var up = await Objeto(ctx, "uploados");
+            var up = await Objeto(ctx);
             var cab = up?["cabecalho"] as JObject;
             if (cab == null) return Status("false", "ORDEM DE SERVIÇO INVÁLIDA");
             lock (_db.Trava)
@@ -884,7 +850,7 @@ namespace ZenroRix.StubServer
 
         public async Task<IResult> UploadVis(HttpContext ctx)
         {
-            var up = await Objeto(ctx, "uploadvis");
+            var up = await Objeto(ctx);
             var cab = up?["cabecalho"] as JObject;
             if (cab == null) return Status("false", "VISITA INVÁLIDA");
             lock (_db.Trava)
@@ -918,7 +884,7 @@ namespace ZenroRix.StubServer
         /// the rates of PRODUTO_IMPOSTO for (company, pedi_prod_id_org); no row -> all rates 0.</summary>
         public async Task<IResult> PedidoImposto(HttpContext ctx)
         {
-            var corpo = await Corpo(ctx); Registrar(ctx, "pedidoimposto", corpo);
+            var corpo = await Corpo(ctx);
             JArray l; try { l = JArray.Parse(corpo); } catch (Exception) { return Json(new { pedidoimposto = (object)null }, 400); }
             long.TryParse(ctx.Request.Query["empresa"], out var empQ);
             using var c = _db.Abrir();
@@ -947,7 +913,7 @@ namespace ZenroRix.StubServer
         /// editor's save gate compares: red blocks, orange asks).</summary>
         public async Task<IResult> PedidoMargem(HttpContext ctx)
         {
-            var m = await Objeto(ctx, "pedidomargem"); if (m == null) return Json(new { pedidomargem = (object)null }, 400);
+            var m = await Objeto(ctx); if (m == null) return Json(new { pedidomargem = (object)null }, 400);
             long emp = (long?)m["pedf_emp_id"] ?? 0;
             if (emp == 0) long.TryParse(ctx.Request.Query["empresa"], out emp);
             using var c = _db.Abrir();
@@ -971,7 +937,7 @@ namespace ZenroRix.StubServer
         /// app sent in prod_saldo is compared with it in prod_mensagem.</summary>
         public async Task<IResult> ProdutoEstoque(HttpContext ctx)
         {
-            var corpo = await Corpo(ctx); Registrar(ctx, "produtoestoque", corpo);
+            var corpo = await Corpo(ctx);
             JArray l; try { l = JArray.Parse(corpo); } catch (Exception) { return Json(new { produtoestoque = new JArray() }, 400); }
             long.TryParse(ctx.Request.Query["empresa"], out var empQ);
             using var c = _db.Abrir();
@@ -996,7 +962,7 @@ namespace ZenroRix.StubServer
         /// stored and its cut flag written on the PED_COL_C rows of (company, origin order, product).</summary>
         public async Task<IResult> PedidoCorte(HttpContext ctx)
         {
-            var corpo = await Corpo(ctx); Registrar(ctx, "pedidocorte", corpo);
+            var corpo = await Corpo(ctx);
             JArray l; try { l = JArray.Parse(corpo); } catch (Exception) { return Json(new { pedidocorte = (object)null }, 400); }
             lock (_db.Trava)
             {
@@ -1072,7 +1038,6 @@ namespace ZenroRix.StubServer
             using var c = _db.Abrir();
             Banco.Exec(c, "INSERT INTO ARQUIVO (arq_endpoint, arq_origem, arq_descr, arq_tipo, arq_hash, arq_caminho, arq_tamanho, arq_usr_id, arq_dta_cad) VALUES (@a,@b,@c,@d,@e,@f,@g,@h,@i)",
                 ("@a", endpoint), ("@b", origem), ("@c", descr), ("@d", tipo), ("@e", hash), ("@f", relativo.Replace('\\', '/')), ("@g", bytes.LongLength), ("@h", Usuario(ctx)), ("@i", Agora()));
-            Registrar(ctx, endpoint, $"(arquivo {relativo}, {bytes.LongLength} bytes)");
             return Convert.ToInt64(Banco.Valor(c, "SELECT last_insert_rowid()"));
         }
 
@@ -1148,22 +1113,13 @@ namespace ZenroRix.StubServer
             return await sr.ReadToEndAsync();
         }
 
-        private async Task<JObject> Objeto(HttpContext ctx, string endpoint)
+        private async Task<JObject> Objeto(HttpContext ctx)
         {
             var corpo = await Corpo(ctx);
-            Registrar(ctx, endpoint, corpo);
             try { return JObject.Parse(corpo); } catch (Exception) { return null; }
         }
 
         private static string Usuario(HttpContext ctx) => (ctx.Request.Headers["UsuarioId"].FirstOrDefault() ?? "").Split(',')[0].Trim();
-
-        /// <summary>Keeps every POST/DELETE body in RECEBIDO.</summary>
-        private void Registrar(HttpContext ctx, string endpoint, string corpo)
-        {
-            using var c = _db.Abrir();
-            Banco.Exec(c, "INSERT INTO RECEBIDO (rec_endpoint, rec_metodo, rec_usr_id, rec_tenant, rec_corpo, rec_dta_cad) VALUES (@e,@m,@u,@t,@c,@d)",
-                ("@e", endpoint), ("@m", ctx.Request.Method), ("@u", Usuario(ctx)), ("@t", Cab(ctx, "TenantId")), ("@c", corpo), ("@d", Agora()));
-        }
 
         private static IResult Status(string status, string message, string token = null, long id = 0) =>
             Json(new { status, message, token, id });

@@ -245,17 +245,6 @@ CREATE TABLE SF4060 (   -- TES (operation codes)
 -- What the app sends
 -- ===================================================================================================
 
--- Every POST/DELETE body as received (endpoint, user header, JSON), besides the tables it lands in.
-CREATE TABLE RECEBIDO (
-    rec_id       INTEGER PRIMARY KEY AUTOINCREMENT,
-    rec_endpoint TEXT,
-    rec_metodo   TEXT,
-    rec_usr_id   TEXT,
-    rec_tenant   TEXT,
-    rec_corpo    TEXT,
-    rec_dta_cad  TEXT
-);
-
 -- Files received by api/uploadfile, api/sendfile and api/sendbackup (written under files/ beside the db).
 CREATE TABLE ARQUIVO (
     arq_id       INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -1752,71 +1741,4 @@ CREATE TABLE USER_LINK (
     lnk_descr TEXT,
     lnk_url TEXT,
     lnk_emp_id INTEGER
-);
-
--- CARGA_PEDIDO: columns = properties of Models/CargaPedido.cs
-CREATE TABLE CARGA_PEDIDO (
-    pedf_emp_id INTEGER,
-    pedf_id INTEGER,
-    pedf_liqu_id INTEGER,
-    pedf_dta_emis TEXT,
-    pedf_opft_id INTEGER,
-    pedf_opft_descr TEXT,
-    pedf_fpg_id INTEGER,
-    pedf_fpg_descr TEXT,
-    pedf_cvto_id INTEGER,
-    pedf_cvto_descr TEXT,
-    pedf_ec_id INTEGER,
-    pedf_ec_descr TEXT,
-    pedf_pes_id INTEGER,
-    pedf_pes_nome TEXT,
-    pedf_cli_id INTEGER,
-    pedf_cli_nome TEXT,
-    pedf_cli_fantasia TEXT,
-    pedf_cli_cidade TEXT,
-    pedf_cli_bairro TEXT,
-    pedf_vlr_tot REAL,
-    pedf_vol_tot REAL,
-    pedf_dta_entr TEXT,
-    pedf_motv_id INTEGER,
-    pedf_lat REAL,
-    pedf_lng REAL,
-    pedf_flg_entr TEXT,
-    pedf_check_in TEXT,
-    pedf_check_out TEXT,
-    carg_usr_id INTEGER,
-    carg_dta_rec TEXT
-);
-
--- USUARIO_JORNADA: columns = properties of Models/UsuarioJornada.cs
-CREATE TABLE USUARIO_JORNADA (
-    USRJ_USR_ID TEXT,
-    USRJ_DATA TEXT,
-    USRJ_HORA TEXT,
-    USRJ_TIPO TEXT,
-    USRJ_LAT REAL,
-    USRJ_LNG REAL,
-    USRJ_ALT TEXT,
-    USRJ_FLG_SEND TEXT,
-    usrj_dta_rec TEXT
-);
-
--- CLIENTE_ATV: columns = properties of Models/ClienteAtividade.cs
-CREATE TABLE CLIENTE_ATV (
-    clia_id INTEGER,
-    clia_situacao TEXT,
-    clia_cli_emp_id INTEGER,
-    clia_cli_id INTEGER,
-    clia_cli_nome TEXT,
-    clia_atv_id INTEGER,
-    clia_atv_descr TEXT,
-    clia_data TEXT,
-    clia_hora TEXT,
-    clia_obs TEXT,
-    clia_vlr_doc REAL,
-    clia_lat REAL,
-    clia_lng REAL,
-    clia_usr_id INTEGER,
-    clia_dta_cad TEXT,
-    clia_flg_send TEXT
 );

@@ -64,9 +64,9 @@ public class ConsContato : ContentPage
             }
         };
 
-        // Both phone fields start with the same mask, and the pickers below reapply it and clear
-        // the text whenever the phone type changes.
-        Utils.AddMask(edCLI_FONE_COM, "(XX) X XXXX.XXXX", "");
+        // Phone-1 starts with the landline mask and phone-2 with the mobile one; the pickers below
+        // reapply a mask and clear the text whenever the phone type changes.
+        Utils.AddMask(edCLI_FONE_COM, "(XX) XXXX.XXXX", "");
         Utils.AddMask(edCLI_FONE_CEL, "(XX) X XXXX.XXXX", "");
 
         dpFONE_COM.Items.Clear();
@@ -77,7 +77,7 @@ public class ConsContato : ContentPage
             var select = s as Picker;
             if (select.SelectedIndex == 0)
             {
-                Utils.AddMask(edCLI_FONE_COM, "(XX) X XXXX.XXXX", "");
+                Utils.AddMask(edCLI_FONE_COM, "(XX) XXXX.XXXX", "");
                 // Clearing the text on a type change drops any number already typed, including the
                 // one loaded from the customer record.
                 edCLI_FONE_COM.Text = "";
@@ -304,8 +304,8 @@ public class ConsContato : ContentPage
         var _ret = false;
         try
         {
-            double _lat = 0;
-            double _lng = 0;
+            double _lat = App.CLI.cli_lat;
+            double _lng = App.CLI.cli_lng;
 
             // Medium accuracy with a 5 second timeout keeps the save from waiting long for a fix;
             // a slow fix gives a null location and only a warning, and the save still goes on.
@@ -325,9 +325,6 @@ public class ConsContato : ContentPage
                 }
             }
 
-            // Latitude and longitude are written even when no fix was taken, so on platforms other
-            // than Android, or when GetLocationAsync returns null, the stored position becomes 0,0
-            // and overwrites any earlier value.
             App.CLI.cli_lat = _lat;
             App.CLI.cli_lng = _lng;
             App.CLI.cli_contato = edCLI_CONTATO.Text;

@@ -39,7 +39,8 @@ public class CustomerTests(ServerFixture server)
         Has(After(o, "tap PADARIA SOL NASCENTE LTDA"), "CLIENTE NECESSITA DE ATUALIZAÇÃO CADASTRAL");
         Has(After(o, "answer NÃO"), "(ConsCliente)");
         Has(AppRun.Last(o), "CONTATO DO CLIENTE ATUALIZADO");
-        Assert.Equal(new object[] { "I4 CONTATO", 6L, "N" }, Row("SELECT cli_contato, cli_dia_vis, cli_flg_cad FROM CLIENTE WHERE cli_emp_id=1 AND cli_id=2"));
+        Assert.Equal(new object[] { "I4 CONTATO", 6L, "N", "(19) 3232.2000", -22.899, -47.07 },
+            Row("SELECT cli_contato, cli_dia_vis, cli_flg_cad, cli_fone_com, cli_lat, cli_lng FROM CLIENTE WHERE cli_emp_id=$1 AND cli_id=$2", 1, 2));
         Assert.Equal("I4 CONTATO|N", Local<string>(d, "SELECT cli_contato||'|'||cli_flg_cad FROM Cliente WHERE cli_id=2"));
     }
 

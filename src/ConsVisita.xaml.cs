@@ -926,10 +926,10 @@ public class ConsVisita : ContentPage
             conexao.InsertAll(_visita, true);
 
             List<VisitaNota> _visitaNota = Utils.DatatableToList<VisitaNota>(await _db.Query("SELECT * FROM VISITA_N"));
-            conexao.InsertAll(_visitaNota, true);
+            conexao.InsertAll(_visitaNota.Where(n => _visita.Any(v => v.vis_id == n.visn_vis_id)), true);
 
             List<VisitaProd> _visitaProd = Utils.DatatableToList<VisitaProd>(await _db.Query("SELECT * FROM VISITA_P"));
-            conexao.InsertAll(_visitaProd, true);
+            conexao.InsertAll(_visitaProd.Where(p => _visita.Any(v => v.vis_id == p.visp_vis_id)), true);
 
             List<VisitaMotv> _visitaMOV = Utils.DatatableToList<VisitaMotv>(await _db.Query("SELECT * FROM VISITA_M"));
             conexao.InsertAll(_visitaMOV, true);

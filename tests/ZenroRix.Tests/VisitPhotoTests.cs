@@ -32,6 +32,16 @@ public class VisitPhotoTests(ServerFixture server)
         return data;
     }
 
+    /// <summary>A visit of the other company, which company 1's download leaves out, numbered as the phone's next new
+    /// visit, with a note and a product of its own.</summary>
+    void OutraVisita()
+    {
+        var id = server.Rows("SELECT MAX(vis_id) + 1 FROM VISITA WHERE vis_cli_emp_id = $1", 1)[0][0];
+        server.Rows("INSERT INTO VISITA (vis_id, vis_vis_id, vis_cli_emp_id) VALUES ($1, $1, $2)", id, 2);
+        server.Rows("INSERT INTO VISITA_N (visn_vis_id, visn_nota) VALUES ($1, $2)", id, "OUTRA VISITA");
+        server.Rows("INSERT INTO VISITA_P (visp_vis_id, visp_prod_descr, visp_qtde) VALUES ($1, $2, $3)", id, "OUTRA VISITA", 7);
+    }
+
     static List<string> Local(string data, string sql) => new SQLite.SQLiteConnection(Path.Combine(data, "zenrorix.db3")).QueryScalars<string>(sql);
 
     /// <summary>The PDF's content streams, inflated (the text stands in them as "(...) Tj").</summary>
@@ -54,10 +64,12 @@ public class VisitPhotoTests(ServerFixture server)
     [Fact]
     public void NewVisit_IsSavedAndSent()
     {
+        OutraVisita();
         var outp = Run(server.Carregado(), [.. Nova("i5 nova", true), "tap Enviar", "answer OK"]);
         Assert.Contains("1 VISITAS ENVIADAS", outp);
         Assert.Equal(new object[] { "1", 1L, "P", "DETERGENTE NEUTRO 500ML", 3.0 }, server.Rows("SELECT vis_cli_id, vis_tipo, vis_status, visp_prod_descr, visp_qtde" +
-            " FROM VISITA JOIN VISITA_P ON visp_vis_id = vis_id WHERE vis_obs = 'i5 nova'").Single());
+            " FROM VISITA JOIN VISITA_P ON visp_vis_id = vis_id WHERE vis_obs = $1", "i5 nova").Single());
+        Assert.Empty(server.Rows("SELECT visn_nota FROM VISITA_N JOIN VISITA ON visn_vis_id = vis_id WHERE vis_obs = $1", "i5 nova"));
     }
 
     [Fact]

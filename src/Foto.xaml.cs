@@ -640,8 +640,8 @@ namespace ZenroRix
                             // month, year and time to the second. For example, hash "123" gives
                             // "123_" followed by that stamp.
                             string _id_hash = _file.fsto_hash + "_" + DateTime.Now.ToString("ddMMyyyy HHmmss");
-                            // For these origins the server id is the bare link id, with no time
-                            // stamp.
+                            // For these origins the server id is the bare link id (for a visit,
+                            // the server's visit id), with no time stamp.
                             if (_origem_foto == "cliv")
                                 _id_hash = _file.fsto_lnk_id;
                             if (_origem_foto == "os")
@@ -649,7 +649,7 @@ namespace ZenroRix
                             if (_origem_foto == "orc")
                                 _id_hash = _file.fsto_lnk_id;
                             if (_origem_foto == "vis")
-                                _id_hash = _file.fsto_lnk_id;
+                                _id_hash = Funcoes.Get_Str(App.VIS.vis_vis_id);
                             // A row whose id comes out empty is skipped without an upload and
                             // stays in the table.
                             if (!Funcoes.Vazio(_id_hash))
@@ -657,7 +657,7 @@ namespace ZenroRix
                                 Funcoes.ShowPopup("Aguarde. Enviando Foto...", "", true, true);
                                 var r = new StatusService();
                                 // The type is always sent as "jpeg", including for PNG signatures.
-                                var ret_exec = await _db.Send_File(_file.fsto_lnk_tipo, _descr_foto, "jpeg", _id_hash, _send_list);
+                                var ret_exec = await _db.Send_File(_file.fsto_lnk_tipo, Funcoes.RemoverAcentuacao(_descr_foto), "jpeg", _id_hash, _send_list);
                                 // Only the exact string "true" counts as success. Any other status
                                 // keeps both the file and the row.
                                 if (ret_exec.status == "true")

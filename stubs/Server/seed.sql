@@ -268,6 +268,7 @@ INSERT INTO REDE_REGRA (redr_rede_emp_id,redr_rede_id,redr_id,redr_fpg_id,redr_c
 -- Customers area: cli_tipo 1 = pessoa física (CPF), 2 = pessoa jurídica (CNPJ), as EditarClienteVis reads
 -- it in CLIENTE and CLIENTE_VIS (AcaoCliente "Atualizar Cliente" copies it across). Customer 4 is
 -- visited weekly on Thursdays (cli_freq_vis 2, cli_dia_vis 5), for ConsCliente's visit-day filter.
+-- Customer 6 has an accented name, which Foto sends as a photo's description.
 -- ---------------------------------------------------------------------------------------------------
 INSERT INTO CLIENTE (cli_emp_id,cli_id,cli_id_org,cli_fil_id_org,cli_cnpj,cli_ie,cli_cpf,cli_nome,cli_fantasia,cli_email,cli_contato,cli_fone_com,cli_fone_cel,cli_dta_nasc,
   cli_cep,cli_logradouro,cli_nr,cli_compl,cli_bairro,cli_cidade,cli_uf,cli_ref_id,cli_situacao,cli_tipo,cli_vend_id,cli_rot_id,cli_grp_id,cli_seg_id,cli_seg_descr,
@@ -289,6 +290,9 @@ INSERT INTO CLIENTE (cli_emp_id,cli_id,cli_id_org,cli_fil_id_org,cli_cnpj,cli_ie
  (1,5,'00000501','02','44.555.666/0001-81','244.555.666.555','','LOJA PLANTAO LTDA','LOJA PLANTAO','loja@plantao.example','CARLOS DIAS','(11) 3000-5000','','',
   '01000-000','RUA DIREITA','10','','SE','SAO PAULO','SP',0,1,2,11,2,1,1,'SUPERMERCADO',1,'COMERCIO VAREJISTA',1,1,1,2,0,6,1,0,1,0,
   'N','N','N','N','S','N','S','N','N','S','S','N','N',1000.0,'','02/01/2024','',-23.5500,-46.6333,'02/01/2024',1),
+ (1,6,'00000801','01','77.888.999/0001-81','244.555.666.777','','COMERCIAL SÃO JOÃO LTDA','SÃO JOÃO','compras@saojoao.example','LUCIA MENDES','(19) 3232-6000','','',
+  '13050-000','RUA SÃO JOÃO','60','','VILA INDUSTRIAL','CAMPINAS','SP',0,1,2,10,1,1,1,'SUPERMERCADO',1,'COMERCIO VAREJISTA',1,1,1,1,0,4,2,0,4,0,
+  'N','N','N','N','S','N','S','N','N','S','S','N','N',3000.0,'','02/01/2024','',-22.9150,-47.0550,'02/01/2024',1),
  (2,1,'00000601','01','55.666.777/0001-81','244.555.666.666','','INDUSTRIA HORIZONTE LTDA','HORIZONTE INDUSTRIA','manutencao@horizonte.example','PAULO ROCHA','(19) 3400-6000','(19) 99800-6000','',
   '13060-000','RODOVIA ANHANGUERA KM 100','S/N','GALPAO 3','DISTRITO INDUSTRIAL','CAMPINAS','SP',0,1,2,10,1,1,1,'INDUSTRIA',1,'INDUSTRIA',1,1,1,1,0,2,1,0,1,0,
   'N','N','N','N','S','N','N','N','N','S','S','N','N',20000.0,'','02/01/2024','',-22.8500,-47.1000,'02/01/2024',1),

@@ -22,7 +22,7 @@ public class CustomerTests(ServerFixture server)
     {
         var o = Run(server.Carregado(), "tap Preferências", "pick dp04 02.Fantasia", "tap SALVAR PREFERÊNCIAS", "answer OK", "tap Clientes", "tap filter.png",
             "pick cboDIA 0.Todos", "pick cboDIA 5.QUINTA", "pick cboDIA 2.SEGUNDA", "pick cboDIA 0.Todos", "type edCNPJ 11.222.333", "pick cboVEND VENDEDOR PLANTAO", "tap download.png");
-        Has(After(o, "pick cboDIA 0.Todos"), "(cvCLI): 4 items", "\"4\" (lbQtCli)", "\"1\" (lbQtAtd)", "\"25,00%\" (lbQtPcAtd)");
+        Has(After(o, "pick cboDIA 0.Todos"), "(cvCLI): 5 items", "\"5\" (lbQtCli)", "\"1\" (lbQtAtd)", "\"20,00%\" (lbQtPcAtd)");
         Has(After(o, "pick cboDIA 5.QUINTA"), "(cvCLI): 3 items", "EMPORIO DO JOSE");
         Has(After(o, "pick cboDIA 2.SEGUNDA"), "(cvCLI): 2 items");
         Has(After(o, "type edCNPJ 11.222.333"), "(cvCLI): 1 items", "MERCADO BOA VISTA |");

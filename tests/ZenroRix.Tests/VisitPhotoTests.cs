@@ -10,7 +10,7 @@ public class VisitPhotoTests(ServerFixture server)
 {
     static readonly string[] Visitas = [.. ServerFixture.Entrar, "tap Visitas", "tap download.png", "answer SIM", "answer OK"];
 
-    static string[] Nova(string obs, bool produto) => [.. Visitas, "tap NOVO", "type edFIND_CLI MERCADO", "pick vis_tipo VISITA COMERCIAL",
+    static string[] Nova(string obs, bool produto, string cli = "MERCADO") => [.. Visitas, "tap NOVO", "type edFIND_CLI " + cli, "pick vis_tipo VISITA COMERCIAL",
         "type vis_obs " + obs, .. produto ? new[] { "tap Produtos", "type edPROD_DESCR DETERGENTE", "type prod_qtde 3", "tap Incluir" } : [],
         "tap Total", "tap SALVAR VISITA", "answer OK", "tap A Enviar"];
 
@@ -89,6 +89,16 @@ public class VisitPhotoTests(ServerFixture server)
     }
 
     [Fact]
+    public void PhotoOfASentVisit_GoesUnderTheServersVisitId()
+    {
+        OutraVisita();
+        var outp = Run(Pick("foto.jpg", [0xFF, 0xD8, 4]), [.. Nova("i13 foto", true, "SÃO JOÃO"), "tap Enviar", "answer OK",
+            "tap filter.png", "type edFIND JOÃO", "tap Todas", "tap Docs", "tap camera_add.png", "tap ENVIAR", "answer SIM"]);
+        Assert.Contains("1 Arquivos Enviados !!!", outp);
+        Assert.Equal(1L, Arquivos(server.Rows("SELECT vis_id FROM VISITA WHERE vis_obs = $1", "i13 foto").Single()[0].ToString()));
+    }
+
+    [Fact]
     public void CheckOut_OfAFinishedVisit_IsRefused()
     {
         var outp = Run(server.Carregado(), [.. Jose, "tap FINALIZAR"]);
@@ -134,14 +144,15 @@ public class VisitPhotoTests(ServerFixture server)
     }
 
     [Fact]
-    public void CustomerPhoto_HashIsCnpjAndTime()
+    public void CustomerPhoto_HashIsCnpjAndTime_DescriptionWithoutAccents()
     {
         var data = Pick("cli.jpg", [0xFF, 0xD8, 3]);
-        var outp = Run(data, [.. Cliente, "tap Documentos", "tap camera_add.png", "tap ENVIAR", "answer SIM"]);
+        var outp = Run(data, [.. ServerFixture.Entrar, "tap Clientes", "type edCNPJ SÃO JOÃO", "tap COMERCIAL SÃO JOÃO LTDA",
+            "tap Documentos", "tap camera_add.png", "tap ENVIAR", "answer SIM"]);
         Assert.Contains("1 Arquivos Enviados !!!", outp);
-        var f = server.Rows("SELECT arq_descr, arq_hash FROM ARQUIVO WHERE arq_origem = 'cli' ORDER BY arq_id DESC LIMIT 1").Single();
-        Assert.Equal("MERCADO BOA VISTA LTDA", f[0]);
-        Assert.Matches(@"^11\.222\.333/0001-81_\d{8} \d{6}$", (string)f[1]);
+        var f = server.Rows("SELECT arq_descr, arq_hash FROM ARQUIVO WHERE arq_origem = $1 ORDER BY arq_id DESC LIMIT 1", "cli").Single();
+        Assert.Equal("COMERCIAL SAO JOAO LTDA", f[0]);
+        Assert.Matches(@"^77\.888\.999/0001-81_\d{8} \d{6}$", (string)f[1]);
     }
 
     [Fact]

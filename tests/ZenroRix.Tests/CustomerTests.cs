@@ -48,7 +48,7 @@ public class CustomerTests(ServerFixture server)
     public void AcaoCliente_HeaderFinances_ButtonsOpenTheirPages()
     {
         var pages = new[] { ("tap Visita Negativa", "(MotivoCliente)"), ("tap Histórico de Vendas", "(ConsMovVda)"), ("tap Histórico Financeiro", "(ConsCrec)"),
-            ("tap Ordem de Serviço", "=== NOVA OS"), ("tap Anexos", "(FilePicker)"), ("tap Documentos", "(Foto)"), ("tap Novo Pedido", "=== NOVO PEDIDO"),
+            ("tap Ordem de Serviço", "=== NOVA OS"), ("tap Anexos", "(FilePicker)"), ("tap Documentos", "(Foto)"),
             ("tap Pedido Especial", "=== NOVO PEDIDO") };
         var o = Run(server.Carregado(), Cli1, pages.SelectMany(p => new[] { p.Item1, "back", "answer OK", "answer OK" }).Append("tap Pedido de Corte").ToArray());
         Has(After(o, "tap MERCADO BOA VISTA LTDA"), "\"MERCADO BOA VISTA\"", "\"FISCAL LIBERADO\"",

@@ -83,9 +83,12 @@ public class VisitPhotoTests(ServerFixture server)
     [Fact]
     public void CheckOut_FinishesAndSends()
     {
-        var outp = Run(server.Carregado(), [.. Nova("i5 checkout", true), "tap FINALIZAR", "answer SIM", "answer OK"]);
+        var data = server.Carregado();
+        File.WriteAllText(Path.Combine(data, "gps.txt"), "-21.4321;-48.8765");
+        var outp = Run(data, [.. Nova("i5 checkout", true), "tap FINALIZAR", "answer SIM", "answer OK"]);
         Assert.Contains("1 VISITAS ENVIADAS", outp);
-        Assert.Equal(new object[] { "F", "S", 2L, -23.5505 }, server.Rows("SELECT vis_status, vis_flg_send, vis_usr_id_fin, vis_lat FROM VISITA WHERE vis_obs = 'i5 checkout'").Single());
+        Assert.Equal(new object[] { "F", "S", 2L, -21.4321, -48.8765 },
+            server.Rows("SELECT vis_status, vis_flg_send, vis_usr_id_fin, vis_lat, vis_lng FROM VISITA WHERE vis_obs = $1", "i5 checkout").Single());
     }
 
     [Fact]

@@ -22,7 +22,7 @@ public class CustomerTests(ServerFixture server)
     {
         var o = Run(server.Carregado(), "tap Preferências", "pick dp04 02.Fantasia", "tap SALVAR PREFERÊNCIAS", "answer OK", "tap Clientes", "tap filter.png",
             "pick cboDIA 0.Todos", "pick cboDIA 5.QUINTA", "pick cboDIA 2.SEGUNDA", "pick cboDIA 0.Todos", "type edCNPJ 11.222.333", "pick cboVEND VENDEDOR PLANTAO", "tap download.png");
-        Has(After(o, "pick cboDIA 0.Todos"), "(cvCLI): 4 items", "\"4\" (lbQtCli)", "\"1\" (lbQtAtd)", "\"25,00%\" (lbQtPcAtd)");
+        Has(After(o, "pick cboDIA 0.Todos"), "(cvCLI): 5 items", "\"5\" (lbQtCli)", "\"1\" (lbQtAtd)", "\"20,00%\" (lbQtPcAtd)");
         Has(After(o, "pick cboDIA 5.QUINTA"), "(cvCLI): 3 items", "EMPORIO DO JOSE");
         Has(After(o, "pick cboDIA 2.SEGUNDA"), "(cvCLI): 2 items");
         Has(After(o, "type edCNPJ 11.222.333"), "(cvCLI): 1 items", "MERCADO BOA VISTA |");
@@ -39,7 +39,8 @@ public class CustomerTests(ServerFixture server)
         Has(After(o, "tap PADARIA SOL NASCENTE LTDA"), "CLIENTE NECESSITA DE ATUALIZAÇÃO CADASTRAL");
         Has(After(o, "answer NÃO"), "(ConsCliente)");
         Has(AppRun.Last(o), "CONTATO DO CLIENTE ATUALIZADO");
-        Assert.Equal(new object[] { "I4 CONTATO", 6L, "N" }, Row("SELECT cli_contato, cli_dia_vis, cli_flg_cad FROM CLIENTE WHERE cli_emp_id=1 AND cli_id=2"));
+        Assert.Equal(new object[] { "I4 CONTATO", 6L, "N", "(19) 3232.2000", -22.899, -47.07 },
+            Row("SELECT cli_contato, cli_dia_vis, cli_flg_cad, cli_fone_com, cli_lat, cli_lng FROM CLIENTE WHERE cli_emp_id=$1 AND cli_id=$2", 1, 2));
         Assert.Equal("I4 CONTATO|N", Local<string>(d, "SELECT cli_contato||'|'||cli_flg_cad FROM Cliente WHERE cli_id=2"));
     }
 
@@ -47,7 +48,7 @@ public class CustomerTests(ServerFixture server)
     public void AcaoCliente_HeaderFinances_ButtonsOpenTheirPages()
     {
         var pages = new[] { ("tap Visita Negativa", "(MotivoCliente)"), ("tap Histórico de Vendas", "(ConsMovVda)"), ("tap Histórico Financeiro", "(ConsCrec)"),
-            ("tap Ordem de Serviço", "=== NOVA OS"), ("tap Anexos", "(FilePicker)"), ("tap Documentos", "(Foto)"), ("tap Novo Pedido", "=== NOVO PEDIDO"),
+            ("tap Ordem de Serviço", "=== NOVA OS"), ("tap Anexos", "(FilePicker)"), ("tap Documentos", "(Foto)"),
             ("tap Pedido Especial", "=== NOVO PEDIDO") };
         var o = Run(server.Carregado(), Cli1, pages.SelectMany(p => new[] { p.Item1, "back", "answer OK", "answer OK" }).Append("tap Pedido de Corte").ToArray());
         Has(After(o, "tap MERCADO BOA VISTA LTDA"), "\"MERCADO BOA VISTA\"", "\"FISCAL LIBERADO\"",

@@ -10,7 +10,7 @@ public class VisitPhotoTests(ServerFixture server)
 {
     static readonly string[] Visitas = [.. ServerFixture.Entrar, "tap Visitas", "tap download.png", "answer SIM", "answer OK"];
 
-    static string[] Nova(string obs, bool produto) => [.. Visitas, "tap NOVO", "type edFIND_CLI MERCADO", "pick vis_tipo VISITA COMERCIAL",
+    static string[] Nova(string obs, bool produto, string cli = "MERCADO") => [.. Visitas, "tap NOVO", "type edFIND_CLI " + cli, "pick vis_tipo VISITA COMERCIAL",
         "type vis_obs " + obs, .. produto ? new[] { "tap Produtos", "type edPROD_DESCR DETERGENTE", "type prod_qtde 3", "tap Incluir" } : [],
         "tap Total", "tap SALVAR VISITA", "answer OK", "tap A Enviar"];
 
@@ -30,6 +30,16 @@ public class VisitPhotoTests(ServerFixture server)
         var data = server.Carregado();
         File.WriteAllBytes(Directory.CreateDirectory(Path.Combine(data, "pick")).FullName + "/" + name, bytes);
         return data;
+    }
+
+    /// <summary>A visit of the other company, which company 1's download leaves out, numbered as the phone's next new
+    /// visit, with a note and a product of its own.</summary>
+    void OutraVisita()
+    {
+        var id = server.Rows("SELECT MAX(vis_id) + 1 FROM VISITA WHERE vis_cli_emp_id = $1", 1)[0][0];
+        server.Rows("INSERT INTO VISITA (vis_id, vis_vis_id, vis_cli_emp_id) VALUES ($1, $1, $2)", id, 2);
+        server.Rows("INSERT INTO VISITA_N (visn_vis_id, visn_nota) VALUES ($1, $2)", id, "OUTRA VISITA");
+        server.Rows("INSERT INTO VISITA_P (visp_vis_id, visp_prod_descr, visp_qtde) VALUES ($1, $2, $3)", id, "OUTRA VISITA", 7);
     }
 
     static List<string> Local(string data, string sql) => new SQLite.SQLiteConnection(Path.Combine(data, "zenrorix.db3")).QueryScalars<string>(sql);
@@ -54,10 +64,12 @@ public class VisitPhotoTests(ServerFixture server)
     [Fact]
     public void NewVisit_IsSavedAndSent()
     {
+        OutraVisita();
         var outp = Run(server.Carregado(), [.. Nova("i5 nova", true), "tap Enviar", "answer OK"]);
         Assert.Contains("1 VISITAS ENVIADAS", outp);
         Assert.Equal(new object[] { "1", 1L, "P", "DETERGENTE NEUTRO 500ML", 3.0 }, server.Rows("SELECT vis_cli_id, vis_tipo, vis_status, visp_prod_descr, visp_qtde" +
-            " FROM VISITA JOIN VISITA_P ON visp_vis_id = vis_id WHERE vis_obs = 'i5 nova'").Single());
+            " FROM VISITA JOIN VISITA_P ON visp_vis_id = vis_id WHERE vis_obs = $1", "i5 nova").Single());
+        Assert.Empty(server.Rows("SELECT visn_nota FROM VISITA_N JOIN VISITA ON visn_vis_id = vis_id WHERE vis_obs = $1", "i5 nova"));
     }
 
     [Fact]
@@ -71,9 +83,22 @@ public class VisitPhotoTests(ServerFixture server)
     [Fact]
     public void CheckOut_FinishesAndSends()
     {
-        var outp = Run(server.Carregado(), [.. Nova("i5 checkout", true), "tap FINALIZAR", "answer SIM", "answer OK"]);
+        var data = server.Carregado();
+        File.WriteAllText(Path.Combine(data, "gps.txt"), "-21.4321;-48.8765");
+        var outp = Run(data, [.. Nova("i5 checkout", true), "tap FINALIZAR", "answer SIM", "answer OK"]);
         Assert.Contains("1 VISITAS ENVIADAS", outp);
-        Assert.Equal(new object[] { "F", "S", 2L, -23.5505 }, server.Rows("SELECT vis_status, vis_flg_send, vis_usr_id_fin, vis_lat FROM VISITA WHERE vis_obs = 'i5 checkout'").Single());
+        Assert.Equal(new object[] { "F", "S", 2L, -21.4321, -48.8765 },
+            server.Rows("SELECT vis_status, vis_flg_send, vis_usr_id_fin, vis_lat, vis_lng FROM VISITA WHERE vis_obs = $1", "i5 checkout").Single());
+    }
+
+    [Fact]
+    public void PhotoOfASentVisit_GoesUnderTheServersVisitId()
+    {
+        OutraVisita();
+        var outp = Run(Pick("foto.jpg", [0xFF, 0xD8, 4]), [.. Nova("i13 foto", true, "SÃO JOÃO"), "tap Enviar", "answer OK",
+            "tap filter.png", "type edFIND JOÃO", "tap Todas", "tap Docs", "tap camera_add.png", "tap ENVIAR", "answer SIM"]);
+        Assert.Contains("1 Arquivos Enviados !!!", outp);
+        Assert.Equal(1L, Arquivos(server.Rows("SELECT vis_id FROM VISITA WHERE vis_obs = $1", "i13 foto").Single()[0].ToString()));
     }
 
     [Fact]
@@ -122,14 +147,15 @@ public class VisitPhotoTests(ServerFixture server)
     }
 
     [Fact]
-    public void CustomerPhoto_HashIsCnpjAndTime()
+    public void CustomerPhoto_HashIsCnpjAndTime_DescriptionWithoutAccents()
     {
         var data = Pick("cli.jpg", [0xFF, 0xD8, 3]);
-        var outp = Run(data, [.. Cliente, "tap Documentos", "tap camera_add.png", "tap ENVIAR", "answer SIM"]);
+        var outp = Run(data, [.. ServerFixture.Entrar, "tap Clientes", "type edCNPJ SÃO JOÃO", "tap COMERCIAL SÃO JOÃO LTDA",
+            "tap Documentos", "tap camera_add.png", "tap ENVIAR", "answer SIM"]);
         Assert.Contains("1 Arquivos Enviados !!!", outp);
-        var f = server.Rows("SELECT arq_descr, arq_hash FROM ARQUIVO WHERE arq_origem = 'cli' ORDER BY arq_id DESC LIMIT 1").Single();
-        Assert.Equal("MERCADO BOA VISTA LTDA", f[0]);
-        Assert.Matches(@"^11\.222\.333/0001-81_\d{8} \d{6}$", (string)f[1]);
+        var f = server.Rows("SELECT arq_descr, arq_hash FROM ARQUIVO WHERE arq_origem = $1 ORDER BY arq_id DESC LIMIT 1", "cli").Single();
+        Assert.Equal("COMERCIAL SAO JOAO LTDA", f[0]);
+        Assert.Matches(@"^77\.888\.999/0001-81_\d{8} \d{6}$", (string)f[1]);
     }
 
     [Fact]

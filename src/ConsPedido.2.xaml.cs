@@ -17,8 +17,6 @@ public partial class ConsPedido : ContentPage
     {
         try
         {
-            // Upper-cased so the Contains match against pedf_cli_nome below agrees with the
-            // upper-case search; that match is ordinal and case-sensitive.
             nome = nome.ToUpper();
             string sPEDF_REGRA_ORD = Preferences.Get("pedf_order", "01");
             List<Cliente> _cli = DB.GetTable<Cliente>().Where(x => x.cli_emp_id == App.EMP.emp_id).ToList();
@@ -31,12 +29,6 @@ public partial class ConsPedido : ContentPage
             && DateTime.Parse(p.pedf_dta_emis) <= dta_fim).ToList();
             // The company's orders of the period, as the daily sales report (MONTAR_RDV) lists them.
             _pedf = _lstPEDF;
-            if (!Funcoes.Vazio(nome.Trim())){
-                // This first pass always checks the legal name, so when the view rule matches on
-                // the trade name, orders whose legal name lacks the text are already gone before
-                // the later check.
-                _lstPEDF = _lstPEDF.Where(p => p.pedf_cli_nome.Contains(nome)).ToList();
-            }
             if (!Funcoes.Vazio(vend.Trim())) {
                 _lstPEDF = _lstPEDF.Where(p => p.pedf_vend_descr.Contains(vend)).ToList();
 

@@ -17,8 +17,8 @@ public class OrderListTests(ServerFixture server)
     static void Ped(string data, int id, int cli, string env, string sit = "P", long srv = 0, int prod = 1, double qtde = 2,
                     double imp = 1, int tipo = 1, string vda = "", string idInt = "", string flgInt = "1")
     {
-        Local<int>(data, "INSERT INTO Pedido (_token_org,pedf_emp_id,pedf_id,pedf_situacao,pedf_pedf_id,pedf_cli_emp_id,pedf_cli_id,pedf_cli_nome,pedf_dta_emis,pedf_opft_id," +
-            "pedf_opft_tipo_fat,pedf_vend_descr,pedf_vlr_tot,pedf_flg_send,pedf_nr_ctrl_vda,pedf_id_int,pedf_flg_int) VALUES ('I6TK'||?1,1,?1,?2,?3,1,?4,'CLIENTE '||?1," +
+        Local<int>(data, "INSERT INTO Pedido (_token_org,pedf_emp_id,pedf_id,pedf_situacao,pedf_pedf_id,pedf_cli_emp_id,pedf_cli_id,pedf_cli_nome,pedf_cli_fant,pedf_dta_emis,pedf_opft_id," +
+            "pedf_opft_tipo_fat,pedf_vend_descr,pedf_vlr_tot,pedf_flg_send,pedf_nr_ctrl_vda,pedf_id_int,pedf_flg_int) VALUES ('I6TK'||?1,1,?1,?2,?3,1,?4,'CLIENTE '||?1,'LOJA '||?1," +
             "strftime('%d/%m/%Y','now','localtime'),1,?5,'VENDEDOR DEMO',?6*10,?7,?8,?9,?10)", id, sit, srv, cli, tipo, qtde, env, vda, idInt, flgInt);
         if (qtde > 0) Local<int>(data, "INSERT INTO PedidoItem (pedi_pedf_emp_id,pedi_pedf_id,pedi_prod_emp_id,pedi_prod_id,pedi_prod_descr,pedi_und_vda,pedi_qtde,pedi_vlr_unit," +
             "pedi_vlr_imposto) SELECT 1,?1,1,prod_id,prod_descr,'CX',?2,10,?3 FROM Produto WHERE prod_emp_id=1 AND prod_id=?4", id, qtde, imp, prod);
@@ -53,6 +53,8 @@ public class OrderListTests(ServerFixture server)
         Assert.Contains("REGISTROS NÃO LOCALIZADOS", AppRun.Last(o));
         o = AppRun.Run(data, server.Prefs("cli_nome=03.Detalhes"), ServerFixture.Entrar.Append("tap Pedidos").ToArray());
         Assert.Contains("· JOSE DA SILVA\nCNPJ: 123.456.789-09", AppRun.Last(o));
+        o = AppRun.Run(data, server.Prefs("cli_nome=02.Fantasia"), ServerFixture.Entrar.Concat(new[] { "tap Pedidos", "tap filter.png", "type edFIND LOJA 682" }).ToArray());
+        Assert.Contains(Tot(1, "250,00"), AppRun.Last(o));   // found by the trade name the rows show
     }
 
     [Fact]

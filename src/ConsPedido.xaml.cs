@@ -134,8 +134,8 @@ public partial class ConsPedido : ContentPage
     }
 
     /// <summary>
-    /// Rules and the sales-structure picker are loaded on every appearance; lInit is set last so
-    /// CONSULTAR ignores the picker and date events fired while loading.
+    /// Rules and the sales-structure picker are loaded on every appearance; lInit is set after them so
+    /// CONSULTAR ignores the picker and date events fired while loading, then the list is read again.
     /// </summary>
     protected override void OnAppearing()
     {
@@ -145,6 +145,7 @@ public partial class ConsPedido : ContentPage
             Get_REGRAS();
             CarregarEC();
             lInit = true;
+            CONSULTAR();
         }
         catch (Exception) { }
     }

@@ -58,10 +58,13 @@ public class OrderListTests(ServerFixture server)
     }
 
     [Fact]
-    public void NovoPedido_ClienteEditor()
+    public void NovoPedido_ClienteEditor_ListaComOPedidoSalvo()
     {
-        var o = Pedidos(server.Carregado(), "tap NOVO", "type edCNPJ MERCADO", "tap MERCADO BOA VISTA LTDA", "tap Novo Pedido", "wait 2");
-        Assert.Contains("=== NOVO PEDIDO", AppRun.Last(o));
+        var o = Pedidos(server.Carregado(), "tap NOVO", "type edCNPJ MERCADO", "tap MERCADO BOA VISTA LTDA", "tap Novo Pedido", "tap Produtos",
+            "tap ARROZ TIPO 1 5KG", "tap INCLUIR", "tap Total", "tap GRAVAR PEDIDO", "answer OK", "back", "back");
+        Assert.Contains("=== Pedidos", AppRun.Last(o));
+        Assert.Contains(Tot(1, "873,00"), AppRun.Last(o));
+        Assert.Contains("MERCADO BOA VISTA LTDA | Orçamento 000001", AppRun.Last(o));
     }
 
     [Fact]

@@ -274,20 +274,12 @@ namespace ZenroRix
             try
             {
                 string xIdOrigens = "";
-                string xIdORiIN = "";
                 string S = "";
                 List<object> _args = new List<object>();
-                foreach (string _id_org in oPEDC.Where(x => x._flag_sel).Select(x => x.pedc_id_org).Distinct())
+                foreach (string _id_org_prod in oPEDC.Where(x => x._flag_sel).Select(x => x.pedc_id_org + "|" + x.pedc_prod_id_org).Distinct())
                 {
                     xIdOrigens = xIdOrigens + S + "?";
-                    _args.Add(_id_org);
-                    S = ",";
-                }
-                S = "";
-                foreach (string _prodID in oPEDC.Where(x => x._flag_sel).Select(x => x.pedc_prod_id_org).Distinct())
-                {
-                    xIdORiIN = xIdORiIN + S + "?";
-                    _args.Add(_prodID);
+                    _args.Add(_id_org_prod);
                     S = ",";
                 }
 
@@ -303,8 +295,7 @@ namespace ZenroRix
                     _qr.AppendLine("WHERE");
                     _qr.AppendLine($"    pedc_cli_emp_id = {App.EMP.emp_id}");
                     _qr.AppendLine($"And pedc_cli_id     = {App.CLI.cli_id}");
-                    _qr.AppendLine("And pedc_id_org IN(" + xIdOrigens + ")");
-                    _qr.AppendLine("And pedc_prod_id_org IN(" + xIdORiIN + ")");
+                    _qr.AppendLine("And pedc_id_org || '|' || pedc_prod_id_org IN(" + xIdOrigens + ")");
                     _qr.AppendLine("GROUP BY");
                     _qr.AppendLine("    pedc_opft_id");
                     _qr.AppendLine("   ,pedc_cli_ref_id");

@@ -59,11 +59,21 @@ public class OrderEditorTests(ServerFixture server)
     }
 
     [Fact]
-    public void PedidoDeCorte_Prefills_RaisesToTheBox_RefusesAFraction()
+    public void PedidoDeCorte_CheckedLinesOnly_Prefills_RaisesToTheBox_RefusesAFraction()
     {
-        var o = Run("MERCADO", null, "tap Pedido de Corte", "wait 3", "tap GERAR PEDIDO", "answer SIM", Ok, "tap Cesta");
+        // PC0002 also holds 8 rice, unchecked below: its order and its product are each on a checked line
+        var cols = "pedc_emp_id,pedc_dta_emis,pedc_descr,pedc_cli_emp_id,pedc_cli_id,pedc_cli_ref_id,pedc_opft_emp_id,pedc_opft_id,pedc_tprc_emp_id,pedc_tprc_id,pedc_prod_emp_id," +
+            "pedc_prod_id,pedc_prod_id_org,pedc_prod_descr,pedc_vlr_unit,pedc_pc_desc,pedc_usr_id,pedc_dta_cad,pedc_ind_corte";
+        var row = server.Rows($"INSERT INTO PED_COL_C (pedc_id,pedc_id_org,pedc_qtde,{cols}) SELECT (SELECT MAX(pedc_id)+1 FROM PED_COL_C),$1,$2,{cols} FROM PED_COL_C " +
+            "WHERE pedc_id_org=$3 AND pedc_prod_id_org=$4 RETURNING rowid", "PC0002", 8, "PC0001", "P0003")[0][0];
+        string o;
+        try { o = Run("MERCADO", null, "tap Pedido de Corte", "wait 3", "check 6", "tap GERAR PEDIDO", "answer SIM", "wait 3", Ok, "tap Cesta"); }
+        finally { server.Rows("DELETE FROM PED_COL_C WHERE rowid=$1", row); }
+        Assert.Contains("PC0002 | P0003 | ARROZ TIPO 1 5KG | Qtde 8,000 | Preço R$ 150,00\n      #6 [ ]", o);
         InOrder(o, "VENDA FRACIONADA INVÁLIDA", "> tap Cesta", "AGUA MINERAL 500ML |", "VlUnit | 24,00 | R$  17,46", "ARROZ TIPO 1 5KG |", "VlUnit | 6,00");
         Assert.DoesNotContain("REFRIGERANTE", AppRun.Last(o)); // 10 of a box of 6
+        var corte = server.Rows("SELECT pedi_pedf_id_org||pedi_prod_id_org||pedi_ind_corte FROM PEDIDO_CORTE ORDER BY rowid DESC LIMIT 4");
+        Assert.Equal("PC0001P0001S PC0001P0003S PC0002P0002S PC0002P0003N", string.Join(" ", corte.Select(r => r[0]).Order()));
     }
 
     [Fact]

@@ -1,6 +1,6 @@
 namespace ZenroRix.Tests;
 
-// The order list (Menu → Pedidos), its per-order menu and the cut order, against the server stand-in.
+// The order list (Menu → Pedidos) and its per-order menu, against the server stand-in.
 [Collection("Servidor")]
 public class OrderListTests(ServerFixture server)
 {
@@ -164,16 +164,5 @@ public class OrderListTests(ServerFixture server)
         Assert.Contains($"PEDIDO {id} EXCLUÍDO", o);
         Assert.Equal("672", Ids(data, "pedf_id IN (661,672)"));
         Assert.Equal(0, Local<int>(data, "SELECT COUNT(*) FROM PedidoItem WHERE pedi_pedf_id=661"));
-    }
-
-    [Fact]
-    public void PedidoDeCorte()
-    {
-        var o = Run(server.Carregado(), "tap Clientes", "type edCNPJ MERCADO", "tap MERCADO BOA VISTA LTDA", "tap Pedido de Corte", "wait 3",
-            "check 4", "tap GERAR PEDIDO", "answer SIM", "wait 3");
-        Assert.Contains("AGUA MINERAL 500ML | Qtde 24,000 | Preço R$ 18,00\n      #4 [ ]", Apos(o, "check 4"));
-        Assert.Contains("=== NOVO PEDIDO", AppRun.Last(o));
-        var corte = server.Rows("SELECT pedi_prod_id_org||pedi_ind_corte FROM PEDIDO_CORTE ORDER BY rowid DESC LIMIT 3");
-        Assert.Equal("P0001S P0002N P0003S", string.Join(" ", corte.Select(r => r[0]).Order()));
     }
 }

@@ -6,26 +6,29 @@ namespace ZenroRix.Tests;
 [Collection("Servidor")]
 public class OrderEditorTests(ServerFixture server)
 {
-    static readonly string Frete = Par("REGRA_FRETE", 2), Prazo = Par("REGRA_PRAZO", 2);
-    static string Par(string campo, int v) => $"UPDATE Parametro SET sys_valor='{v}' WHERE sys_campo='{campo}';";
+    void Frete() => Par("REGRA_FRETE");
+    void Prazo() => Par("REGRA_PRAZO");
+    void Par(string campo) => Local("UPDATE Parametro SET sys_valor=$1 WHERE sys_campo=$2", "2", campo);
     const string P = "tap Produtos", Inc = "tap INCLUIR", Ok = "answer OK", Refri = "tap REFRIGERANTE COLA 2L", Novo = "tap Novo Pedido";
     static readonly string[] Arroz = { P, "tap ARROZ TIPO 1 5KG", Inc };
     string _data;
 
-    /// <summary>cmds from customer cli's actions; sql first changes the phone's data.</summary>
-    string Run(string cli, string sql, params object[] cmds)
+    /// <summary>cmds from customer cli's actions; prep first changes the phone's data.</summary>
+    string Run(string cli, Action prep, params object[] cmds)
     {
         _data = server.Carregado();
-        if (sql != null) Local(sql);
+        prep?.Invoke();
         var ini = new[] { "tap Clientes", "type edCNPJ " + cli, "tap " + (cli == "EMPORIO" ? "JOSE DA SILVA" : "MERCADO BOA VISTA LTDA") };
         return AppRun.Run(_data, server.Prefs(), ServerFixture.Entrar.Concat(ini).Concat(cmds.SelectMany(x => x as string[] ?? new[] { (string)x })).ToArray());
     }
 
-    List<object[]> Local(string sql)
+    List<object[]> Local(string sql, params object[] args)
     {
         using var db = new SqliteConnection($"Data Source={_data}/zenrorix.db3;Pooling=False");
         db.Open();
-        using var r = new SqliteCommand(sql, db).ExecuteReader();
+        var cmd = new SqliteCommand(sql, db);
+        for (var i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("$" + (i + 1), args[i]);
+        using var r = cmd.ExecuteReader();
         var rows = new List<object[]>();
         while (r.Read()) { var v = new object[r.FieldCount]; r.GetValues(v); rows.Add(v); }
         return rows;
@@ -79,7 +82,7 @@ public class OrderEditorTests(ServerFixture server)
     [Fact]
     public void Frete_TipoCidadeTransportadora_PriceWithTermAndFreight()
     {
-        var o = Run("EMPORIO", Frete + Prazo + "UPDATE TabFreteLoc SET tflo_tipo_frete=3 WHERE tflo_cidade='SAO PAULO'; UPDATE TabPrazo SET tprz_pc_acresc=10 WHERE tprz_id=1;",
+        var o = Run("EMPORIO", () => { Frete(); Prazo(); Local("UPDATE TabFreteLoc SET tflo_tipo_frete=$1 WHERE tflo_cidade=$2; UPDATE TabPrazo SET tprz_pc_acresc=$3 WHERE tprz_id=$4", 3, "SAO PAULO", 10, 1); },
             Novo, "pick pedf_tprc_id TABELA VAREJO SP", "pick pedf_cidade SAO PAULO", P, Refri, "tap Pedido", "pick pedf_tfre_id CIF TERCEIRO", P, Refri,
             "tap Pedido", "pick pedf_tfre_id FOB", "pick dpPrazo 30 DIAS", P, Refri);
         InOrder(o, "(pedf_cidade)  {}", "(pedf_cidade)  {1:CAMPINAS | 2:SAO PAULO}", "{1:CIF PRÓPRIO | 2:CIF TERCEIRO | 3:FOB | 4:FOB RETIRA}",
@@ -102,7 +105,7 @@ public class OrderEditorTests(ServerFixture server)
     [Fact]
     public void Itens_BoxesPriceDiscountLimits_EditALine_RemoveAnother()
     {
-        var o = Run("MERCADO", Prazo + "UPDATE Produto SET prod_preco_bloq=140 WHERE prod_id=3; UPDATE OperFat SET opft_orcp_prod_uk='N';", Novo, "tap Cesta", Inc, Ok, P, "tap ARROZ TIPO 1 5KG",
+        var o = Run("MERCADO", () => { Prazo(); Local("UPDATE Produto SET prod_preco_bloq=$1 WHERE prod_id=$2; UPDATE OperFat SET opft_orcp_prod_uk=$3", 140, 3, "N"); }, Novo, "tap Cesta", Inc, Ok, P, "tap ARROZ TIPO 1 5KG",
             "type pedi_qtde_st 3", "type pedi_pc_desc 10", Inc, Ok, "type pedi_vlr_unit 138,23", Inc, Ok, "type pedi_vlr_unit 142",
             "type pedi_qtde 7", Inc, Ok, "type pedi_qtde 3", Inc, Ok, "type pedi_qtde 0", Inc, Ok, "type pedi_qtde 12", Inc,
             "select ARROZ TIPO 1 5KG", "type pedi_qtde 18", Inc, "answer SIM", P, Refri, Inc, "check 26", "tap Excluir");
@@ -122,15 +125,15 @@ public class OrderEditorTests(ServerFixture server)
         Assert.Equal(new object[] { "VENDA DE MERCADORIA", "S", "CONTATO_REC:JOANA;TIPO_ENTREGA:2;" }, p[0][1..4]);
         Assert.Equal(new[] { "BONIFICACAO", p[0][5], p[0][0] }, new[] { p[1][1], p[1][4], p[1][6] }); // linked to the sale
         Assert.Equal(new object[] { 2L, 3.0, 18.0, 0.96 }, // min(6/2, 10/2) at 18,00, freight 6,4 kg x 0,15 apart
-            Local($"SELECT pedi_prod_id, pedi_qtde, round(pedi_vlr_unit,2), round(pedi_vlr_frete,2) FROM PedidoItem WHERE pedi_pedf_id={p[1][0]}")[0]);
-        Assert.Equal("S", Local("SELECT cli_flg_pos FROM Cliente WHERE cli_id=1")[0][0]);
+            Local("SELECT pedi_prod_id, pedi_qtde, round(pedi_vlr_unit,2), round(pedi_vlr_frete,2) FROM PedidoItem WHERE pedi_pedf_id=$1", p[1][0])[0]);
+        Assert.Equal("S", Local("SELECT cli_flg_pos FROM Cliente WHERE cli_id=$1", 1)[0][0]);
     }
 
     [Fact]
     public void Descontos_ByGroup_VolumeBandsOnSave()
     {
         const string Agua = "tap AGUA MINERAL 500ML";
-        var o = Run("MERCADO", Par("TABELA_DESC", 2) + "UPDATE TabDescFX SET tdfx_vlr_desc=tdfx_fx_ini/48.0;", Novo, P, Agua, "type pedi_qtde 24", Inc, P, Agua, "type pedi_qtde 48", Inc);
+        var o = Run("MERCADO", () => { Par("TABELA_DESC"); Local("UPDATE TabDescFX SET tdfx_vlr_desc=tdfx_fx_ini/$1", 48.0); }, Novo, P, Agua, "type pedi_qtde 24", Inc, P, Agua, "type pedi_qtde 48", Inc);
         Assert.Contains("\"1,50\" () (pedi_pc_desc)", o); // by group; bands 24-47 take 0,50, 48- take 1,00
         Assert.Equal(new object[] { 16.7, 16.2 }, Local("SELECT round(pedi_vlr_unit,2) FROM PedidoItem ORDER BY _id").Select(r => r[0]));
     }

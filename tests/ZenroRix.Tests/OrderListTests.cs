@@ -27,7 +27,7 @@ public class OrderListTests(ServerFixture server)
     long Servidor() => (long)server.Rows("INSERT INTO ORC_VDA (orc_emp_id,orc_id,orc_cli_emp_id,orc_cli_id,orc_situacao) " +
         "SELECT 1,IFNULL(MAX(orc_id),0)+1,1,4,'P' FROM ORC_VDA WHERE orc_emp_id=1 RETURNING orc_id")[0][0];
 
-    static string Ids(string data, string where) => Local<string>(data, "SELECT group_concat(pedf_id) FROM Pedido WHERE " + where);
+    static string Ids(string data, string where, params object[] a) => Local<string>(data, "SELECT group_concat(pedf_id) FROM Pedido WHERE " + where, a);
 
     // The screen printed after the (first) command given.
     static string Apos(string o, string cmd) => o.Split("\n> ").First(t => t.StartsWith(cmd + "\n"));
@@ -74,7 +74,7 @@ public class OrderListTests(ServerFixture server)
         var o = Pedidos(data, "tap download.png", "answer SIM", "wait 5", "answer OK", "tap download_refresh.png", "wait 5", "answer OK");
         Assert.Matches(@"Registros (\d+) de \1 PEDIDOS SINCRONIZADOS", o);
         Assert.Matches(@"\n  [1-9]\d* PEDIDOS SINCRONIZADOS !!!", o);
-        Assert.Equal("1", Ids(data, "pedf_id_int='123' AND pedf_flg_int='5'"));   // seed order 1
+        Assert.Equal("1", Ids(data, "pedf_id_int=? AND pedf_flg_int=?", "123", "5"));   // seed order 1
     }
 
     [Fact]
@@ -116,8 +116,8 @@ public class OrderListTests(ServerFixture server)
         Assert.Contains("PEDIDO DE VENDA VINCULADO NÃO FOI ENVIADO", o);
         Assert.Contains("IMPOSTO DO PEDIDO NÃO CALCULADO", o);
         Assert.Contains("2 PEDIDOS ENVIADOS", o);
-        Assert.Equal(2, server.Rows("SELECT 1 FROM ORC_VDA JOIN ORC_VDA_P ON orcp_orc_id=orc_id WHERE orc_emp_id=1 AND orc_nr_ctrl LIKE 'I6TK60_'").Count);
-        Assert.Equal("601,602", Ids(data, "pedf_flg_send='S' AND pedf_pedf_id>0"));
+        Assert.Equal(2, server.Rows("SELECT 1 FROM ORC_VDA JOIN ORC_VDA_P ON orcp_orc_id=orc_id WHERE orc_emp_id=1 AND orc_nr_ctrl LIKE $1", "I6TK60_").Count);
+        Assert.Equal("601,602", Ids(data, "pedf_flg_send=? AND pedf_pedf_id>0", "S"));
     }
 
     [Fact]
@@ -134,7 +134,7 @@ public class OrderListTests(ServerFixture server)
         Assert.Contains("CLIENTE COMERCIAL ESTRELA LTDA ESTÁ INATIVO", o);
         Assert.Contains("ARROZ TIPO 1 5KG\n  ESTOQUE INSUFICIENTE: DISPONÍVEL 40, SOLICITADO 99", o);
         Assert.Contains($"PEDIDO {id} CONFIRMADO", o);
-        Assert.Equal("621", Ids(data, "pedf_situacao='F'"));
+        Assert.Equal("621", Ids(data, "pedf_situacao=?", "F"));
         Assert.True(server.Rows("SELECT * FROM ERP_TOKEN").Count > tk);
     }
 
@@ -158,11 +158,11 @@ public class OrderListTests(ServerFixture server)
         Ped(data, 673, 1, "N", tipo: 2);  // a bonus of the same customer
         var o = Pedidos(data, T(661), "tap Clonar", "answer SIM", "answer OK", T(672), "tap Excluir", "answer OK",
             T(661), "tap Excluir", "answer SIM", "wait 3", "answer OK");
-        Assert.Equal("674", Ids(data, "pedf_flg_send='N' AND pedf_situacao='P' AND pedf_id_pai=661"));
-        Assert.Equal(1, Local<int>(data, "SELECT COUNT(*) FROM PedidoItem WHERE pedi_pedf_id=674"));
+        Assert.Equal("674", Ids(data, "pedf_flg_send=? AND pedf_situacao=? AND pedf_id_pai=?", "N", "P", 661));
+        Assert.Equal(1, Local<int>(data, "SELECT COUNT(*) FROM PedidoItem WHERE pedi_pedf_id=?", 674));
         Assert.Contains("EXCLUSÃO INVÁLIDA. PEDIDO TEM BONIFICAÇÃO VINCULADA", o);
         Assert.Contains($"PEDIDO {id} EXCLUÍDO", o);
-        Assert.Equal("672", Ids(data, "pedf_id IN (661,672)"));
-        Assert.Equal(0, Local<int>(data, "SELECT COUNT(*) FROM PedidoItem WHERE pedi_pedf_id=661"));
+        Assert.Equal("672", Ids(data, "pedf_id IN (?,?)", 661, 672));
+        Assert.Equal(0, Local<int>(data, "SELECT COUNT(*) FROM PedidoItem WHERE pedi_pedf_id=?", 661));
     }
 }

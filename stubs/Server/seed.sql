@@ -244,11 +244,11 @@ INSERT INTO COND_VCTO_F (cvfp_cvto_emp_id,cvfp_cvto_id,cvfp_fpg_emp_id,cvfp_fpg_
 INSERT INTO FORMA_CVTO (fpcv_emp_id,fpcv_id,fpcv_fpg_emp_id,fpcv_fpg_id,fpcv_cvto_emp_id,fpcv_cvto_id,fpcv_opft_emp_id,fpcv_opft_id,fpcv_fil_emp_id,fpcv_fil_id,fpcv_grpc_id,fpcv_usr_id,fpcv_dta_cad) VALUES
  (1,1,1,2,1,2,1,1,1,1,1,1,'02/01/2024');
 INSERT INTO OPER_FAT (opft_emp_id,opft_id,opft_id_org,opft_tipo_fat,opft_descr,opft_flg_vda,opft_flg_app,opft_flg_edt,opft_flg_wf,opft_orcp_prod_uk,opft_usr_id,opft_dta_cad) VALUES
- (1,1,'501',1,'VENDA DE MERCADORIA','S','S','S','N','S',1,'02/01/2024'),
- (1,2,'910',2,'BONIFICACAO','N','S','S','N','S',1,'02/01/2024'),
- (1,3,'949',18,'TROCA DE MERCADORIA','N','S','S','N','S',1,'02/01/2024'),
- (1,4,'917',1,'REMESSA EM CONSIGNACAO','S','N','S','N','S',1,'02/01/2024'),
- (2,1,'933',1,'PRESTACAO DE SERVICO','S','S','S','N','S',1,'02/01/2024');
+ (1,1,'501',1,'VENDA DE MERCADORIA','N','S','S','N','N',1,'02/01/2024'),
+ (1,2,'910',2,'BONIFICACAO','S','S','S','N','S',1,'02/01/2024'),
+ (1,3,'949',18,'TROCA DE MERCADORIA','S','S','S','N','S',1,'02/01/2024'),
+ (1,4,'917',1,'REMESSA EM CONSIGNACAO','N','N','S','N','N',1,'02/01/2024'),
+ (2,1,'933',1,'PRESTACAO DE SERVICO','N','S','S','N','N',1,'02/01/2024');
 INSERT INTO OPER_FAT_F (opfp_opft_emp_id,opfp_opft_id,opfp_fpg_emp_id,opfp_fpg_id,opfp_usr_id,opfp_dta_cad) VALUES
  (1,1,1,1,1,'02/01/2024'),(1,1,1,2,1,'02/01/2024'),(1,1,1,3,1,'02/01/2024'),(1,2,1,1,1,'02/01/2024'),(1,3,1,1,1,'02/01/2024'),
  (2,1,2,1,1,'02/01/2024'),(2,1,2,2,1,'02/01/2024');

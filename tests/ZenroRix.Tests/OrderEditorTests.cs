@@ -9,6 +9,9 @@ public class OrderEditorTests(ServerFixture server)
     void Frete() => Par("REGRA_FRETE");
     void Prazo() => Par("REGRA_PRAZO");
     void Par(string campo) => Local("UPDATE Parametro SET sys_valor=$1 WHERE sys_campo=$2", "2", campo);
+    /// <summary>A sale of customer 1 issued today, already on the phone: one a new order could refer to.</summary>
+    void Anterior() => Local("INSERT INTO Pedido (_token_org,pedf_emp_id,pedf_id,pedf_situacao,pedf_cli_emp_id,pedf_cli_id,pedf_dta_emis,pedf_opft_id,pedf_opft_tipo_fat) " +
+        "VALUES ($1,$2,$2,$3,$2,$2,$4,$2,$2)", "ANTERIOR", 1, "P", DateTime.Now.ToString("dd/MM/yyyy"));
     const string P = "tap Produtos", Inc = "tap INCLUIR", Ok = "answer OK", Refri = "tap REFRIGERANTE COLA 2L", Novo = "tap Novo Pedido";
     static readonly string[] Arroz = { P, "tap ARROZ TIPO 1 5KG", Inc };
     string _data;
@@ -105,7 +108,7 @@ public class OrderEditorTests(ServerFixture server)
     [Fact]
     public void Itens_BoxesPriceDiscountLimits_EditALine_RemoveAnother()
     {
-        var o = Run("MERCADO", () => { Prazo(); Local("UPDATE Produto SET prod_preco_bloq=$1 WHERE prod_id=$2; UPDATE OperFat SET opft_orcp_prod_uk=$3", 140, 3, "N"); }, Novo, "tap Cesta", Inc, Ok, P, "tap ARROZ TIPO 1 5KG",
+        var o = Run("MERCADO", () => { Prazo(); Local("UPDATE Produto SET prod_preco_bloq=$1 WHERE prod_id=$2", 140, 3); }, Novo, "tap Cesta", Inc, Ok, P, "tap ARROZ TIPO 1 5KG",
             "type pedi_qtde_st 3", "type pedi_pc_desc 10", Inc, Ok, "type pedi_vlr_unit 138,23", Inc, Ok, "type pedi_vlr_unit 142",
             "type pedi_qtde 7", Inc, Ok, "type pedi_qtde 3", Inc, Ok, "type pedi_qtde 0", Inc, Ok, "type pedi_qtde 12", Inc,
             "select ARROZ TIPO 1 5KG", "type pedi_qtde 18", Inc, "answer SIM", P, Refri, Inc, "check 26", "tap Excluir");
@@ -118,11 +121,11 @@ public class OrderEditorTests(ServerFixture server)
     [Fact]
     public void Gravar_Validates_CustomFields_Combo_FlagsTheCustomer()
     {
-        var o = Run("MERCADO", Frete, Novo, "tap Total", "tap GRAVAR PEDIDO", Ok, "tap Pedido", "pick pedf_opft_id VENDA", Arroz, P, "tap FEIJAO CARIOCA 1KG", Inc,
+        var o = Run("MERCADO", () => { Frete(); Anterior(); }, Novo, "tap Total", "tap GRAVAR PEDIDO", Ok, "tap Pedido", "pick pedf_opft_id VENDA", Arroz, P, "tap FEIJAO CARIOCA 1KG", Inc,
             "tap ENTREGA", "type Contato JOANA", "pick 1-NORMAL 2-URGENTE", "tap Total", "tap GRAVAR PEDIDO");
         InOrder(o, "PEDIDO ZERADO OU SEM ITENS", "(AcaoCliente)", "PEDIDO SALVO E COMBOS CRIADOS");
-        var p = Local("SELECT pedf_id, pedf_opft_descr, pedf_flg_end, pedf_custom_fields, pedf_nr_ctrl_vda, _token_org, pedf_id_pai FROM Pedido ORDER BY pedf_id");
-        Assert.Equal(new object[] { "VENDA DE MERCADORIA", "S", "CONTATO_REC:JOANA;TIPO_ENTREGA:2;" }, p[0][1..4]);
+        var p = Local("SELECT pedf_id, pedf_opft_descr, pedf_flg_end, pedf_custom_fields, pedf_nr_ctrl_vda, _token_org, pedf_id_pai FROM Pedido WHERE pedf_id>$1 ORDER BY pedf_id", 1);
+        Assert.Equal(new object[] { "VENDA DE MERCADORIA", "S", "CONTATO_REC:JOANA;TIPO_ENTREGA:2;", "" }, p[0][1..5]); // a sale, linked to no other
         Assert.Equal(new[] { "BONIFICACAO", p[0][5], p[0][0] }, new[] { p[1][1], p[1][4], p[1][6] }); // linked to the sale
         Assert.Equal(new object[] { 2L, 3.0, 18.0, 0.96 }, // min(6/2, 10/2) at 18,00, freight 6,4 kg x 0,15 apart
             Local("SELECT pedi_prod_id, pedi_qtde, round(pedi_vlr_unit,2), round(pedi_vlr_frete,2) FROM PedidoItem WHERE pedi_pedf_id=$1", p[1][0])[0]);
@@ -133,9 +136,10 @@ public class OrderEditorTests(ServerFixture server)
     public void Descontos_ByGroup_VolumeBandsOnSave()
     {
         const string Agua = "tap AGUA MINERAL 500ML";
-        var o = Run("MERCADO", () => { Par("TABELA_DESC"); Local("UPDATE TabDescFX SET tdfx_vlr_desc=tdfx_fx_ini/$1", 48.0); }, Novo, P, Agua, "type pedi_qtde 24", Inc, P, Agua, "type pedi_qtde 48", Inc);
+        var o = Run("MERCADO", () => { Par("TABELA_DESC"); Local("UPDATE TabDescFX SET tdfx_vlr_desc=tdfx_fx_ini/$1", 48.0); }, Novo, P, Agua, "type pedi_qtde 24", Inc, P, Agua, "type pedi_qtde 48", Inc, "answer SIM");
         Assert.Contains("\"1,50\" () (pedi_pc_desc)", o); // by group; bands 24-47 take 0,50, 48- take 1,00
-        Assert.Equal(new object[] { 16.7, 16.2 }, Local("SELECT round(pedi_vlr_unit,2) FROM PedidoItem ORDER BY _id").Select(r => r[0]));
+        InOrder(o, "VlUnit | 24,00 | R$  16,70", "> answer SIM", "VlUnit | 48,00 | R$  16,20");
+        Assert.Equal(16.2, Assert.Single(Local("SELECT round(pedi_vlr_unit,2) FROM PedidoItem"))[0]);
     }
 
     [Fact]

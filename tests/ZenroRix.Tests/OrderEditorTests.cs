@@ -6,26 +6,32 @@ namespace ZenroRix.Tests;
 [Collection("Servidor")]
 public class OrderEditorTests(ServerFixture server)
 {
-    static readonly string Frete = Par("REGRA_FRETE", 2), Prazo = Par("REGRA_PRAZO", 2);
-    static string Par(string campo, int v) => $"UPDATE Parametro SET sys_valor='{v}' WHERE sys_campo='{campo}';";
+    void Frete() => Par("REGRA_FRETE");
+    void Prazo() => Par("REGRA_PRAZO");
+    void Par(string campo) => Local("UPDATE Parametro SET sys_valor=$1 WHERE sys_campo=$2", "2", campo);
+    /// <summary>A sale of customer 1 issued today, already on the phone: one a new order could refer to.</summary>
+    void Anterior() => Local("INSERT INTO Pedido (_token_org,pedf_emp_id,pedf_id,pedf_situacao,pedf_cli_emp_id,pedf_cli_id,pedf_dta_emis,pedf_opft_id,pedf_opft_tipo_fat) " +
+        "VALUES ($1,$2,$2,$3,$2,$2,$4,$2,$2)", "ANTERIOR", 1, "P", DateTime.Now.ToString("dd/MM/yyyy"));
     const string P = "tap Produtos", Inc = "tap INCLUIR", Ok = "answer OK", Refri = "tap REFRIGERANTE COLA 2L", Novo = "tap Novo Pedido";
     static readonly string[] Arroz = { P, "tap ARROZ TIPO 1 5KG", Inc };
     string _data;
 
-    /// <summary>cmds from customer cli's actions; sql first changes the phone's data.</summary>
-    string Run(string cli, string sql, params object[] cmds)
+    /// <summary>cmds from customer cli's actions; prep first changes the phone's data.</summary>
+    string Run(string cli, Action prep, params object[] cmds)
     {
         _data = server.Carregado();
-        if (sql != null) Local(sql);
+        prep?.Invoke();
         var ini = new[] { "tap Clientes", "type edCNPJ " + cli, "tap " + (cli == "EMPORIO" ? "JOSE DA SILVA" : "MERCADO BOA VISTA LTDA") };
         return AppRun.Run(_data, server.Prefs(), ServerFixture.Entrar.Concat(ini).Concat(cmds.SelectMany(x => x as string[] ?? new[] { (string)x })).ToArray());
     }
 
-    List<object[]> Local(string sql)
+    List<object[]> Local(string sql, params object[] args)
     {
         using var db = new SqliteConnection($"Data Source={_data}/zenrorix.db3;Pooling=False");
         db.Open();
-        using var r = new SqliteCommand(sql, db).ExecuteReader();
+        var cmd = new SqliteCommand(sql, db);
+        for (var i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("$" + (i + 1), args[i]);
+        using var r = cmd.ExecuteReader();
         var rows = new List<object[]>();
         while (r.Read()) { var v = new object[r.FieldCount]; r.GetValues(v); rows.Add(v); }
         return rows;
@@ -59,17 +65,27 @@ public class OrderEditorTests(ServerFixture server)
     }
 
     [Fact]
-    public void PedidoDeCorte_Prefills_RaisesToTheBox_RefusesAFraction()
+    public void PedidoDeCorte_CheckedLinesOnly_Prefills_RaisesToTheBox_RefusesAFraction()
     {
-        var o = Run("MERCADO", null, "tap Pedido de Corte", "wait 3", "tap GERAR PEDIDO", "answer SIM", Ok, "tap Cesta");
+        // PC0002 also holds 8 rice, unchecked below: its order and its product are each on a checked line
+        var cols = "pedc_emp_id,pedc_dta_emis,pedc_descr,pedc_cli_emp_id,pedc_cli_id,pedc_cli_ref_id,pedc_opft_emp_id,pedc_opft_id,pedc_tprc_emp_id,pedc_tprc_id,pedc_prod_emp_id," +
+            "pedc_prod_id,pedc_prod_id_org,pedc_prod_descr,pedc_vlr_unit,pedc_pc_desc,pedc_usr_id,pedc_dta_cad,pedc_ind_corte";
+        var row = server.Rows($"INSERT INTO PED_COL_C (pedc_id,pedc_id_org,pedc_qtde,{cols}) SELECT (SELECT MAX(pedc_id)+1 FROM PED_COL_C),$1,$2,{cols} FROM PED_COL_C " +
+            "WHERE pedc_id_org=$3 AND pedc_prod_id_org=$4 RETURNING rowid", "PC0002", 8, "PC0001", "P0003")[0][0];
+        string o;
+        try { o = Run("MERCADO", null, "tap Pedido de Corte", "wait 3", "check 6", "tap GERAR PEDIDO", "answer SIM", "wait 3", Ok, "tap Cesta"); }
+        finally { server.Rows("DELETE FROM PED_COL_C WHERE rowid=$1", row); }
+        Assert.Contains("PC0002 | P0003 | ARROZ TIPO 1 5KG | Qtde 8,000 | Preço R$ 150,00\n      #6 [ ]", o);
         InOrder(o, "VENDA FRACIONADA INVÁLIDA", "> tap Cesta", "AGUA MINERAL 500ML |", "VlUnit | 24,00 | R$  17,46", "ARROZ TIPO 1 5KG |", "VlUnit | 6,00");
         Assert.DoesNotContain("REFRIGERANTE", AppRun.Last(o)); // 10 of a box of 6
+        var corte = server.Rows("SELECT pedi_pedf_id_org||pedi_prod_id_org||pedi_ind_corte FROM PEDIDO_CORTE ORDER BY rowid DESC LIMIT 4");
+        Assert.Equal("PC0001P0001S PC0001P0003S PC0002P0002S PC0002P0003N", string.Join(" ", corte.Select(r => r[0]).Order()));
     }
 
     [Fact]
     public void Frete_TipoCidadeTransportadora_PriceWithTermAndFreight()
     {
-        var o = Run("EMPORIO", Frete + Prazo + "UPDATE TabFreteLoc SET tflo_tipo_frete=3 WHERE tflo_cidade='SAO PAULO'; UPDATE TabPrazo SET tprz_pc_acresc=10 WHERE tprz_id=1;",
+        var o = Run("EMPORIO", () => { Frete(); Prazo(); Local("UPDATE TabFreteLoc SET tflo_tipo_frete=$1 WHERE tflo_cidade=$2; UPDATE TabPrazo SET tprz_pc_acresc=$3 WHERE tprz_id=$4", 3, "SAO PAULO", 10, 1); },
             Novo, "pick pedf_tprc_id TABELA VAREJO SP", "pick pedf_cidade SAO PAULO", P, Refri, "tap Pedido", "pick pedf_tfre_id CIF TERCEIRO", P, Refri,
             "tap Pedido", "pick pedf_tfre_id FOB", "pick dpPrazo 30 DIAS", P, Refri);
         InOrder(o, "(pedf_cidade)  {}", "(pedf_cidade)  {1:CAMPINAS | 2:SAO PAULO}", "{1:CIF PRÓPRIO | 2:CIF TERCEIRO | 3:FOB | 4:FOB RETIRA}",
@@ -92,7 +108,7 @@ public class OrderEditorTests(ServerFixture server)
     [Fact]
     public void Itens_BoxesPriceDiscountLimits_EditALine_RemoveAnother()
     {
-        var o = Run("MERCADO", Prazo + "UPDATE Produto SET prod_preco_bloq=140 WHERE prod_id=3; UPDATE OperFat SET opft_orcp_prod_uk='N';", Novo, "tap Cesta", Inc, Ok, P, "tap ARROZ TIPO 1 5KG",
+        var o = Run("MERCADO", () => { Prazo(); Local("UPDATE Produto SET prod_preco_bloq=$1 WHERE prod_id=$2", 140, 3); }, Novo, "tap Cesta", Inc, Ok, P, "tap ARROZ TIPO 1 5KG",
             "type pedi_qtde_st 3", "type pedi_pc_desc 10", Inc, Ok, "type pedi_vlr_unit 138,23", Inc, Ok, "type pedi_vlr_unit 142",
             "type pedi_qtde 7", Inc, Ok, "type pedi_qtde 3", Inc, Ok, "type pedi_qtde 0", Inc, Ok, "type pedi_qtde 12", Inc,
             "select ARROZ TIPO 1 5KG", "type pedi_qtde 18", Inc, "answer SIM", P, Refri, Inc, "check 26", "tap Excluir");
@@ -105,24 +121,25 @@ public class OrderEditorTests(ServerFixture server)
     [Fact]
     public void Gravar_Validates_CustomFields_Combo_FlagsTheCustomer()
     {
-        var o = Run("MERCADO", Frete, Novo, "tap Total", "tap GRAVAR PEDIDO", Ok, "tap Pedido", "pick pedf_opft_id VENDA", Arroz, P, "tap FEIJAO CARIOCA 1KG", Inc,
+        var o = Run("MERCADO", () => { Frete(); Anterior(); }, Novo, "tap Total", "tap GRAVAR PEDIDO", Ok, "tap Pedido", "pick pedf_opft_id VENDA", Arroz, P, "tap FEIJAO CARIOCA 1KG", Inc,
             "tap ENTREGA", "type Contato JOANA", "pick 1-NORMAL 2-URGENTE", "tap Total", "tap GRAVAR PEDIDO");
         InOrder(o, "PEDIDO ZERADO OU SEM ITENS", "(AcaoCliente)", "PEDIDO SALVO E COMBOS CRIADOS");
-        var p = Local("SELECT pedf_id, pedf_opft_descr, pedf_flg_end, pedf_custom_fields, pedf_nr_ctrl_vda, _token_org, pedf_id_pai FROM Pedido ORDER BY pedf_id");
-        Assert.Equal(new object[] { "VENDA DE MERCADORIA", "S", "CONTATO_REC:JOANA;TIPO_ENTREGA:2;" }, p[0][1..4]);
+        var p = Local("SELECT pedf_id, pedf_opft_descr, pedf_flg_end, pedf_custom_fields, pedf_nr_ctrl_vda, _token_org, pedf_id_pai FROM Pedido WHERE pedf_id>$1 ORDER BY pedf_id", 1);
+        Assert.Equal(new object[] { "VENDA DE MERCADORIA", "S", "CONTATO_REC:JOANA;TIPO_ENTREGA:2;", "" }, p[0][1..5]); // a sale, linked to no other
         Assert.Equal(new[] { "BONIFICACAO", p[0][5], p[0][0] }, new[] { p[1][1], p[1][4], p[1][6] }); // linked to the sale
         Assert.Equal(new object[] { 2L, 3.0, 18.0, 0.96 }, // min(6/2, 10/2) at 18,00, freight 6,4 kg x 0,15 apart
-            Local($"SELECT pedi_prod_id, pedi_qtde, round(pedi_vlr_unit,2), round(pedi_vlr_frete,2) FROM PedidoItem WHERE pedi_pedf_id={p[1][0]}")[0]);
-        Assert.Equal("S", Local("SELECT cli_flg_pos FROM Cliente WHERE cli_id=1")[0][0]);
+            Local("SELECT pedi_prod_id, pedi_qtde, round(pedi_vlr_unit,2), round(pedi_vlr_frete,2) FROM PedidoItem WHERE pedi_pedf_id=$1", p[1][0])[0]);
+        Assert.Equal("S", Local("SELECT cli_flg_pos FROM Cliente WHERE cli_id=$1", 1)[0][0]);
     }
 
     [Fact]
     public void Descontos_ByGroup_VolumeBandsOnSave()
     {
         const string Agua = "tap AGUA MINERAL 500ML";
-        var o = Run("MERCADO", Par("TABELA_DESC", 2) + "UPDATE TabDescFX SET tdfx_vlr_desc=tdfx_fx_ini/48.0;", Novo, P, Agua, "type pedi_qtde 24", Inc, P, Agua, "type pedi_qtde 48", Inc);
+        var o = Run("MERCADO", () => { Par("TABELA_DESC"); Local("UPDATE TabDescFX SET tdfx_vlr_desc=tdfx_fx_ini/$1", 48.0); }, Novo, P, Agua, "type pedi_qtde 24", Inc, P, Agua, "type pedi_qtde 48", Inc, "answer SIM");
         Assert.Contains("\"1,50\" () (pedi_pc_desc)", o); // by group; bands 24-47 take 0,50, 48- take 1,00
-        Assert.Equal(new object[] { 16.7, 16.2 }, Local("SELECT round(pedi_vlr_unit,2) FROM PedidoItem ORDER BY _id").Select(r => r[0]));
+        InOrder(o, "VlUnit | 24,00 | R$  16,70", "> answer SIM", "VlUnit | 48,00 | R$  16,20");
+        Assert.Equal(16.2, Assert.Single(Local("SELECT round(pedi_vlr_unit,2) FROM PedidoItem"))[0]);
     }
 
     [Fact]

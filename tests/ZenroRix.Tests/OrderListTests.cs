@@ -1,6 +1,6 @@
 namespace ZenroRix.Tests;
 
-// The order list (Menu → Pedidos), its per-order menu and the cut order, against the server stand-in.
+// The order list (Menu → Pedidos) and its per-order menu, against the server stand-in.
 [Collection("Servidor")]
 public class OrderListTests(ServerFixture server)
 {
@@ -17,8 +17,8 @@ public class OrderListTests(ServerFixture server)
     static void Ped(string data, int id, int cli, string env, string sit = "P", long srv = 0, int prod = 1, double qtde = 2,
                     double imp = 1, int tipo = 1, string vda = "", string idInt = "", string flgInt = "1")
     {
-        Local<int>(data, "INSERT INTO Pedido (_token_org,pedf_emp_id,pedf_id,pedf_situacao,pedf_pedf_id,pedf_cli_emp_id,pedf_cli_id,pedf_cli_nome,pedf_dta_emis,pedf_opft_id," +
-            "pedf_opft_tipo_fat,pedf_vend_descr,pedf_vlr_tot,pedf_flg_send,pedf_nr_ctrl_vda,pedf_id_int,pedf_flg_int) VALUES ('I6TK'||?1,1,?1,?2,?3,1,?4,'CLIENTE '||?1," +
+        Local<int>(data, "INSERT INTO Pedido (_token_org,pedf_emp_id,pedf_id,pedf_situacao,pedf_pedf_id,pedf_cli_emp_id,pedf_cli_id,pedf_cli_nome,pedf_cli_fant,pedf_dta_emis,pedf_opft_id," +
+            "pedf_opft_tipo_fat,pedf_vend_descr,pedf_vlr_tot,pedf_flg_send,pedf_nr_ctrl_vda,pedf_id_int,pedf_flg_int) VALUES ('I6TK'||?1,1,?1,?2,?3,1,?4,'CLIENTE '||?1,'LOJA '||?1," +
             "strftime('%d/%m/%Y','now','localtime'),1,?5,'VENDEDOR DEMO',?6*10,?7,?8,?9,?10)", id, sit, srv, cli, tipo, qtde, env, vda, idInt, flgInt);
         if (qtde > 0) Local<int>(data, "INSERT INTO PedidoItem (pedi_pedf_emp_id,pedi_pedf_id,pedi_prod_emp_id,pedi_prod_id,pedi_prod_descr,pedi_und_vda,pedi_qtde,pedi_vlr_unit," +
             "pedi_vlr_imposto) SELECT 1,?1,1,prod_id,prod_descr,'CX',?2,10,?3 FROM Produto WHERE prod_emp_id=1 AND prod_id=?4", id, qtde, imp, prod);
@@ -27,7 +27,7 @@ public class OrderListTests(ServerFixture server)
     long Servidor() => (long)server.Rows("INSERT INTO ORC_VDA (orc_emp_id,orc_id,orc_cli_emp_id,orc_cli_id,orc_situacao) " +
         "SELECT 1,IFNULL(MAX(orc_id),0)+1,1,4,'P' FROM ORC_VDA WHERE orc_emp_id=1 RETURNING orc_id")[0][0];
 
-    static string Ids(string data, string where) => Local<string>(data, "SELECT group_concat(pedf_id) FROM Pedido WHERE " + where);
+    static string Ids(string data, string where, params object[] a) => Local<string>(data, "SELECT group_concat(pedf_id) FROM Pedido WHERE " + where, a);
 
     // The screen printed after the (first) command given.
     static string Apos(string o, string cmd) => o.Split("\n> ").First(t => t.StartsWith(cmd + "\n"));
@@ -53,13 +53,18 @@ public class OrderListTests(ServerFixture server)
         Assert.Contains("REGISTROS NÃO LOCALIZADOS", AppRun.Last(o));
         o = AppRun.Run(data, server.Prefs("cli_nome=03.Detalhes"), ServerFixture.Entrar.Append("tap Pedidos").ToArray());
         Assert.Contains("· JOSE DA SILVA\nCNPJ: 123.456.789-09", AppRun.Last(o));
+        o = AppRun.Run(data, server.Prefs("cli_nome=02.Fantasia"), ServerFixture.Entrar.Concat(new[] { "tap Pedidos", "tap filter.png", "type edFIND LOJA 682" }).ToArray());
+        Assert.Contains(Tot(1, "250,00"), AppRun.Last(o));   // found by the trade name the rows show
     }
 
     [Fact]
-    public void NovoPedido_ClienteEditor()
+    public void NovoPedido_ClienteEditor_ListaComOPedidoSalvo()
     {
-        var o = Pedidos(server.Carregado(), "tap NOVO", "type edCNPJ MERCADO", "tap MERCADO BOA VISTA LTDA", "tap Novo Pedido", "wait 2");
-        Assert.Contains("=== NOVO PEDIDO", AppRun.Last(o));
+        var o = Pedidos(server.Carregado(), "tap NOVO", "type edCNPJ MERCADO", "tap MERCADO BOA VISTA LTDA", "tap Novo Pedido", "tap Produtos",
+            "tap ARROZ TIPO 1 5KG", "tap INCLUIR", "tap Total", "tap GRAVAR PEDIDO", "answer OK", "back", "back");
+        Assert.Contains("=== Pedidos", AppRun.Last(o));
+        Assert.Contains(Tot(1, "873,00"), AppRun.Last(o));
+        Assert.Contains("MERCADO BOA VISTA LTDA | Orçamento 000001", AppRun.Last(o));
     }
 
     [Fact]
@@ -69,7 +74,7 @@ public class OrderListTests(ServerFixture server)
         var o = Pedidos(data, "tap download.png", "answer SIM", "wait 5", "answer OK", "tap download_refresh.png", "wait 5", "answer OK");
         Assert.Matches(@"Registros (\d+) de \1 PEDIDOS SINCRONIZADOS", o);
         Assert.Matches(@"\n  [1-9]\d* PEDIDOS SINCRONIZADOS !!!", o);
-        Assert.Equal("1", Ids(data, "pedf_id_int='123' AND pedf_flg_int='5'"));   // seed order 1
+        Assert.Equal("1", Ids(data, "pedf_id_int=? AND pedf_flg_int=?", "123", "5"));   // seed order 1
     }
 
     [Fact]
@@ -111,8 +116,8 @@ public class OrderListTests(ServerFixture server)
         Assert.Contains("PEDIDO DE VENDA VINCULADO NÃO FOI ENVIADO", o);
         Assert.Contains("IMPOSTO DO PEDIDO NÃO CALCULADO", o);
         Assert.Contains("2 PEDIDOS ENVIADOS", o);
-        Assert.Equal(2, server.Rows("SELECT 1 FROM ORC_VDA JOIN ORC_VDA_P ON orcp_orc_id=orc_id WHERE orc_emp_id=1 AND orc_nr_ctrl LIKE 'I6TK60_'").Count);
-        Assert.Equal("601,602", Ids(data, "pedf_flg_send='S' AND pedf_pedf_id>0"));
+        Assert.Equal(2, server.Rows("SELECT 1 FROM ORC_VDA JOIN ORC_VDA_P ON orcp_orc_id=orc_id WHERE orc_emp_id=1 AND orc_nr_ctrl LIKE $1", "I6TK60_").Count);
+        Assert.Equal("601,602", Ids(data, "pedf_flg_send=? AND pedf_pedf_id>0", "S"));
     }
 
     [Fact]
@@ -129,7 +134,7 @@ public class OrderListTests(ServerFixture server)
         Assert.Contains("CLIENTE COMERCIAL ESTRELA LTDA ESTÁ INATIVO", o);
         Assert.Contains("ARROZ TIPO 1 5KG\n  ESTOQUE INSUFICIENTE: DISPONÍVEL 40, SOLICITADO 99", o);
         Assert.Contains($"PEDIDO {id} CONFIRMADO", o);
-        Assert.Equal("621", Ids(data, "pedf_situacao='F'"));
+        Assert.Equal("621", Ids(data, "pedf_situacao=?", "F"));
         Assert.True(server.Rows("SELECT * FROM ERP_TOKEN").Count > tk);
     }
 
@@ -143,22 +148,11 @@ public class OrderListTests(ServerFixture server)
         Ped(data, 673, 1, "N", tipo: 2);  // a bonus of the same customer
         var o = Pedidos(data, T(661), "tap Clonar", "answer SIM", "answer OK", T(672), "tap Excluir", "answer OK",
             T(661), "tap Excluir", "answer SIM", "wait 3", "answer OK");
-        Assert.Equal("674", Ids(data, "pedf_flg_send='N' AND pedf_situacao='P' AND pedf_id_pai=661"));
-        Assert.Equal(1, Local<int>(data, "SELECT COUNT(*) FROM PedidoItem WHERE pedi_pedf_id=674"));
+        Assert.Equal("674", Ids(data, "pedf_flg_send=? AND pedf_situacao=? AND pedf_id_pai=?", "N", "P", 661));
+        Assert.Equal(1, Local<int>(data, "SELECT COUNT(*) FROM PedidoItem WHERE pedi_pedf_id=?", 674));
         Assert.Contains("EXCLUSÃO INVÁLIDA. PEDIDO TEM BONIFICAÇÃO VINCULADA", o);
         Assert.Contains($"PEDIDO {id} EXCLUÍDO", o);
-        Assert.Equal("672", Ids(data, "pedf_id IN (661,672)"));
-        Assert.Equal(0, Local<int>(data, "SELECT COUNT(*) FROM PedidoItem WHERE pedi_pedf_id=661"));
-    }
-
-    [Fact]
-    public void PedidoDeCorte()
-    {
-        var o = Run(server.Carregado(), "tap Clientes", "type edCNPJ MERCADO", "tap MERCADO BOA VISTA LTDA", "tap Pedido de Corte", "wait 3",
-            "check 4", "tap GERAR PEDIDO", "answer SIM", "wait 3");
-        Assert.Contains("AGUA MINERAL 500ML | Qtde 24,000 | Preço R$ 18,00\n      #4 [ ]", Apos(o, "check 4"));
-        Assert.Contains("=== NOVO PEDIDO", AppRun.Last(o));
-        var corte = server.Rows("SELECT pedi_prod_id_org||pedi_ind_corte FROM PEDIDO_CORTE ORDER BY rowid DESC LIMIT 3");
-        Assert.Equal("P0001S P0002N P0003S", string.Join(" ", corte.Select(r => r[0]).Order()));
+        Assert.Equal("672", Ids(data, "pedf_id IN (?,?)", 661, 672));
+        Assert.Equal(0, Local<int>(data, "SELECT COUNT(*) FROM PedidoItem WHERE pedi_pedf_id=?", 661));
     }
 }

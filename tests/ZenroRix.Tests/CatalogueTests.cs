@@ -1,4 +1,3 @@
-using Microsoft.Data.Sqlite;
 
 namespace ZenroRix.Tests;
 
@@ -15,18 +14,8 @@ public class CatalogueTests(ServerFixture server)
     double Estoque(string prod) => Convert.ToDouble(server.Rows("SELECT e.est_saldo FROM ESTOQUE e JOIN FILIAL f ON f.fil_emp_id = e.est_emp_id AND f.fil_id_org = e.est_fil_id_org " +
         "JOIN USUARIO u ON f.fil_id = u.FIL_DEFAULT WHERE e.est_emp_id = 1 AND e.est_prod_id_org = $1 AND u.EMAIL = $2", prod, "vendedor@demo.example")[0][0]);
 
-    static List<object[]> Local(string data, string sql, params object[] args)
-    {
-        using var db = new SqliteConnection("Data Source=" + Path.Combine(data, "zenrorix.db3") + ";Pooling=False");
-        db.Open();
-        var cmd = db.CreateCommand();
-        cmd.CommandText = sql;
-        for (var i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("$" + (i + 1), args[i]);
-        using var r = cmd.ExecuteReader();
-        var rows = new List<object[]>();
-        while (r.Read()) { var v = new object[r.FieldCount]; r.GetValues(v); rows.Add(v); }
-        return rows;
-    }
+    static List<object[]> Local(string data, string sql, params object[] args) =>
+        ServerFixture.Query("Data Source=" + Path.Combine(data, "zenrorix.db3") + ";Pooling=False", sql, args);
 
     [Fact]
     public void Produtos_TableLineAndSearch_ShowPrice_TapShowsReferences()

@@ -1,4 +1,3 @@
-using Microsoft.Data.Sqlite;
 
 namespace ZenroRix.Tests;
 
@@ -25,17 +24,7 @@ public class OrderEditorTests(ServerFixture server)
         return AppRun.Run(_data, server.Prefs(), ServerFixture.Entrar.Concat(ini).Concat(cmds.SelectMany(x => x as string[] ?? new[] { (string)x })).ToArray());
     }
 
-    List<object[]> Local(string sql, params object[] args)
-    {
-        using var db = new SqliteConnection($"Data Source={_data}/zenrorix.db3;Pooling=False");
-        db.Open();
-        var cmd = new SqliteCommand(sql, db);
-        for (var i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("$" + (i + 1), args[i]);
-        using var r = cmd.ExecuteReader();
-        var rows = new List<object[]>();
-        while (r.Read()) { var v = new object[r.FieldCount]; r.GetValues(v); rows.Add(v); }
-        return rows;
-    }
+    List<object[]> Local(string sql, params object[] args) => ServerFixture.Query($"Data Source={_data}/zenrorix.db3;Pooling=False", sql, args);
 
     static void InOrder(string outp, params string[] texts)
     {

@@ -77,9 +77,12 @@ public sealed class ServerFixture : IDisposable
     }
 
     /// <summary>Rows of a query run on the server's own database.</summary>
-    public List<object[]> Rows(string sql, params object[] args)
+    public List<object[]> Rows(string sql, params object[] args) => Query("Data Source=" + Db, sql, args);
+
+    /// <summary>Rows of a query with $1, $2… parameters, on the SQLite database of a connection string.</summary>
+    public static List<object[]> Query(string connection, string sql, params object[] args)
     {
-        using var db = new SqliteConnection("Data Source=" + Db);
+        using var db = new SqliteConnection(connection);
         db.Open();
         var cmd = db.CreateCommand();
         cmd.CommandText = sql;

@@ -98,7 +98,7 @@ public class ConsContato : ContentPage
             var select = s as Picker;
             if (select.SelectedIndex == 0)
             {
-                Utils.AddMask(edCLI_FONE_CEL, "(XX) X XXXX.XXXX", "");
+                Utils.AddMask(edCLI_FONE_CEL, "(XX) XXXX.XXXX", "");
                 edCLI_FONE_CEL.Text = "";
             }
             else

@@ -35,12 +35,13 @@ public class CustomerTests(ServerFixture server)
     {
         var d = server.Carregado();
         var o = Run(d, "tap Clientes", "type edCNPJ SOL NASCENTE", "tap PADARIA SOL NASCENTE LTDA", "answer NÃO", "tap PADARIA SOL NASCENTE LTDA", "answer SIM",
-            "type edCLI_CONTATO I4 CONTATO", "pick cli_dia_vis 6.Sexta", "tap ATUALIZAR CONTATO", "answer SIM");
+            "type edCLI_CONTATO I4 CONTATO", "pick cli_dia_vis 6.Sexta", "pick dpFONE_CEL TeleFone Fixo", "type edCLI_FONE_CEL 1932322000", "tap ATUALIZAR CONTATO", "answer SIM");
         Has(After(o, "tap PADARIA SOL NASCENTE LTDA"), "CLIENTE NECESSITA DE ATUALIZAÇÃO CADASTRAL");
         Has(After(o, "answer NÃO"), "(ConsCliente)");
+        Has(After(o, "type edCLI_FONE_CEL 1932322000"), "entry \"(19) 3232.2000\" (Informe TeleFone) (edCLI_FONE_CEL)");
         Has(AppRun.Last(o), "CONTATO DO CLIENTE ATUALIZADO");
-        Assert.Equal(new object[] { "I4 CONTATO", 6L, "N", "(19) 3232.2000", -22.899, -47.07 },
-            Row("SELECT cli_contato, cli_dia_vis, cli_flg_cad, cli_fone_com, cli_lat, cli_lng FROM CLIENTE WHERE cli_emp_id=$1 AND cli_id=$2", 1, 2));
+        Assert.Equal(new object[] { "I4 CONTATO", 6L, "N", "(19) 3232.2000", "(19) 3232.2000", -22.899, -47.07 },
+            Row("SELECT cli_contato, cli_dia_vis, cli_flg_cad, cli_fone_com, cli_fone_cel, cli_lat, cli_lng FROM CLIENTE WHERE cli_emp_id=$1 AND cli_id=$2", 1, 2));
         Assert.Equal("I4 CONTATO|N", Local<string>(d, "SELECT cli_contato||'|'||cli_flg_cad FROM Cliente WHERE cli_id=2"));
     }
 

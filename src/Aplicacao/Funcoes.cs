@@ -903,10 +903,9 @@ namespace ZenroRix.Aplicacao
             try
             {
                 int dia = dDtaRef.Day;
-                // Goes one month forward and then back by the original day count. Example: 15 Mar
-                // gives 15 Apr, minus 15 days gives 31 Mar. For 31 Jan, AddMonths clamps to 28 or
-                // 29 Feb, so the result falls in January.
-                _ret = _ret.AddMonths(1).AddDays(dia * -1);
+                // Goes back to day 1, one month forward, then back one day. Example: 15 Mar gives
+                // 1 Mar, then 1 Apr, then 31 Mar. The time of day is kept.
+                _ret = _ret.AddDays(dia * -1 + 1).AddMonths(1).AddDays(-1);
             }
             catch (System.Exception ex) { }
             return _ret;
@@ -1385,9 +1384,8 @@ namespace ZenroRix.Aplicacao
             {
                 string ext = Path.GetExtension(filename).ToLower();
                 ext = ext.Replace(".", "");
-                // This is a substring test on "png*jpg*jpeg". Any fragment passes, such as "pg",
-                // "g", or an empty extension, because "".Contains always returns true.
-                if ("png*jpg*jpeg".Contains(ext))
+                // The extension must match one of the items in "png*jpg*jpeg" exactly.
+                if ("png*jpg*jpeg".Split('*').Contains(ext))
                 {
                     bRet = true;
                 }

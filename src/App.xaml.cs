@@ -79,7 +79,10 @@ namespace ZenroRix
                 MainPage = new NavigationPage(new MainPage(fingerprint));
                 SyncfusionLicenseProvider.RegisterLicense("YOUR_SYNCFUSION_LICENSE_KEY");
             }
-            catch (Exception) {}
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+            }
         }
     }
 }

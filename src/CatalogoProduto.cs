@@ -110,11 +110,11 @@ public class CatalogoProduto : TabbedPage
 
             try
             {
-            // A missing parameter row makes FirstOrDefault return null and the .sys_valor access
-            // throw. The empty catch then leaves both rules as "".
+            // A missing parameter row makes FirstOrDefault return null, and that rule is then left
+            // as "" while the other rule is still read.
             using(SQLite.SQLiteConnection conexao = new SQLite.SQLiteConnection(App.DatabaseLocation, true)){
-            sREGRA_ESTQ = conexao.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP!.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTQ").sys_valor.Get_Str();
-            sREGRA_TPRC = conexao.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP!.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_TPRC").sys_valor.Get_Str();
+            sREGRA_ESTQ = conexao.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP!.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTQ")?.sys_valor.Get_Str() ?? "";
+            sREGRA_TPRC = conexao.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP!.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_TPRC")?.sys_valor.Get_Str() ?? "";
             }
             }
             catch (Exception)
@@ -703,6 +703,10 @@ await HideKeyboard();
                 Aplicacao.Funcoes.ShowPopup("Sincronizar Produtos", "Aguarde...", true, true);
                 var _list = await _db.Get_Data("produto", "");
                 var _lista = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Produto>>(_list);
+                if (_lista == null)
+                {
+                    throw new Exception("Lista de produtos não recebida.");
+                }
 
                 // Dropping and recreating the table discards local rows that the server no longer
                 // returns. If the download fails before this point, the old table is kept.

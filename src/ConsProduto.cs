@@ -104,11 +104,10 @@ public class ConsProduto : ContentPage
             {
                 using (var conexao = new SQLiteConnection(App.DatabaseLocation, true))
                 {
-                    // Stock and price-table rules are read once per page. If a parameter row is
-                    // missing the access throws, both stay "", and the page still builds with
-                    // stock shown and no price tables offered.
-                    sREGRA_ESTQ = Funcoes.Get_Str(conexao.Table<Parametro>().Where(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTQ").FirstOrDefault().sys_valor);
-                    sREGRA_TPRC = Funcoes.Get_Str(conexao.Table<Parametro>().Where(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_TPRC").FirstOrDefault().sys_valor);
+                    // Stock and price-table rules are read once per page. A missing parameter row
+                    // leaves that rule "" while the other is still read.
+                    sREGRA_ESTQ = Funcoes.Get_Str(conexao.Table<Parametro>().Where(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTQ").FirstOrDefault()?.sys_valor);
+                    sREGRA_TPRC = Funcoes.Get_Str(conexao.Table<Parametro>().Where(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_TPRC").FirstOrDefault()?.sys_valor);
                 }
             }
             catch (Exception ex)
@@ -371,12 +370,12 @@ public class ConsProduto : ContentPage
     }
 
     /// <summary>
-    /// Searches only once the text has at least three characters; shortening it below that leaves
-    /// the previous results on screen.
+    /// Searches once the text has at least three characters, or when it is cleared, so the full
+    /// list can be restored.
     /// </summary>
     void EdFIND_TextChanged(object sender, TextChangedEventArgs e)
     {
-        if (edFIND.Text.Length >= 3)
+        if (edFIND.Text.Length >= 3 || edFIND.Text.Length == 0)
         {
             CONSULTAR();
         }
@@ -614,6 +613,10 @@ public class ConsProduto : ContentPage
                 Funcoes.ShowPopup("Sincronizar Produtos", "Aguarde...", true, true);
 
                 List<Produto> _Produto = JsonConvert.DeserializeObject<List<Produto>>(await _db.Get_Data("produto", ""));
+                if (_Produto == null)
+                {
+                    throw new Exception("Lista de produtos não recebida.");
+                }
                 // Dropping and recreating the table clears products removed on the server; if
                 // deserialization or the download throws first, this line is never reached and the
                 // old table survives.

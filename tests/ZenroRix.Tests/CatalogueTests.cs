@@ -143,4 +143,15 @@ public class CatalogueTests(ServerFixture server)
         Assert.Contains("Detergente", parts[^2]);
         Assert.Contains($"(lstPROD): {Produtos} items", parts[^1]);
     }
+
+    [Fact]
+    public void Catalogo_Sincronizar_ProductCallFails_KeepsProducts()
+    {
+        using var outro = new ServerFixture();
+        outro.Rows("DROP TABLE PRODUTO");
+        var data = server.Carregado();
+        var antes = Local(data, "SELECT COUNT(*) FROM Produto")[0][0];
+        Run(data, outro.Prefs(), "tap Catálogo", "tap Sincronizar");
+        Assert.Equal(antes, Local(data, "SELECT COUNT(*) FROM Produto")[0][0]);
+    }
 }

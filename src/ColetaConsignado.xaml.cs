@@ -107,7 +107,7 @@ public partial class ColetaConsignado : ContentPage
             }
             sbSQL.AppendLine("    And D2_DTVALID IS NOT NULL");
             sbSQL.AppendLine("    ");
-            sbSQL.AppendLine("    UNION ");
+            sbSQL.AppendLine("    UNION ALL ");
             sbSQL.AppendLine("    ");
             sbSQL.AppendLine("    SELECT ");
             sbSQL.AppendLine("         D1_FILIAL          AS FILIAL");
@@ -132,13 +132,14 @@ public partial class ColetaConsignado : ContentPage
             }
             sbSQL.AppendLine("    And D1_DTVALID IS NOT NULL");
             sbSQL.AppendLine(") EST");
-            sbSQL.AppendLine("WHERE EST.QTDE > 0");
+            sbSQL.AppendLine("WHERE EST.QTDE <> 0");
             sbSQL.AppendLine("GROUP BY");
             sbSQL.AppendLine("     FILIAL");
             sbSQL.AppendLine("    ,CLIENTE");
             sbSQL.AppendLine("    ,LOJA");
             sbSQL.AppendLine("    ,PRODUTO");
             sbSQL.AppendLine("    ,LOTE");
+            sbSQL.AppendLine("HAVING SUM(QTDE) > 0");
             sbSQL.AppendLine("");
 
             DataTable dt = await _db.Query(1, sbSQL.ToString());

@@ -126,4 +126,15 @@ public class SalesConsignmentTests(ServerFixture server)
             Assert.Contains($"#2 entry \"{code}\"", Tela(outp, "type edScan " + code));
         Assert.Single(Regex.Matches(AppRun.Last(outp), @"""P\d{4}L\d{7}\\n"));
     }
+
+    [Fact]
+    public void Consignment_FullyReturnedLotIsNotCollected()
+    {
+        using var outro = new ServerFixture();
+        outro.Rows("INSERT INTO SD1060 (D1_FILIAL,D1_DOC,D1_SERIE,D1_FORNECE,D1_LOJA,D1_COD,D1_LOTECTL,D1_DTVALID,D1_QUANT,D1_TES,D1_EMISSAO,D_E_L_E_T_,R_E_C_N_O_) " +
+            "VALUES ('01','000051','1','000001','01','P0004','L2025004','20271231',4,'001','20250101',' ',2)");
+        var outp = AppRun.Run(server.Carregado(), outro.Prefs(), Coleta.Concat(new[] { "type edScan P0004L2025004", "type edScan P0005L2025005" }).ToArray());
+        Assert.Contains("#2 entry \"P0004L2025004\"", Tela(outp, "type edScan P0004L2025004"));
+        Assert.Contains(@"""P0005L2025005\n", Tela(outp, "type edScan P0005L2025005"));
+    }
 }

@@ -109,7 +109,7 @@ public partial class Config : ContentPage
         }
         catch (Exception ex)
         {
-
+            await Funcoes.Mensagem("ERRO AO CRIAR BANCO DE DADOS:\n" + ex.Message, "ATENÇÃO");
         }
     }
 }

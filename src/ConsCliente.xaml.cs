@@ -25,6 +25,9 @@ public partial class ConsCliente : ContentPage
     {
         InitializeComponent();
 
+        sREGRA_ROTA_DEFAULT = _REGRA_ROTA_DEFAULT;
+        sORIGEM = _ORIGEM;
+
         try
         {
 

@@ -445,8 +445,9 @@ public class ConsClienteVis : ContentPage
                 foreach (var r in _result)
                 {
                     var _cliv = conn.Table<ClienteVis>().FirstOrDefault(c => c.cli_emp_id == App.EMP.emp_id && c.cli_guid == r.clij_cli_id);
+                    if (_cliv == null) continue;
                     _cliv.cli_flg_vis = r.clij_tipo;
-                    DB.Update(ref _result);
+                    DB.Update(ref _cliv);
                 }
             }
         }
@@ -704,7 +705,7 @@ public class ConsClienteVis : ContentPage
             string _regra = "";
             using (SQLiteConnection conn = new SQLiteConnection(App.DatabaseLocation))
             {
-                _regra = conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_CLI_SIGN").sys_valor;
+                _regra = conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_CLI_SIGN")?.sys_valor;
             }
 
             // The path is built from the local guid before the upload, because a successful upload
@@ -862,6 +863,7 @@ public class ConsClienteVis : ContentPage
             // The PDF is saved to memory and uploaded from there, named {cli_guid}_signature.pdf.
             document.Save(_stream);
             document.Close(true);
+            File.WriteAllBytes(_file, ((MemoryStream)_stream).ToArray());
 
             // Enviar PDF
             string _hash = App.CLIV.cli_guid + "_signature.pdf";
@@ -889,7 +891,7 @@ public class ConsClienteVis : ContentPage
             await Share.RequestAsync(_arquivo);
 
         }
-        catch (Exception e){ }
+        catch (Exception e){ await Funcoes.Mensagem(e.Message, "ATENÇÃO"); }
 
     }
 }

@@ -355,8 +355,8 @@ public class ConsContato : ContentPage
             StatusService _status = new StatusService();
             _status = await _db.Enviar_Contato(App.CLI);
 
-            // The popup is hidden only when Enviar_Contato returns; if that call throws, the empty
-            // catch skips this line and the popup stays on screen.
+            // The popup is hidden here when Enviar_Contato returns; if that call throws, the catch
+            // below hides it.
             Funcoes.HidePopup();
 
             // Only the exact string "true" counts as success and closes the screen; any other
@@ -373,8 +373,10 @@ public class ConsContato : ContentPage
                 await Funcoes.Mensagem(_status.message, "ATENÇÃO");
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            Funcoes.HidePopup();
+            await Funcoes.Mensagem(ex.Message, "ATENÇÃO");
         }
 
         // _ret is never set to true, so callers always get false and must not use the return value

@@ -551,9 +551,9 @@ public class AcaoCliente : ContentPage
 
         try
         {
-            // Credit types are matched by substring of this string, so "NCC" and "RA" both count
-            // as credit, and so does any type that appears inside it.
-            var _cred = "NCC*RA";
+            // Credit types are matched exactly against this list, so only "NCC" and "RA" count
+            // as credits.
+            string[] _cred = { "NCC", "RA" };
             using (var db = new SQLiteConnection(App.DatabaseLocation))
             {
                 var rows = db.Table<Crec>().ToList();

@@ -301,9 +301,9 @@ public class ConsCrec : ContentPage
     }
     private void EdFIND_TextChanged(object sender, TextChangedEventArgs e)
     {
-        // A query runs only once four or more characters are typed. Deleting text below that
-        // length keeps the last result, so clearing the search does not restore the full list.
-        if (edFIND.Text.Length > 3)
+        // A query runs once four or more characters are typed, when text is deleted from a
+        // longer search, or when the search is cleared, so the full list can be restored.
+        if (edFIND.Text.Length > 3 || edFIND.Text.Length == 0 || (e.OldTextValue?.Length ?? 0) > 3)
         {
             // This call is not awaited, so typing quickly can start overlapping queries.
             CONSULTAR();
@@ -336,10 +336,9 @@ public class ConsCrec : ContentPage
             // Contains below is case-sensitive, so the typed text is uppercased. This only matches
             // names stored in uppercase.
             nome = nome.ToUpper();
-            // Credit types are found by substring search in this one string, so "NCC" and "RA"
-            // both match, and so does any fragment of it such as "CC". A null crec_tipo makes
-            // Contains throw, and the catch below reports it.
-            string _cred = "NCC*RA";
+            // Credit types are matched exactly against this list, so only "NCC" and "RA" count
+            // as credits.
+            string[] _cred = { "NCC", "RA" };
             List<Crec> _lista = DB.GetTable<Crec>().ToList();
 
             // FILTROS

@@ -85,10 +85,9 @@ namespace ZenroRix.Models
 
                 try
                 {
-                    // This is a substring test against "NCC*RA", so "NCC", "RA", "CC" and even an
-                    // empty trimmed type all match. A null type throws and the colour stays
-                    // "Transparent".
-                    if (!"NCC*RA".Contains(crec_tipo.Trim()))
+                    // The trimmed type must match one of the items in "NCC*RA" exactly. A null type
+                    // throws and the colour stays "Transparent".
+                    if (!"NCC*RA".Split('*').Contains(crec_tipo.Trim()))
                     {
                         // DateTime.Parse follows the current culture, so the stored date format
                         // must match the device locale or the row stays Transparent.

@@ -967,6 +967,8 @@ namespace ZenroRix
             }
             catch (Exception ex)
             {
+                Funcoes.HidePopup();
+                await Funcoes.Mensagem(ex.Message, "ATENÇÃO");
             }
         }
 
@@ -976,11 +978,12 @@ namespace ZenroRix
         /// </summary>
         private async Task CARGA_OS()
         {
+            SQLiteConnection conexao = null;
             try
             {
                 // Primeiro Veriifcar se há itens de Venda Pendente de Envip antes de atualizr
 
-                SQLiteConnection conexao = new SQLiteConnection(App.DatabaseLocation);
+                conexao = new SQLiteConnection(App.DatabaseLocation);
 
                 // Counts every local order not flagged "S", for all companies, since no emp_id
                 // filter is applied here.
@@ -998,9 +1001,10 @@ namespace ZenroRix
                 Funcoes.ShowPopup("Carregando Dados ...", "", true);
 
 
-                // From this point local orders and their item tables are wiped before any server
-                // data has arrived; if a later Get_Data or deserialize throws, the catch only
-                // shows a message and the device is left with empty or partly filled tables.
+                // From this point local orders and their item tables are wiped inside one
+                // transaction; if a later Get_Data or deserialize throws, the catch rolls it back
+                // and the previous local data stays on the device.
+                conexao.BeginTransaction();
                 conexao.DropTable<OrdemServ>();
                 conexao.CreateTable<OrdemServ>();
                 conexao.DropTable<OrdemServT>();
@@ -1117,6 +1121,7 @@ namespace ZenroRix
                     await _db.Get_Data("ordemservp", $"empresa={App.EMP.emp_id}&usuario={App.USR.usr_id}&dta_ini={_dta_ini}&dta_fim={_dta_fim}&situacao={_sit}")
                 );
                 conexao.InsertAll(_osp, true);
+                conexao.Commit();
 
                 Funcoes.HidePopup();
                 
@@ -1129,6 +1134,9 @@ namespace ZenroRix
             catch (Exception ex)
             {
                 
+                if (conexao != null && conexao.IsInTransaction)
+                    conexao.Rollback();
+                Funcoes.HidePopup();
                 await Funcoes.Mensagem($"ERRO DE CARGA DE OS. Verifique Conexão !!!", ex.Message);
             }
         }

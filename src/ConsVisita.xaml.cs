@@ -820,8 +820,10 @@ public class ConsVisita : ContentPage
                 await Funcoes.Mensagem($"{_ct} VISITAS ENVIADAS", "ATENÇÃO");
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            Funcoes.HidePopup();
+            await Funcoes.Mensagem(ex.Message, "ATENÇÃO");
         }
     }
 
@@ -954,6 +956,7 @@ public class ConsVisita : ContentPage
         }
         catch (Exception ex)
         {
+            Funcoes.HidePopup();
             await Funcoes.Mensagem("ERRO DE CARGA DE OS. Verifique Conexão !!!", ex.Message);
         }
     }

@@ -59,6 +59,17 @@ public class ServiceOrderTests(ServerFixture server)
     }
 
     [Fact]
+    public void Download_WithTheServerDown_KeepsTheLocalOrders()
+    {
+        var data = Baixado();
+        var o = AppRun.Run(data, new[] { "ZenroRix:UrlBase=http://127.0.0.1:" + AppRun.FreePort() },
+            ServerFixture.Entrar.Concat(A("tap Ordens de Serviço", "tap download.png", "answer SIM", "answer OK")).ToArray());
+        Assert.Contains("ERRO DE CARGA DE OS", AppRun.Last(o));
+        Assert.DoesNotContain("Carregando Dados", AppRun.Last(o));
+        Assert.Equal(1, Local<int>(data, "SELECT COUNT(*) FROM OrdemServ WHERE os_id = 2"));
+    }
+
+    [Fact]
     public void NewOrder_ThroughTheCustomerList_SavesItsTabsAndTotal()
     {
         var data = Baixado();

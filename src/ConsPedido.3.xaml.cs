@@ -27,7 +27,7 @@ public partial class ConsPedido : ContentPage
 
                 if (sREGRA_IMPOSTO == "S")
                 {
-                    if (Funcoes.Get_Number(conexao.Table<PedidoItem>().ToList().Where(i => i.pedi_pedf_emp_id == _pedf.pedf_cli_emp_id && i.pedi_pedf_id == _pedf.pedf_id).ToList().Sum(i => i.pedi_vlr_imposto)) <= 0)
+                    if (Funcoes.Get_Number(conexao.Table<PedidoItem>().ToList().Where(i => i.pedi_pedf_emp_id == _pedf.pedf_emp_id && i.pedi_pedf_id == _pedf.pedf_id).ToList().Sum(i => i.pedi_vlr_imposto)) <= 0)
                     {
                         await Funcoes.Mensagem("*** ENVIO INVÁLIDO ***.\nIMPOSTO DO PEDIDO NÃO CALCULADO !!!", "ATENÇÃO");
                         return;
@@ -75,7 +75,7 @@ public partial class ConsPedido : ContentPage
                     // after a successful upload that returns an id.
                     _pedf_send.pedf_situacao = sREGRA_SITUACAO;
                     List<PedidoItem> _pedi = conexao.Table<PedidoItem>().ToList();
-                    _pedi = _pedi.Where(i => i.pedi_pedf_emp_id == _pedf_send.pedf_cli_emp_id && i.pedi_pedf_id == _pedf_send.pedf_id).ToList();
+                    _pedi = _pedi.Where(i => i.pedi_pedf_emp_id == _pedf_send.pedf_emp_id && i.pedi_pedf_id == _pedf_send.pedf_id).ToList();
                     // Orders with no items are skipped without a message and are not counted.
                     if (_pedi.Count() > 0)
                     {

@@ -110,14 +110,16 @@ public class OrderListTests(ServerFixture server)
         Ped(data, 611, 4, "N", qtde: 0);  // no items
         Ped(data, 612, 4, "N", tipo: 2, vda: "I6TK613");  // bonus of an unsent sale
         Ped(data, 613, 4, "N", imp: 0);  // no taxes
+        Ped(data, 604, 4, "N");
+        Local<int>(data, "UPDATE Pedido SET pedf_cli_emp_id = 2, pedf_cli_id = 1 WHERE pedf_id = 604");  // a customer of company 2
         var o = Pedidos(data, new[] { 611, 612, 613, 601 }.SelectMany(id => new[] { T(id), "tap Enviar", "answer SIM", "wait 5", "answer OK" })
-            .Concat(new[] { "wait 5", "answer OK", "wait 2", "answer OK" }).ToArray());
+            .Concat(new[] { "wait 5", "answer OK", "wait 2", "answer OK", T(604), "tap Enviar", "answer SIM", "wait 5", "answer OK", "wait 2", "answer OK" }).ToArray());
         Assert.Contains("PEDIDO DE VENDA SEM ITENS", o);
         Assert.Contains("PEDIDO DE VENDA VINCULADO NÃO FOI ENVIADO", o);
         Assert.Contains("IMPOSTO DO PEDIDO NÃO CALCULADO", o);
         Assert.Contains("2 PEDIDOS ENVIADOS", o);
-        Assert.Equal(2, server.Rows("SELECT 1 FROM ORC_VDA JOIN ORC_VDA_P ON orcp_orc_id=orc_id WHERE orc_emp_id=1 AND orc_nr_ctrl LIKE $1", "I6TK60_").Count);
-        Assert.Equal("601,602", Ids(data, "pedf_flg_send=? AND pedf_pedf_id>0", "S"));
+        Assert.Equal(3, server.Rows("SELECT 1 FROM ORC_VDA JOIN ORC_VDA_P ON orcp_orc_id=orc_id WHERE orc_emp_id=1 AND orc_nr_ctrl LIKE $1", "I6TK60_").Count);
+        Assert.Equal("601,602,604", Ids(data, "pedf_flg_send=? AND pedf_pedf_id>0", "S"));
     }
 
     [Fact]

@@ -328,9 +328,9 @@ public partial class ConsPedido : ContentPage
                         })
                         .OrderBy(o => o.pedf_cli_nome).ToList())
                     {
-                        // The client is matched by cli_id alone, taking the first client with that
-                        // id.
-                        Cliente? clie = cli.FirstOrDefault(c => c.cli_id == _p.pedf_cli_id);
+                        // The client is matched by company and cli_id, taking the first client
+                        // with that key.
+                        Cliente? clie = cli.FirstOrDefault(c => c.cli_emp_id == _p.pedf_cli_emp_id && c.cli_id == _p.pedf_cli_id);
                         sHtml += "<tr>";
                         sHtml += "    <td>Número</td>";
                         sHtml += "    <td>Cliente</td>";
@@ -341,7 +341,7 @@ public partial class ConsPedido : ContentPage
                         sHtml += "   <td class='bold'>" + _p.pedf_id.ToString("000000") + "</td>";
                         // The client code is zero-padded to eight digits, for example 1234 becomes
                         // 00001234.
-                        sHtml += "   <td class='bold'>" + clie.cli_id.ToString("00000000") + "." + clie.cli_fantasia + "</td>";
+                        sHtml += "   <td class='bold'>" + (clie != null ? clie.cli_id.ToString("00000000") + "." + clie.cli_fantasia : _p.pedf_cli_id.ToString("00000000") + "." + _p.pedf_cli_nome) + "</td>";
                         sHtml += "   <td class='bold right'>" + _p.pedf_opft_descr + "</td>";
                         sHtml += "</tr>";
                         sHtml += "<tr>";
@@ -400,8 +400,9 @@ public partial class ConsPedido : ContentPage
                 await Funcoes.NavigateTo(new WebBrowser("RELÁTÓRIO DIÁRIO DE VENDAS", sHtml, "H"));
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            await Funcoes.Mensagem(ex.Message, "ATENÇÃO");
         }
     }
 

@@ -57,7 +57,7 @@ public partial class ConsPedido : ContentPage
             btEDIT.Clicked += async (s, e) =>
             {
                 _popup.Close();
-                App.CLI = DB.GetTable<Cliente>().Where(c => c.cli_id == _pedf.pedf_cli_id).FirstOrDefault() ?? null;
+                App.CLI = DB.GetTable<Cliente>().Where(c => c.cli_emp_id == _pedf.pedf_cli_emp_id && c.cli_id == _pedf.pedf_cli_id).FirstOrDefault() ?? null;
                 EDITAR_PEDF(_pedf.pedf_id);
             };
 

@@ -108,9 +108,9 @@ public class ConsUserLink : ContentPage
 
             var posicao = (s as ListView).SelectedItem as UserLink;
 
-            // lnk_url must hold an absolute URI, or the Uri constructor throws before the browser
-            // opens.
-            await Launcher.OpenAsync(new Uri(posicao.lnk_url));
+            // A lnk_url that is not an absolute URI does not open the browser.
+            if (!Uri.TryCreate(posicao?.lnk_url, UriKind.Absolute, out var destino) || destino.IsFile) return;
+            await Launcher.OpenAsync(destino);
         };
 
         ScrollView Scroll = new ScrollView();

@@ -271,8 +271,6 @@ public partial class ConsPedido : ContentPage
 
                 List<OrcVdaS> _lista = JsonConvert.DeserializeObject<List<OrcVdaS>>(s);
 
-                conexao.DropTable<ZenroRix.Models.OrcVdaS>();
-                conexao.CreateTable<ZenroRix.Models.OrcVdaS>();
                 DB.InsertAll(ref _lista);
 
                 int _regs = 0;

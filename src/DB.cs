@@ -110,14 +110,18 @@ namespace ZenroRix
                         // Dropping here replaces the whole table with the given list; rows already
                         // on the device but not in the list are lost. An empty list leaves an
                         // empty table and returns false.
-                        conn.DropTable<T>();
-                        conn.CreateTable<T>();
-                        // InsertAll runs in one transaction, so a failure part way leaves nothing
-                        // inserted, and the exception is turned into a false result.
-                        if (conn.InsertAll(_data) != 0)
+                        List<T> rows = _data;
+                        // Drop, create and insert run in one transaction, so a failure part way
+                        // leaves the table as it was, and the exception is turned into a false result.
+                        conn.RunInTransaction(() =>
                         {
-                            result = true;
-                        };
+                            conn.DropTable<T>();
+                            conn.CreateTable<T>();
+                            if (conn.InsertAll(rows) != 0)
+                            {
+                                result = true;
+                            };
+                        });
                     };
                     conn.Close();
                     conn.Dispose();

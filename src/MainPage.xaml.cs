@@ -309,8 +309,6 @@ public partial class MainPage : ContentPage
                         if (__emps_default.Any())
                         {
                             _tenant.EMP = __emps_default.FirstOrDefault();
-                            DB.DropTable<Empresa>();
-                            DB.CreateTable<Empresa>();
                             DB.InsertAll<Empresa>(ref __emps_default);
                         }
                     }

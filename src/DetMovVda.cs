@@ -208,6 +208,7 @@ namespace ZenroRix
                         RowDefinitions =
                         {
                             new RowDefinition(),
+                            new RowDefinition(),
                         },
                         ColumnDefinitions =
                         {

@@ -463,8 +463,10 @@ public partial class EditarPedido : TabbedPage
                         double nVRL_TOT_EMP = nVLR_SIMULADO - nPC_DIF;
 
                         var fteEmpresaCliente = new Grid();
-                        // Only one row is declared, while labels go to rows 0 to 3. The grid adds
-                        // the extra rows automatically as labels are placed in them.
+                        // Four rows are declared, one for each line of labels, rows 0 to 3.
+                        fteEmpresaCliente.RowDefinitions.Add(new RowDefinition());
+                        fteEmpresaCliente.RowDefinitions.Add(new RowDefinition());
+                        fteEmpresaCliente.RowDefinitions.Add(new RowDefinition());
                         fteEmpresaCliente.RowDefinitions.Add(new RowDefinition());
                         fteEmpresaCliente.ColumnDefinitions.Add(new ColumnDefinition());
                         fteEmpresaCliente.ColumnDefinitions.Add(new ColumnDefinition());

@@ -888,6 +888,15 @@ public class EditarClienteVis : TabbedPage
             cli_seq_vis.Text = "";
             cli_contato.Text = "";
             cli_obs.Text = "";
+            cli_rfb_sit.Text = "";
+            cli_rfb_dta_sit.Text = "";
+            cli_rfb_data.Text = "";
+            cli_rfb_nat.Text = "";
+            cli_rfb_cap.Text = "";
+            cli_rfb_porte.Text = "";
+            cli_rfb_qsa.Text = "";
+            cli_rfb_cnae.Text = "";
+            cli_rfb_cnae_sec.Text = "";
         }
         catch (Exception) { }
     }
@@ -957,6 +966,7 @@ public class EditarClienteVis : TabbedPage
             cli_seq_vis.Text = Funcoes.Get_Str(App.CLIV.cli_seq_vis);
             cli_obs.Text = Funcoes.Get_Str(App.CLIV.cli_obs);
             cli_rfb_sit.Text = Funcoes.Get_Str(App.CLIV.cli_rfb_sit);
+            cli_rfb_dta_sit.Text = Funcoes.Get_Str(App.CLIV.cli_rfb_dta_sit);
             cli_rfb_data.Text = Funcoes.Get_Str(App.CLIV.cli_rfb_data);
             cli_rfb_nat.Text = Funcoes.Get_Str(App.CLIV.cli_rfb_nat);
             cli_rfb_cap.Text = Funcoes.Get_Str(App.CLIV.cli_rfb_cap);
@@ -1170,7 +1180,7 @@ public class EditarClienteVis : TabbedPage
                 var sParam = "";
                 using (var conn = new SQLite.SQLiteConnection(App.DatabaseLocation, true))
                 {
-                    sParam = conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_CLI_SIGN").sys_valor;
+                    sParam = conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_CLI_SIGN")?.sys_valor;
                 }
                 // A REGRA_CLI_SIGN value of "2" requires a signature before sending, except for
                 // that one tenant.

@@ -178,19 +178,19 @@ public partial class ConsPedido : ContentPage
         {
             using (SQLiteConnection conn = new SQLiteConnection(App.DatabaseLocation, true))
             {
-                sREGRA_SITUACAO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_SITUACAO").sys_valor);
-                sREGRA_TPRC = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_TPRC").sys_valor);
-                sREGRA_FORMA = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FORMA").sys_valor);
-                sREGRA_CVTO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_CVTO").sys_valor);
-                sREGRA_PRECO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_PRECO").sys_valor);
-                sREGRA_FRAC = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FRAC").sys_valor);
-                sREGRA_ABREV = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ABREV").sys_valor);
-                sREGRA_VIEW_FRETE = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_VIEW_FRETE").sys_valor);
-                sREGRA_BON = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_BON").sys_valor);
-                sREGRA_PGTO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_PGTO").sys_valor);
-                sREGRA_IMPOSTO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_IMPOSTO").sys_valor);
-                sREGRA_ESTOQUE = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTOQUE").sys_valor);
-                sMSG_FISCAL = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "MSG_FISCAL").sys_valor);
+                sREGRA_SITUACAO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_SITUACAO")?.sys_valor);
+                sREGRA_TPRC = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_TPRC")?.sys_valor);
+                sREGRA_FORMA = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FORMA")?.sys_valor);
+                sREGRA_CVTO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_CVTO")?.sys_valor);
+                sREGRA_PRECO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_PRECO")?.sys_valor);
+                sREGRA_FRAC = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FRAC")?.sys_valor);
+                sREGRA_ABREV = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ABREV")?.sys_valor);
+                sREGRA_VIEW_FRETE = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_VIEW_FRETE")?.sys_valor);
+                sREGRA_BON = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_BON")?.sys_valor);
+                sREGRA_PGTO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_PGTO")?.sys_valor);
+                sREGRA_IMPOSTO = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_IMPOSTO")?.sys_valor);
+                sREGRA_ESTOQUE = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTOQUE")?.sys_valor);
+                sMSG_FISCAL = Aplicacao.Funcoes.Get_Str(conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "MSG_FISCAL")?.sys_valor);
             }
         }
         catch (Exception) { }

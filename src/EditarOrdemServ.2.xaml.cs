@@ -248,22 +248,22 @@ public partial class EditarOrdemServ : TabbedPage
         {
             using (SQLiteConnection db = new SQLiteConnection(App.DatabaseLocation, true))
             {
-                // Each rule is read per company from Parametro, keyed by table and field. An empty
-                // lookup throws, and the catch then leaves every later rule unread.
-                sREGRA_VEND = db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_VEND").sys_valor;
-                sREGRA_VLR = db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "SERV" && p.sys_campo == "REGRA_VLR").sys_valor;
-                sREGRA_TIPO = db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "SERV" && p.sys_campo == "REGRA_TIPO").sys_valor;
-                sREGRA_STATUS = db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "SERV" && p.sys_campo == "REGRA_STATUS").sys_valor;
-                sREGRA_FORMA = db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FORMA").sys_valor;
-                sREGRA_GEO_PEDF = db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_GEO_PEDF").sys_valor;
+                // Each rule is read per company from Parametro, keyed by table and field. A missing
+                // row leaves that rule empty.
+                sREGRA_VEND = db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_VEND")?.sys_valor;
+                sREGRA_VLR = db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "SERV" && p.sys_campo == "REGRA_VLR")?.sys_valor;
+                sREGRA_TIPO = db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "SERV" && p.sys_campo == "REGRA_TIPO")?.sys_valor;
+                sREGRA_STATUS = db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "SERV" && p.sys_campo == "REGRA_STATUS")?.sys_valor;
+                sREGRA_FORMA = db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FORMA")?.sys_valor;
+                sREGRA_GEO_PEDF = db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_GEO_PEDF")?.sys_valor;
 
                
               
                 // nOPFT_ID and nTPRC_ID are both read from the TPRC_ID field.
-                nOPFT_ID = Funcoes.Get_Int(db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TPRC_ID").sys_valor);
-                nFPG_ID = Funcoes.Get_Int(db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "FORMA").sys_valor);
-                nCVTO_ID = Funcoes.Get_Int(db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "CVTO_ID").sys_valor);
-                nTPRC_ID = Funcoes.Get_Int(db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TPRC_ID").sys_valor);
+                nOPFT_ID = Funcoes.Get_Int(db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TPRC_ID")?.sys_valor);
+                nFPG_ID = Funcoes.Get_Int(db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "FORMA")?.sys_valor);
+                nCVTO_ID = Funcoes.Get_Int(db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "CVTO_ID")?.sys_valor);
+                nTPRC_ID = Funcoes.Get_Int(db.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TPRC_ID")?.sys_valor);
             }
         }
         catch (Exception ex)

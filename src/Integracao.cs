@@ -1274,7 +1274,7 @@ public class Integracao : ContentPage
             int _send = 0;
             string sREGRA_SITUACAO = "";
             var conexao = new SQLiteConnection(App.DatabaseLocation, true);
-            sREGRA_SITUACAO = conexao.Table<Models.Parametro>().FirstOrDefault(p => p.sys_emp_id == Aplicacao.Funcoes.Get_Int(App.EMP.emp_id) && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_SITUACAO").sys_valor;
+            sREGRA_SITUACAO = conexao.Table<Models.Parametro>().FirstOrDefault(p => p.sys_emp_id == Aplicacao.Funcoes.Get_Int(App.EMP.emp_id) && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_SITUACAO")?.sys_valor;
             var _pedf = conexao.Table<Models.Pedido>().ToList();
             _pedf = _pedf.Where(p => p.pedf_emp_id == Aplicacao.Funcoes.Get_Int(App.EMP.emp_id) && p.pedf_flg_send == "N").ToList();
 

@@ -644,8 +644,9 @@ public partial class EditarOrdemServ : TabbedPage
             }
 
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            await Funcoes.Mensagem(ex.Message, "ATENÇÃO");
         }
     }
 

@@ -655,6 +655,8 @@ namespace ZenroRix
                     // the discount.
                     if (lInjecaoItem) return;
 
+                    if (App.ProdutoApp == null) return;
+
                     double _vlr_frete = ObterFrete(App.ProdutoApp.prod_id, false);
                     double _pedi_preco = Funcoes.Get_Number((s as Entry).Text);
                     double _pedi_preco_tprc = Funcoes.Get_Number(pedi_vlr_tprc.Text);
@@ -694,6 +696,8 @@ namespace ZenroRix
 
                     // Discount edits are ignored while an item is being injected from oRef.
                     if (lInjecaoItem) return;
+
+                    if (App.ProdutoApp == null) return;
 
                     double _vlr_frete = ObterFrete(App.ProdutoApp.prod_id, false);
                     double _pedi_desc = Funcoes.Get_Number((s as Entry).Text);

@@ -119,10 +119,13 @@ public partial class EditarPedido : TabbedPage
 
             ObterCidades(Funcoes.Get_Int(tprc));
 
-            // Needs a payment method already selected, otherwise the terms and freight are not
+            // Needs a payment method already selected, otherwise the terms are not
             // refreshed.
-            int FORMA_ID = (pedf_fpg_id.SelectedItem as FormaPgto).fpg_id;
-            REGRA_FORMA_CVTO(FORMA_ID);
+            if (pedf_fpg_id.SelectedItem != null)
+            {
+                int FORMA_ID = (pedf_fpg_id.SelectedItem as FormaPgto).fpg_id;
+                REGRA_FORMA_CVTO(FORMA_ID);
+            }
             objHASH_ALT.pedf_tprc_id = Funcoes.Get_Int(tprc);
             ObterTipoFrete();
 

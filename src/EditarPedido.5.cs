@@ -61,7 +61,7 @@ namespace ZenroRix
                  pedf_vend_id.IsEnabled = true;
                 fraFrete.IsVisible = false;
                 TabPrazo tpz_padrao = tbTabPrazo.FirstOrDefault(x => x.tprz_flg_def == "S");
-                Funcoes.PosicionaPicker(dpPrazo, Funcoes.Get_Str(tpz_padrao.tprz_descr));
+                Funcoes.PosicionaPicker(dpPrazo, Funcoes.Get_Str(tpz_padrao?.tprz_descr));
                 dpPrazo.IsEnabled = true;
                 // The term frame is shown only when REGRA_PRAZO is "2". The default term
                 // (tprz_flg_def "S") is still positioned either way.
@@ -332,42 +332,41 @@ namespace ZenroRix
         /// </summary>
         void Get_REGRAS()
         {
-            // All reads share one try block. The first one that throws stops the later
-            // assignments, and those fields keep their earlier values.
+            // All reads share one try block. A missing row reads as empty or 0.
             try
             {
                 using (SQLite.SQLiteConnection cnn = new SQLite.SQLiteConnection(App.DatabaseLocation, true))
                 {
-                    sREGRA_VEND = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_VEND").sys_valor);
-                    sREGRA_TPRC = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_TPRC").sys_valor);
-                    sREGRA_FORMA = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FORMA").sys_valor);
-                    sREGRA_PRAZO = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_PRAZO").sys_valor);
-                    sREGRA_BON = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_BON").sys_valor);
-                    sREGRA_VLR_MIN = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_VLR_MIN").sys_valor);
-                    sREGRA_PRECO = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_PRECO").sys_valor);
-                    sREGRA_TRA_CIF = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TRA_CIF").sys_valor);
-                    sREGRA_TRA_FOB = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TRA_FOB").sys_valor);
-                    sREGRA_DESC = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_DESC").sys_valor);
-                    sTABELA_DESC = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TABELA_DESC").sys_valor);
-                    sREGRA_IMPOSTO = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_IMPOSTO").sys_valor);
-                    sREGRA_MARGEM = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_MARGEM").sys_valor);
-                    sREGRA_FRETE = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FRETE").sys_valor);
-                    sREGRA_FRETE_UF = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FRETE_UF").sys_valor);
-                    sREGRA_FRAC = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FRAC").sys_valor);
-                    sREGRA_ABREV = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ABREV").sys_valor);
-                    sREGRA_ESTQ = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTQ").sys_valor);
-                    sREGRA_GEO_PEDF = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_GEO_PEDF").sys_valor);
+                    sREGRA_VEND = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_VEND")?.sys_valor);
+                    sREGRA_TPRC = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_TPRC")?.sys_valor);
+                    sREGRA_FORMA = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FORMA")?.sys_valor);
+                    sREGRA_PRAZO = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_PRAZO")?.sys_valor);
+                    sREGRA_BON = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_BON")?.sys_valor);
+                    sREGRA_VLR_MIN = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_VLR_MIN")?.sys_valor);
+                    sREGRA_PRECO = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_PRECO")?.sys_valor);
+                    sREGRA_TRA_CIF = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TRA_CIF")?.sys_valor);
+                    sREGRA_TRA_FOB = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TRA_FOB")?.sys_valor);
+                    sREGRA_DESC = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_DESC")?.sys_valor);
+                    sTABELA_DESC = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TABELA_DESC")?.sys_valor);
+                    sREGRA_IMPOSTO = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_IMPOSTO")?.sys_valor);
+                    sREGRA_MARGEM = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_MARGEM")?.sys_valor);
+                    sREGRA_FRETE = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FRETE")?.sys_valor);
+                    sREGRA_FRETE_UF = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FRETE_UF")?.sys_valor);
+                    sREGRA_FRAC = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_FRAC")?.sys_valor);
+                    sREGRA_ABREV = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ABREV")?.sys_valor);
+                    sREGRA_ESTQ = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTQ")?.sys_valor);
+                    sREGRA_GEO_PEDF = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_GEO_PEDF")?.sys_valor);
                     // nOPFT_ID and nTPRC_ID are both read from the TPRC_ID parameter.
-                    nOPFT_ID = Funcoes.Get_Int(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TPRC_ID").sys_valor);
-                    nFPG_ID = Funcoes.Get_Int(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "FORMA").sys_valor);
-                    nCVTO_ID = Funcoes.Get_Int(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "CVTO_ID").sys_valor);
-                    nTPRC_ID = Funcoes.Get_Int(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TPRC_ID").sys_valor);
+                    nOPFT_ID = Funcoes.Get_Int(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TPRC_ID")?.sys_valor);
+                    nFPG_ID = Funcoes.Get_Int(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "FORMA")?.sys_valor);
+                    nCVTO_ID = Funcoes.Get_Int(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "CVTO_ID")?.sys_valor);
+                    nTPRC_ID = Funcoes.Get_Int(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "TPRC_ID")?.sys_valor);
                     // These two are parsed with Get_Number, unlike the string and integer rules
                     // around them.
-                    nPC_MIX_QUAL = Funcoes.Get_Number(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "PC_MIX_QUAL").sys_valor);
-                    nPC_ITEM_ENTR = Funcoes.Get_Number(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "PC_ITEM_ENTR").sys_valor);
-                    sREGRA_ESTAT_VDA = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTAT_VDA").sys_valor);
-                    sREGRA_ESTAT_ESTR = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTAT_ESTR").sys_valor);
+                    nPC_MIX_QUAL = Funcoes.Get_Number(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "PC_MIX_QUAL")?.sys_valor);
+                    nPC_ITEM_ENTR = Funcoes.Get_Number(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "PC_ITEM_ENTR")?.sys_valor);
+                    sREGRA_ESTAT_VDA = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTAT_VDA")?.sys_valor);
+                    sREGRA_ESTAT_ESTR = Funcoes.Get_Str(cnn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_ESTAT_ESTR")?.sys_valor);
                 }
             }
 

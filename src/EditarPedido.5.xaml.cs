@@ -456,6 +456,7 @@ public partial class EditarPedido : TabbedPage
         catch (Exception x)
         {
             Console.WriteLine(x);
+            await Funcoes.Mensagem("NÃO FOI POSSÍVEL SALVAR O PEDIDO: " + x.Message, "ATENÇÃO");
         }
         return lSave;
     }

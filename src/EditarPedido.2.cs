@@ -253,6 +253,7 @@ namespace ZenroRix
 
                     var _grd_FMT = new Grid() { HorizontalOptions = LayoutOptions.Fill };
                     _grd_FMT.RowDefinitions.Add(new RowDefinition());
+                    _grd_FMT.RowDefinitions.Add(new RowDefinition());
                     _grd_FMT.ColumnDefinitions.Add(new ColumnDefinition());
                     _grd_FMT.ColumnDefinitions.Add(new ColumnDefinition());
                     _grd_FMT.ColumnDefinitions.Add(new ColumnDefinition());
@@ -427,6 +428,8 @@ namespace ZenroRix
                         {
                             App.ProdutoApp = _dados.Table<Produto>().Where(p => p.prod_emp_id == _pedi.pedi_prod_emp_id && p.prod_id == _pedi.pedi_prod_id).FirstOrDefault();
                         };
+                        if (App.ProdutoApp == null)
+                            return;
 
                         // The item's cut indicator is copied onto the product before
                         // ATUALIZAR_ITEM, so the editor uses the item's value rather than the

@@ -41,6 +41,7 @@ namespace ZenroRix
                 x.Add(x0);
                 var x1 = new Grid { HorizontalOptions = LayoutOptions.Fill };
                 x1.RowDefinitions.Add(new RowDefinition());
+                x1.RowDefinitions.Add(new RowDefinition());
                 x1.ColumnDefinitions.Add(new ColumnDefinition());//0
                 x1.ColumnDefinitions.Add(new ColumnDefinition());//1
                 x1.ColumnDefinitions.Add(new ColumnDefinition());//2
@@ -164,11 +165,13 @@ namespace ZenroRix
                 using (var db = new SQLiteConnection(App.DatabaseLocation))
                 {
                     // FirstOrDefault yields null when the product is no longer in the local
-                    // database, and the next statement then throws inside this async void handler.
+                    // database, and the handler then stops without filling the fields.
                     App.ProdutoApp = db.Table<Produto>().Where(p =>
                     p.prod_emp_id == _pedi.pedi_prod_emp_id &&
                     p.prod_id == _pedi.pedi_prod_id).FirstOrDefault();
                 }
+                if (App.ProdutoApp == null)
+                    return;
 
                 // The cut indicator comes from the order line, overriding the value read from the
                 // product table.

@@ -154,6 +154,7 @@ public partial class EditarPedido : TabbedPage
             sql.AppendLine($"and mvda_prod_id     = {_prod.prod_id}");
             sql.AppendLine($"and cli_cidade       = '{_cli.cli_cidade?.Replace("'", "''")}'");
             sql.AppendLine($"and cli_uf           = '{_cli.cli_uf?.Replace("'", "''")}'");
+            sql.AppendLine("HAVING Count(*) > 0");
                     
             var json = await _db.Get_Query("query", "movvda", "qry=" + sql.ToString());
             

@@ -288,10 +288,13 @@ public partial class EditarPedido : TabbedPage
         _pedf.pedf_usr_id = _pedf_org.pedf_usr_id;
         _pedf.pedf_dta_cad = _pedf_org.pedf_dta_cad;
 
-        _conn.Insert(_pedf);
-
         double _vlr_tot = 0;
         double _peso_tot = 0;
+
+        _conn.BeginTransaction();
+        try
+        {
+        _conn.Insert(_pedf);
 
         foreach (var i in _cbop)
         {
@@ -333,6 +336,13 @@ public partial class EditarPedido : TabbedPage
             _pedi.pedi_vlr_frete = _vlr_frete;
             _pedi.pedi_vlr_frete_kg = _vlr_frete_kg;
             _conn.Insert(_pedi);
+        }
+            _conn.Commit();
+        }
+        catch
+        {
+            _conn.Rollback();
+            throw;
         }
 
         // _dados is the same object as _pedf, so the header inserted above is updated in place.

@@ -184,13 +184,18 @@ public partial class ConsPedido : ContentPage
             using (SQLite.SQLiteConnection conexao = new SQLite.SQLiteConnection(App.DatabaseLocation, true))
             {
                 // A positive pedf_pedf_id triggers a remote delete first; the local rows below are
-                // removed whatever that call returns.
+                // removed when the server answers "true" or "false" (it does not hold the order).
                 if (Funcoes.Get_Int(_pedf.pedf_pedf_id) > 0)
                 {
                     var _s = await _db.Excluir_Pedido(_pedf.pedf_emp_id.ToString(), _pedf.pedf_pedf_id.ToString());
                     if (_s.status == "true")
                     {
                         await Funcoes.Mensagem(_message: _s.message, _title: "ATENÇÃO");
+                    }
+                    else if (_s.status != "false")
+                    {
+                        await Funcoes.Mensagem(_message: _s.message, _title: "ATENÇÃO");
+                        return;
                     }
                 }
                 var _pedf_itens = conexao.Table<PedidoItem>().ToList();

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using System.Text;
 using ZenroRix.Aplicacao;
@@ -499,10 +500,11 @@ public class EditarClienteVis : TabbedPage
                             var ent_campo = new Microsoft.Maui.Controls.DatePicker();
                             ent_campo.AutomationId = regs.fcfg_field;//Campo da Tabela
                             var d2 = OBTER_CUSTOM_VALUE(regs.fcfg_field);
-                            // A stored value that is not a valid date falls back to today, so the
-                            // field is saved with today's date unless the user changes it.
-                            if (Funcoes.IsDate(d2))
-                                ent_campo.Date = DateTime.Parse(d2);
+                            // A stored value is read with the "dd/MM/yyyy" format it is saved in; one
+                            // that is not a valid date falls back to today, so the field is saved
+                            // with today's date unless the user changes it.
+                            if (DateTime.TryParseExact(d2, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime dtValor))
+                                ent_campo.Date = dtValor;
                             else
                                 ent_campo.Date = DateTime.Now;
                             l.Add(ent_campo);

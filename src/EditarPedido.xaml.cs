@@ -6,6 +6,7 @@ using Microsoft.Maui.Graphics;
 using SQLite;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -108,11 +109,11 @@ namespace ZenroRix
                             };
                             string sValor = OBTER_CUSTOM_VALUE(i.fcfg_field);
                             // Stored dates are written as "dd/MM/yyyy" by OBTER_CUSTOM_FIELDS.
-                            // DateTime.Parse reads them with the current culture, so a culture
-                            // with another day/month order reads them differently.
-                            if (Funcoes.IsDate(sValor))
+                            // They are read back with that exact format, so day and month keep
+                            // their places whatever the culture's order.
+                            if (DateTime.TryParseExact(sValor, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime dtValor))
                             {
-                                field.Date = DateTime.Parse(sValor);
+                                field.Date = dtValor;
                             }
                             else
                             {
@@ -361,8 +362,9 @@ namespace ZenroRix
 
         /// <summary>
         /// Deletes the order on the server when it has a server id (pedf_pedf_id &gt; 0), then
-        /// deletes its items and the order itself locally. The local delete runs whatever the
-        /// server answers, and the message is shown only when the status is "true".
+        /// deletes its items and the order itself locally. For such an order the local delete
+        /// runs when the server status is "true" (its message is shown) or "false" (the server
+        /// does not hold the order); on any other answer its message is shown and nothing is deleted.
         /// </summary>
         private async Task EXCLUIR_PEDF()
         {
@@ -376,6 +378,11 @@ namespace ZenroRix
                     if (status.status == "true")
                     {
                         await Funcoes.Mensagem(status.message, "ATENÇÃO");
+                    }
+                    else if (status.status != "false")
+                    {
+                        await Funcoes.Mensagem(status.message, "ATENÇÃO");
+                        return;
                     }
                 }
 

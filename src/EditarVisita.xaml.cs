@@ -106,7 +106,7 @@ public class EditarVisita : TabbedPage
             {
                 if (await Funcoes.Sn("CANCELAR EDIÇÃO", "Confirma o Cancelamento da Visita"))
                 {
-                    if (App.VIS.vis_flg_send == "S" && App.USR.usr_nivel_serv == "3"){ await Navigation.PopAsync(); }
+                    if (App.VIS.vis_flg_send != "S" || App.USR.usr_nivel_serv == "3"){ await Navigation.PopAsync(); }
                     else{ await Funcoes.Mensagem("*** VISITA JÁ INTEGRADA. AÇÃO INVÁLIDA ***", "ATENÇÃO"); }
                 }
             };
@@ -453,6 +453,7 @@ public class EditarVisita : TabbedPage
                 }
                 
                 vis_obs.Text = App.VIS.vis_obs;
+                vis_obs_gestor.Text = App.VIS.vis_obs_gestor;
                 
                 Funcoes.PosicionaPicker(vis_tipo, App.VIS.vis_tipo_descr);
                 Funcoes.PosicionaPicker(vis_status, "-", App.VIS.vis_status);
@@ -460,6 +461,11 @@ public class EditarVisita : TabbedPage
                 ATUALIZAR_PROD();
             }
             else { New_VIS(); }
+
+            CarregarCLI();
+            var _clis = dpCli.ItemsSource as List<Cliente>;
+            var _idx = _clis == null ? -1 : _clis.FindIndex(x => x.cli_id.ToString() == App.VIS.vis_cli_id);
+            dpCli.SelectedIndex = _idx;
 
             // The GPS read runs on every load, for new and existing visits alike. A failure only
             // shows a message and does not block editing.

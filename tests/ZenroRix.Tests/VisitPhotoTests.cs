@@ -117,6 +117,7 @@ public class VisitPhotoTests(ServerFixture server)
         Assert.Contains("\"JOSE DA SILVA\" (lbTIT)", outp.Split("\n> tap OBTER ASSINATURA\n")[1]);
         Assert.Contains("*** VISITA SALVA ***", outp);
         Assert.Equal("4", Local(data, "SELECT vis_cli_id FROM Visita WHERE vis_id = 2").Single());
+        Assert.Equal("OK", Local(data, "SELECT vis_obs_gestor FROM Visita WHERE vis_id = 2").Single());
     }
 
     [Fact]

@@ -243,6 +243,7 @@ public class Integracao : ContentPage
                     if (!await Aplicacao.Funcoes.Sn("INTEGRAÇÃO", "Existem Pedidos não enviados.\nConfirma a Sincronização de Dados?"))
                     {
                         Aplicacao.Funcoes.HidePopup();
+                        App.lSincronizando = false;
                         return;
                     }
                 }
@@ -350,6 +351,7 @@ public class Integracao : ContentPage
         {
             await Aplicacao.Funcoes.Mensagem(ex.Message + "\nVERIFIQUE A RECRIAÇÃO DO BANCO DE DADOS DO APP\nTela inicial, icone CONFIG", "ERRO DE INTEGRAÇÃO.");
             Aplicacao.Funcoes.HidePopup();
+            App.lSincronizando = false;
         }
         #endregion
 

@@ -243,7 +243,8 @@ public partial class MainPage : ContentPage
             Preferences.Default.Set<string>("ZenroRix:TipoLogin", TipoLogin);
             Preferences.Default.Set<string>("ZenroRix:Tenant", edTenant.Text.ToUpper());
             Preferences.Default.Set<string>("ZenroRix:User", edUser.Text);
-            await GuardarSenha(edPass.Text);
+            string __senhaSalva = null;
+            try { __senhaSalva = await SecureStorage.Default.GetAsync("ZenroRix:Pass"); } catch (Exception) { }
 
             Funcoes.ShowPopup("Verificando Credenciais...", "", true);
 
@@ -263,11 +264,15 @@ public partial class MainPage : ContentPage
             };
 
             var __user = DB.GetTable<Usuario>().FirstOrDefault();
-            if (__user == null)
+            if (__user == null
+                || !string.Equals(__user.usr_tenant_id, __auth.TenantId, StringComparison.OrdinalIgnoreCase)
+                || !(string.Equals(__user.usr_email, __auth.Email, StringComparison.OrdinalIgnoreCase) || string.Equals(__user.usr_login, __auth.Email, StringComparison.OrdinalIgnoreCase))
+                || __senhaSalva != __auth.Senha)
             {
                 __user = await _db.Auth(__auth, true);
                 if (__user.authenticated)
                 {
+                    await GuardarSenha(edPass.Text);
                     __user.usr_tipo_login = TipoLogin;
 
                     if (TipoLogin == "CUSTOMER")

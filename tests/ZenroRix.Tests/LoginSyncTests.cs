@@ -56,8 +56,9 @@ public class LoginSyncTests(ServerFixture server)
     {
         var data = server.Carregado();
         var tokens = Conta("SELECT COUNT(*) FROM AUTH_TOKEN");
-        Assert.Contains("(ConsEmpresa)", AppRun.Last(Run(data, A("type edPass outra", "tap LOGIN"))));
+        Assert.Contains("(ConsEmpresa)", AppRun.Last(Run(data, A("type edPass 1234", "tap LOGIN"))));
         Assert.Equal(tokens, Conta("SELECT COUNT(*) FROM AUTH_TOKEN"));
+        Assert.Contains("ACESSO NEGADO", Run(data, A("type edPass outra", "tap LOGIN")));
         Fone(data).Execute("UPDATE Usuario SET expiration = '2020-01-01T00:00:00'");
         Assert.Contains("snackbar: LOGIN EXPIRADO", Run(data, A("show")));
     }

@@ -75,11 +75,11 @@ namespace ZenroRix.Models
         }
 
         /// <summary>
-        /// Subtracts per-unit freight: qty 2, unit 10, freight 1.5 gives 17.
+        /// Excludes per-unit freight: qty 2, unit 10, freight 1.5 gives 20.
         /// </summary>
         public double pedi_vlr_merc
         {
-            get { return pedi_qtde * (pedi_vlr_unit - pedi_vlr_frete); }
+            get { return pedi_qtde * pedi_vlr_unit; }
             set { }
         }
         public double pedi_vlr_unit_frete

@@ -26,9 +26,9 @@ namespace ZenroRix.Models
         }
         public async Task<string> GetSYS_USR(int nFONT_ID = 1, string _usr_login = "")
         {
-            // This default is returned when the login is not found, when the query fails, or when
-            // the exception is swallowed. Callers can't tell a real match from the fallback.
-            string _user = "000403";
+            // An empty string is returned when the login is not found, when the query fails, or when
+            // the exception is swallowed, so callers can tell a real match from the fallback.
+            string _user = string.Empty;
             try
             {
                 // Single quotes are doubled so the login stays inside one SQL string literal. A

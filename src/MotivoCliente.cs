@@ -58,9 +58,10 @@ public class MotivoCliente : ContentPage
             btOK.Clicked += (s, e) => {
 
                 ZenroRix.Models.TabGen oTAB = new ZenroRix.Models.TabGen();
-                // Throws if no reason is selected or the list is empty; the handler has no catch
+                // Does nothing if no reason is selected or the list is empty; the handler has no catch
                 // of its own.
                 oTAB = (TabGen)dpMOTV.SelectedItem;
+                if (oTAB == null) return;
                 int _seq = oTAB.tb_id;
                 string _hist = oTAB.tb_descr;
 

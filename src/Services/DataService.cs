@@ -85,9 +85,12 @@ namespace ZenroRix.Services
                 foreach (DataRow dr in dt.Rows)
                     nRET = Funcoes.Get_Int(dr["Ultimo"]);
 
+                if (dt.Rows.Count == 0)
+                    throw new InvalidOperationException("Não foi possível obter a sequência de " + s_TABLE);
+
                 dt.Dispose();
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
 
             nRET += 1;
 
@@ -781,6 +784,8 @@ namespace ZenroRix.Services
             {
                 using (HttpClient _client = GetHttp())
                 {
+                    _client.DefaultRequestHeaders.Remove("Authorization");
+                    _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(token_type, token);
                     var _content = new StringContent(JsonConvert.SerializeObject(_pedi), Encoding.UTF8, "application/json");
 
                     HttpResponseMessage _response = await _client.PostAsync(endpoint, _content);

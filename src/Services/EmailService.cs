@@ -56,7 +56,7 @@ namespace ZenroRix.Services
                 // even when To is empty.
                 To += ";arquivo@empresa.example";
 
-                MimeMessage mimeMessage = new MimeMessage();
+                using MimeMessage mimeMessage = new MimeMessage();
                 mimeMessage.From.Add(new MailboxAddress(_tenant.EMP.emp_nome.ToUpper(), smtp_user));
 
                 // Empty entries, such as from a trailing or doubled semicolon, are skipped. Each

@@ -771,7 +771,7 @@ public class ConsClienteVis : ContentPage
                 _text = conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PCRM" && p.sys_campo == "PCRM_REGRA_AUTH_CAD").sys_valor;
 
                 // The logo is stored in the first Empresa row as Base64.
-                _BLOB = Convert.FromBase64String(conn.Table<Empresa>().FirstOrDefault().emp_imagem);
+                _BLOB = Convert.FromBase64String(conn.Table<Empresa>().FirstOrDefault()?.emp_imagem ?? "");
             }
 
             //PDF INIT

@@ -27,7 +27,8 @@ namespace ZenroRix;
                 _cli = Conn.Table<ZenroRix.Models.Cliente>().FirstOrDefault(c => c.cli_emp_id == _pedf.pedf_cli_emp_id && c.cli_id == _pedf.pedf_cli_id);
                 _clif = Conn.Table<ZenroRix.Models.Cliente>().FirstOrDefault(c => c.cli_emp_id == _pedf.pedf_cli_emp_id && c.cli_id == _pedf.pedf_cli_ref_id);
                 //LOGO DA EMPRESA
-                logo = Convert.FromBase64String(Conn.Table<Empresa>().FirstOrDefault().emp_imagem);
+                string _logo = Conn.Table<Empresa>().FirstOrDefault()?.emp_imagem;
+                logo = string.IsNullOrEmpty(_logo) ? new byte[0] : Convert.FromBase64String(_logo);
             }
 
             var tempPath = Path.Combine(Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory, _name);
@@ -54,8 +55,11 @@ namespace ZenroRix;
             ms.Write(logo, 0, logo.Length);
             try
             {
-                Syncfusion.Pdf.Graphics.PdfBitmap image = new Syncfusion.Pdf.Graphics.PdfBitmap(ms);
-                _grap.DrawImage(image, 0, 0, 100, 55);
+                if (logo.Length > 0)
+                {
+                    Syncfusion.Pdf.Graphics.PdfBitmap image = new Syncfusion.Pdf.Graphics.PdfBitmap(ms);
+                    _grap.DrawImage(image, 0, 0, 100, 55);
+                }
             }
             catch (Syncfusion.Pdf.PdfException) { }
             Syncfusion.Pdf.Graphics.PdfStringFormat _ali = new Syncfusion.Pdf.Graphics.PdfStringFormat() { Alignment = Syncfusion.Pdf.Graphics.PdfTextAlignment.Left };
@@ -192,7 +196,18 @@ namespace ZenroRix;
 
             if (_TotDespAdi > 0) _TotVlr += _TotFrete;
 
-            _linha += 20;
+            void Avancar(int _inc, int _alt)
+            {
+                _linha += _inc;
+                if (_linha + _alt > _page.GetClientSize().Height)
+                {
+                    _page = _doc.Pages.Add();
+                    _grap = _page.Graphics;
+                    _linha = 0;
+                }
+            }
+
+            Avancar(20, 40);
             _grap.DrawString("Frete", _fnt, Syncfusion.Pdf.Graphics.PdfBrushes.Black, new Syncfusion.Drawing.PointF(0, _linha));
             _grap.DrawString("Peso", _fnt, Syncfusion.Pdf.Graphics.PdfBrushes.Black, new Syncfusion.Drawing.PointF(100, _linha), _alic);
             _grap.DrawString("Volumes", _fnt, Syncfusion.Pdf.Graphics.PdfBrushes.Black, new Syncfusion.Drawing.PointF(170, _linha), _alic);
@@ -220,44 +235,44 @@ namespace ZenroRix;
             _grap.DrawString($"{_TotSubs:#0.00}", _fntb, Syncfusion.Pdf.Graphics.PdfBrushes.Black, new Syncfusion.Drawing.PointF(410, _linha), _alic);
             _grap.DrawString($"{_TotSuframa:#0.00}", _fntb, Syncfusion.Pdf.Graphics.PdfBrushes.Black, new Syncfusion.Drawing.PointF(470, _linha), _alic);
             _grap.DrawString($"{_TotVlr:#0.00}", _fntb, Syncfusion.Pdf.Graphics.PdfBrushes.Black, new Syncfusion.Drawing.PointF(540, _linha), _alid);
-            _linha += 15;
+            Avancar(15, 15);
 
             _grap.DrawString("Transportadora: " + _pedf.pedf_tra_descr, _fntb, Syncfusion.Pdf.Graphics.PdfBrushes.Black, new Syncfusion.Drawing.PointF(0, _linha));
             if (_pedf.pedf_flg_retira == "S")
             {
-                _linha += 15;
+                Avancar(15, 15);
                 _grap.DrawString("CLIENTE RETIRA MERCADORIA", _fontb, Syncfusion.Pdf.Graphics.PdfBrushes.Red, new Syncfusion.Drawing.PointF(0, _linha));
             }
-            _linha += 15;
+            Avancar(15, 0);
             _grap.DrawLine(new Syncfusion.Pdf.Graphics.PdfPen(_brushTextColor), new Syncfusion.Drawing.PointF(0, _linha), new Syncfusion.Drawing.PointF(585, _linha));
             if (!string.IsNullOrEmpty(_pedf.pedf_obs))
             {
-                _linha += 15;
+                Avancar(15, 15);
                 _grap.DrawString("Obs : " + _pedf.pedf_obs, _fntb, Syncfusion.Pdf.Graphics.PdfBrushes.Black, new Syncfusion.Drawing.PointF(0, _linha));
             }
             if (!string.IsNullOrEmpty(_pedf.pedf_obs_nf))
             {
-                _linha += 15;
+                Avancar(15, 15);
                 _grap.DrawString("Obs NF : " + _pedf.pedf_obs_nf, _fntb, Syncfusion.Pdf.Graphics.PdfBrushes.Black, new Syncfusion.Drawing.PointF(0, _linha));
             }
             if (!string.IsNullOrEmpty(_pedf.pedf_oc_id))
             {
-                _linha += 15;
+                Avancar(15, 15);
                 _grap.DrawString("Ordem de Compra : " + _pedf.pedf_oc_id, _fntb, Syncfusion.Pdf.Graphics.PdfBrushes.Black, new Syncfusion.Drawing.PointF(0, _linha));
             }
             if (Funcoes.Get_Str(_pedf.pedf_flg_fis) == "N" && Funcoes.Get_Int(_pedf.pedf_id_int) == 0 && !Funcoes.Vazio(sMSG_FISCAL))
             {
-                _linha += 15;
+                Avancar(15, 15);
                 _grap.DrawString(sMSG_FISCAL + ". ", _fntb, Syncfusion.Pdf.Graphics.PdfBrushes.DarkRed, new Syncfusion.Drawing.PointF(0, _linha));
             }
             if (Funcoes.Get_Int(_cli.cli_situacao) == 2)
             {
-                _linha += 15;
+                Avancar(15, 15);
                 _grap.DrawString("CLIENTE INATIVO", _fntb, Syncfusion.Pdf.Graphics.PdfBrushes.DarkRed, new Syncfusion.Drawing.PointF(0, _linha));
             }
             if (_pedf.pedf_situacao == "P" && "EVMEZA*DORVEVIO".Contains(App.TenantId.ToUpper()))
             {
-                _linha += 15;
+                Avancar(15, 30);
                 _grap.DrawRectangle(Syncfusion.Pdf.Graphics.PdfBrushes.LightYellow, 0, _linha, 585, 30);
                 int _rand = new Random().Next(100000, 999999);
                 string _cod = _rand.ToString();
@@ -269,7 +284,7 @@ namespace ZenroRix;
                 _linha += 15;
             }
 
-            _linha += 15;
+            Avancar(15, 15);
             _grap.DrawString("Data/Hora : " + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), _fntb, Syncfusion.Pdf.Graphics.PdfBrushes.Black, new Syncfusion.Drawing.PointF(0, _linha));
 
             MemoryStream _stream = new MemoryStream();

@@ -19,6 +19,15 @@ namespace Syncfusion.Drawing
         public float X { get; set; }
         public float Y { get; set; }
     }
+
+    /// <summary>A width and height in page units (points).</summary>
+    public struct SizeF
+    {
+        public SizeF(float width, float height) { Width = width; Height = height; }
+
+        public float Width { get; set; }
+        public float Height { get; set; }
+    }
 }
 
 namespace Syncfusion.Pdf.Graphics

@@ -85,10 +85,19 @@ namespace Syncfusion.Pdf
 
     public class PdfPage
     {
+        private readonly XPdfPage _pagina;
+        private readonly float _margem;
+
         internal PdfPage(XPdfPage pagina, float margem)
         {
+            _pagina = pagina;
+            _margem = margem;
             Graphics = new PdfGraphics(pagina, margem);
         }
+
+        /// <summary>The drawing area inside the margins, in points.</summary>
+        public Syncfusion.Drawing.SizeF GetClientSize() =>
+            new Syncfusion.Drawing.SizeF((float)_pagina.Width.Point - 2 * _margem, (float)_pagina.Height.Point - 2 * _margem);
 
         /// <summary>The page's drawing surface. Its origin is the top-left corner inside the margins.</summary>
         public PdfGraphics Graphics { get; }

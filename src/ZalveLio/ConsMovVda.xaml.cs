@@ -359,9 +359,9 @@ namespace ZalveLio
                     lstMVDA.Children.Clear();
                     if (!Funcoes.Vazio(nome) || top > 0 || App.CLI != null)
                     {
-                        consulta = consulta.Take(50).ToList();
+                        var exibir = consulta.Take(50).ToList();
 
-                        foreach (TotalMvda item in consulta)
+                        foreach (TotalMvda item in exibir)
                         {
 
                             var tapGestureRecognizer = new TapGestureRecognizer();

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using System.Text;
 using ZenroRix.Aplicacao;
@@ -499,10 +500,11 @@ public class EditarClienteVis : TabbedPage
                             var ent_campo = new Microsoft.Maui.Controls.DatePicker();
                             ent_campo.AutomationId = regs.fcfg_field;//Campo da Tabela
                             var d2 = OBTER_CUSTOM_VALUE(regs.fcfg_field);
-                            // A stored value that is not a valid date falls back to today, so the
-                            // field is saved with today's date unless the user changes it.
-                            if (Funcoes.IsDate(d2))
-                                ent_campo.Date = DateTime.Parse(d2);
+                            // A stored value is read with the "dd/MM/yyyy" format it is saved in; one
+                            // that is not a valid date falls back to today, so the field is saved
+                            // with today's date unless the user changes it.
+                            if (DateTime.TryParseExact(d2, "dd/MM/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime dtValor))
+                                ent_campo.Date = dtValor;
                             else
                                 ent_campo.Date = DateTime.Now;
                             l.Add(ent_campo);
@@ -888,6 +890,15 @@ public class EditarClienteVis : TabbedPage
             cli_seq_vis.Text = "";
             cli_contato.Text = "";
             cli_obs.Text = "";
+            cli_rfb_sit.Text = "";
+            cli_rfb_dta_sit.Text = "";
+            cli_rfb_data.Text = "";
+            cli_rfb_nat.Text = "";
+            cli_rfb_cap.Text = "";
+            cli_rfb_porte.Text = "";
+            cli_rfb_qsa.Text = "";
+            cli_rfb_cnae.Text = "";
+            cli_rfb_cnae_sec.Text = "";
         }
         catch (Exception) { }
     }
@@ -957,6 +968,7 @@ public class EditarClienteVis : TabbedPage
             cli_seq_vis.Text = Funcoes.Get_Str(App.CLIV.cli_seq_vis);
             cli_obs.Text = Funcoes.Get_Str(App.CLIV.cli_obs);
             cli_rfb_sit.Text = Funcoes.Get_Str(App.CLIV.cli_rfb_sit);
+            cli_rfb_dta_sit.Text = Funcoes.Get_Str(App.CLIV.cli_rfb_dta_sit);
             cli_rfb_data.Text = Funcoes.Get_Str(App.CLIV.cli_rfb_data);
             cli_rfb_nat.Text = Funcoes.Get_Str(App.CLIV.cli_rfb_nat);
             cli_rfb_cap.Text = Funcoes.Get_Str(App.CLIV.cli_rfb_cap);
@@ -1170,7 +1182,7 @@ public class EditarClienteVis : TabbedPage
                 var sParam = "";
                 using (var conn = new SQLite.SQLiteConnection(App.DatabaseLocation, true))
                 {
-                    sParam = conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_CLI_SIGN").sys_valor;
+                    sParam = conn.Table<Parametro>().FirstOrDefault(p => p.sys_emp_id == App.EMP.emp_id && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_CLI_SIGN")?.sys_valor;
                 }
                 // A REGRA_CLI_SIGN value of "2" requires a signature before sending, except for
                 // that one tenant.

@@ -253,6 +253,7 @@ namespace ZenroRix
 
                     var _grd_FMT = new Grid() { HorizontalOptions = LayoutOptions.Fill };
                     _grd_FMT.RowDefinitions.Add(new RowDefinition());
+                    _grd_FMT.RowDefinitions.Add(new RowDefinition());
                     _grd_FMT.ColumnDefinitions.Add(new ColumnDefinition());
                     _grd_FMT.ColumnDefinitions.Add(new ColumnDefinition());
                     _grd_FMT.ColumnDefinitions.Add(new ColumnDefinition());
@@ -427,6 +428,8 @@ namespace ZenroRix
                         {
                             App.ProdutoApp = _dados.Table<Produto>().Where(p => p.prod_emp_id == _pedi.pedi_prod_emp_id && p.prod_id == _pedi.pedi_prod_id).FirstOrDefault();
                         };
+                        if (App.ProdutoApp == null)
+                            return;
 
                         // The item's cut indicator is copied onto the product before
                         // ATUALIZAR_ITEM, so the editor uses the item's value rather than the
@@ -655,6 +658,8 @@ namespace ZenroRix
                     // the discount.
                     if (lInjecaoItem) return;
 
+                    if (App.ProdutoApp == null) return;
+
                     double _vlr_frete = ObterFrete(App.ProdutoApp.prod_id, false);
                     double _pedi_preco = Funcoes.Get_Number((s as Entry).Text);
                     double _pedi_preco_tprc = Funcoes.Get_Number(pedi_vlr_tprc.Text);
@@ -694,6 +699,8 @@ namespace ZenroRix
 
                     // Discount edits are ignored while an item is being injected from oRef.
                     if (lInjecaoItem) return;
+
+                    if (App.ProdutoApp == null) return;
 
                     double _vlr_frete = ObterFrete(App.ProdutoApp.prod_id, false);
                     double _pedi_desc = Funcoes.Get_Number((s as Entry).Text);

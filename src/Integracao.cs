@@ -243,6 +243,7 @@ public class Integracao : ContentPage
                     if (!await Aplicacao.Funcoes.Sn("INTEGRAÇÃO", "Existem Pedidos não enviados.\nConfirma a Sincronização de Dados?"))
                     {
                         Aplicacao.Funcoes.HidePopup();
+                        App.lSincronizando = false;
                         return;
                     }
                 }
@@ -350,6 +351,7 @@ public class Integracao : ContentPage
         {
             await Aplicacao.Funcoes.Mensagem(ex.Message + "\nVERIFIQUE A RECRIAÇÃO DO BANCO DE DADOS DO APP\nTela inicial, icone CONFIG", "ERRO DE INTEGRAÇÃO.");
             Aplicacao.Funcoes.HidePopup();
+            App.lSincronizando = false;
         }
         #endregion
 
@@ -1274,7 +1276,7 @@ public class Integracao : ContentPage
             int _send = 0;
             string sREGRA_SITUACAO = "";
             var conexao = new SQLiteConnection(App.DatabaseLocation, true);
-            sREGRA_SITUACAO = conexao.Table<Models.Parametro>().FirstOrDefault(p => p.sys_emp_id == Aplicacao.Funcoes.Get_Int(App.EMP.emp_id) && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_SITUACAO").sys_valor;
+            sREGRA_SITUACAO = conexao.Table<Models.Parametro>().FirstOrDefault(p => p.sys_emp_id == Aplicacao.Funcoes.Get_Int(App.EMP.emp_id) && p.sys_tabela == "PMOB" && p.sys_campo == "REGRA_SITUACAO")?.sys_valor;
             var _pedf = conexao.Table<Models.Pedido>().ToList();
             _pedf = _pedf.Where(p => p.pedf_emp_id == Aplicacao.Funcoes.Get_Int(App.EMP.emp_id) && p.pedf_flg_send == "N").ToList();
 

@@ -338,27 +338,27 @@ public partial class ConsPedido : ContentPage
         }
     }
 
-    private async void bil(object s, EventArgs e)
+    private async void BtNEWToolbar_Clicked(object s, EventArgs e)
     {
         await NEW_PEDF();
     }
 
-    private void bim(object sender, EventArgs e)
+    private void BtFILTER_Clicked(object sender, EventArgs e)
     {
         fraFIL.IsVisible = !fraFIL.IsVisible;
     }
 
-    private async void bio(object sender, EventArgs e)
+    private async void BtSYNC_Clicked(object sender, EventArgs e)
     {
         await CARGA_PEDF();
     }
 
-    private async void bip(object sender, EventArgs e)
+    private async void BtSTATUS_Clicked(object sender, EventArgs e)
     {
         await CARGA_PEDF_STATUS(true);
     }
 
-    private void biq(object sender, EventArgs e)
+    private void BtMORE_Clicked(object sender, EventArgs e)
     {
         // The selection is cleared so that picking the same option again still raises a selection
         // change.
@@ -367,7 +367,7 @@ public partial class ConsPedido : ContentPage
         dpMore.Focus();
     }
 
-    private void bir(object sender, EventArgs e)
+    private void DpMore_SelectedIndexChanged(object sender, EventArgs e)
     {
         (sender as Picker).IsVisible = false;
         // Option 0 calls MONTAR_RDV(true) and option 1 calls MONTAR_RDV(false). Any other index
@@ -382,18 +382,18 @@ public partial class ConsPedido : ContentPage
         }
     }
 
-    private void bis(object sender, EventArgs e)
+    private void DpEC_SelectedIndexChanged(object sender, EventArgs e)
     {
         // The lInit check keeps the query from running while the page is still being set up.
         if (lInit) CONSULTAR();
     }
 
-    private async void bit(object s, EventArgs e)
+    private async void BtNewPEDF_Clicked(object s, EventArgs e)
     {
         await NEW_PEDF();
     }
 
-    private void biu(object sender, EventArgs e)
+    private void BtAll_Clicked(object sender, EventArgs e)
     {
         ResetButtonFilter();
         btAll.FontAttributes = FontAttributes.Bold;
@@ -406,7 +406,7 @@ public partial class ConsPedido : ContentPage
         CONSULTAR();
     }
 
-    private void biv(object sender, EventArgs e)
+    private void BtPend_Clicked(object sender, EventArgs e)
     {
         ResetButtonFilter();
         btPend.FontAttributes = FontAttributes.Bold;
@@ -417,7 +417,7 @@ public partial class ConsPedido : ContentPage
         CONSULTAR();
     }
 
-    private void biw(object sender, EventArgs e)
+    private void BtEnv_Clicked(object sender, EventArgs e)
     {
         ResetButtonFilter();
         btEnv.FontAttributes = FontAttributes.Bold;
@@ -430,56 +430,56 @@ public partial class ConsPedido : ContentPage
         CONSULTAR();
     }
 
-    private void bix(object sender, EventArgs e)
+    private void BtS1_Clicked(object sender, EventArgs e)
     {
         // The sub-status buttons change only _situacao_int and keep the current main filter.
         _situacao_int = 1;
         CONSULTAR();
     }
 
-    private void biy(object sender, EventArgs e)
+    private void BtS2_Clicked(object sender, EventArgs e)
     {
         _situacao_int = 2;
         CONSULTAR();
     }
 
-    private void biz(object sender, EventArgs e)
+    private void BtS4_Clicked(object sender, EventArgs e)
     {
         _situacao_int = 4;
         CONSULTAR();
     }
 
-    private void bja(object sender, EventArgs e)
+    private void BtS5_Clicked(object sender, EventArgs e)
     {
         _situacao_int = 5;
         CONSULTAR();
     }
 
-    private void bjb(object sender, EventArgs e)
+    private void BtS6_Clicked(object sender, EventArgs e)
     {
         _situacao_int = 6;
         CONSULTAR();
     }
 
-    private void bjc(object sender, EventArgs e)
+    private void BtS7_Clicked(object sender, EventArgs e)
     {
         _situacao_int = 7;
         CONSULTAR();
     }
 
-    private void bjd(object sender, EventArgs e)
+    private void BtS8_Clicked(object sender, EventArgs e)
     {
         _situacao_int = 8;
         CONSULTAR();
     }
 
-    private void bje(object sender, EventArgs e)
+    private void BtS9_Clicked(object sender, EventArgs e)
     {
         _situacao_int = 9;
         CONSULTAR();
     }
 
-    private void bjf(object sender, EventArgs e)
+    private void BtS10_Clicked(object sender, EventArgs e)
     {
         _situacao_int = 10;
         CONSULTAR();

@@ -10,11 +10,11 @@ namespace ZenroRix;
 
 public partial class ConsPedido : ContentPage
 {
-    // The per-order menu's handlers act on the page (bODY), the menu's popup and the order;
+    // The per-order menu's handlers act on the page (_pagina), the menu's popup and the order;
     // MENU_PEDIDO fills these fields when it builds the menu, before any handler can run.
     class MenuPedido
     {
-        internal ConsPedido bODY;
+        internal ConsPedido _pagina;
         internal CommunityToolkit.Maui.Views.Popup _popup;
         internal int _pedf_id;
         internal Pedido _pedf;
@@ -26,7 +26,7 @@ public partial class ConsPedido : ContentPage
             if( await Funcoes.Sn("Atenção!!!","Confirma o Envio do Pedido?") == true)
             {
                 _popup.Close();
-                await bODY.ENVIAR_PEDIDO(_pedf_id);
+                await _pagina.ENVIAR_PEDIDO(_pedf_id);
             }
         }
 
@@ -36,7 +36,7 @@ public partial class ConsPedido : ContentPage
                                               "Confirma o Faturamento do Pedido?") == true)
             {
                 _popup.Close();
-                await bODY.CONFIRMAR_PEDIDO(_pedf_id);
+                await _pagina.CONFIRMAR_PEDIDO(_pedf_id);
             }
         }
         
@@ -224,12 +224,12 @@ public partial class ConsPedido : ContentPage
                 }
                 
                 await Funcoes.Mensagem("PEDIDO CLONADO", "ATENÇÃO");
-                bODY.CONSULTAR();
+                _pagina.CONSULTAR();
             }
         }
         internal async void EXCLUIR_PEDIDO_CLICK(object sender, EventArgs e)
         {
-            if(bODY.VER_PEDF_BONIFICACAO(_pedf))
+            if(_pagina.VER_PEDF_BONIFICACAO(_pedf))
             {
                 await Funcoes.Mensagem("EXCLUSÃO INVÁLIDA. PEDIDO TEM BONIFICAÇÃO VINCULADA !!!", "ATENÇÃO");
                 return;
@@ -238,7 +238,7 @@ public partial class ConsPedido : ContentPage
             if (await Funcoes.Sn("EXCLUIR PEDIDO", "Confirma a Exclusão do Pedido?"))
             {
                 _popup.Close();
-                bODY.EXCLUIR_PEDF(_pedf);
+                _pagina.EXCLUIR_PEDF(_pedf);
             }
         }
         

@@ -51,7 +51,7 @@ public partial class ConsPedido : ContentPage
             // Create the popup
             var _popup = new CommunityToolkit.Maui.Views.Popup();
             _popup.CanBeDismissedByTappingOutsideOfPopup = true;
-            var _menu = new MenuPedido { bODY = this, _popup = _popup, _pedf_id = _pedf_id, _pedf = _pedf };
+            var _menu = new MenuPedido { _pagina = this, _popup = _popup, _pedf_id = _pedf_id, _pedf = _pedf };
 
             var btEDIT = new Button { ImageSource = "edit.png", Text = "Visualizar", Margin = 2 };
             btEDIT.Clicked += async (s, e) =>

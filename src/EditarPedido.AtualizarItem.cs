@@ -41,9 +41,9 @@ public partial class EditarPedido : TabbedPage
                 }
             }
 
-            var font_pc = (dpPrazo.SelectedItem as TabPrazo).tprz_pc_desc;
+            var desc_pc = (dpPrazo.SelectedItem as TabPrazo).tprz_pc_desc;
             var acres_pc = (dpPrazo.SelectedItem as TabPrazo).tprz_pc_acresc;
-            var precoUnit = ObterPreco(prod_tprc_id, prod_id, font_pc, acres_pc);
+            var precoUnit = ObterPreco(prod_tprc_id, prod_id, desc_pc, acres_pc);
             // The pack size wins when it exceeds the quantity; with a factor of 12 and quantity 1,
             // the field shows "12,00".
             if (App.ProdutoApp.prod_fator_cx > qtde)

@@ -354,7 +354,7 @@ public partial class EditarPedido : TabbedPage
         return pRetorno;
     }
 
-    private async void cna(object? s, EventArgs e)
+    private async void BtSALVAR_Clicked(object? s, EventArgs e)
     {
         string _msg_pc = "";
 
@@ -423,7 +423,7 @@ public partial class EditarPedido : TabbedPage
         }
     }
 
-    private async void cnb(object? s, EventArgs e)
+    private async void BtEXCLUIR_Clicked(object? s, EventArgs e)
     {
         if (await Funcoes.Sn("ATENÇÃO !!!", "Confirma a Exclusão do Pedido?"))
         {
@@ -441,13 +441,13 @@ public partial class EditarPedido : TabbedPage
         }
     }
 
-    private void cnc(object s, EventArgs e)
+    private void BtPROD_Clicked(object s, EventArgs e)
     {
         // Switches to the third tab, so this breaks if the tab order changes.
         this.CurrentPage = this.Children[2];
     }
 
-    private async void cnd(object? s, EventArgs e)
+    private async void BtPM_Clicked(object? s, EventArgs e)
     {
         if (App.ProdutoApp == null) { return; }
 
@@ -456,18 +456,18 @@ public partial class EditarPedido : TabbedPage
         await Get_MVDA_PM(App.CLI, App.ProdutoApp);
     }
 
-    private async void cne(object? s, EventArgs e)
+    private async void BtSALVAR_ITEM_Clicked(object? s, EventArgs e)
     {
         await this.SALVAR_ITEM();
     }
 
-    private async void cnf(object? s, EventArgs e)
+    private async void BtEXCLUIR_ITEM_Clicked(object? s, EventArgs e)
     {
         int _pedf_id = App.PEDF.pedf_id;
         await this.EXCLUIR_PEDI(_pedf_id);
     }
 
-    private async void cng(object? s, EventArgs e)
+    private async void BtMVDA_Clicked(object? s, EventArgs e)
     {
         if (App.ProdutoApp == null) { return; }
 
@@ -476,12 +476,12 @@ public partial class EditarPedido : TabbedPage
         await Get_MVDA(App.CLI, App.ProdutoApp);
     }
 
-    private void cnh(object? sender, EventArgs e)
+    private void Pedf_opft_id_SelectedIndexChanged(object? sender, EventArgs e)
     {
         REGRA_OPERACAO();
     }
 
-    private void cni(object? sender, EventArgs e)
+    private void Pedf_cidade_SelectedIndexChanged(object? sender, EventArgs e)
     {
         // The sender is assumed to be a Picker. Any other sender leaves picker null and throws.
         Picker picker = sender as Picker;
@@ -493,7 +493,7 @@ public partial class EditarPedido : TabbedPage
         }
     }
 
-    private void cnj(object? s, EventArgs e)
+    private void EdPROD_DESCR_SearchButtonPressed(object? s, EventArgs e)
     {
         // No price table selected leaves tprc null and throws on tprc_id.
         TabPreco tprc = this.pedf_tprc_id.SelectedItem as TabPreco;
@@ -501,14 +501,14 @@ public partial class EditarPedido : TabbedPage
         Get_PROD(val);
     }
 
-    private void cnk(object? s, EventArgs e)
+    private void DpLin_SelectedIndexChanged(object? s, EventArgs e)
     {
         TabPreco tprc = this.pedf_tprc_id.SelectedItem as TabPreco;
         string val = tprc.tprc_id.ToString();
         Get_PROD(val);
     }
 
-    private void cnl(object s, TextChangedEventArgs e)
+    private void EdPROD_DESCR_TextChanged(object s, TextChangedEventArgs e)
     {
         TabPreco tprc = this.pedf_tprc_id.SelectedItem as TabPreco;
         string val = tprc.tprc_id.ToString();

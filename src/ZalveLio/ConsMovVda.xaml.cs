@@ -525,7 +525,7 @@ namespace ZalveLio
         }
 
 
-        private void aha(object? sender, EventArgs e)
+        private void BtFILTER_Clicked(object? sender, EventArgs e)
         {
             pnFIL.IsVisible = !pnFIL.IsVisible;
         }

@@ -4,7 +4,6 @@ using ZenroRix.Aplicacao;
 using ZenroRix.Models;
 using ZenroRix.Services;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
-using OutPut = Microsoft.Maui.Controls.Label;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -252,7 +251,7 @@ public partial class ColetaConsignado : ContentPage
                         QTDE = 1
                     });
 
-                    slColeta.Children.Add(new OutPut()
+                    slColeta.Children.Add(new Label()
                     {
                         Text = _prod + _lote + "\n" + _descr,
                         HorizontalTextAlignment = TextAlignment.Center
@@ -282,7 +281,7 @@ public partial class ColetaConsignado : ContentPage
                         QTDE = 1
                     });
 
-                    slColeta.Children.Add(new OutPut()
+                    slColeta.Children.Add(new Label()
                     {
                         Text = _prod + _lote + "\n" + _descr,
                         HorizontalTextAlignment = TextAlignment.Center

@@ -83,7 +83,7 @@ namespace ZenroRix
                     // to the first day of the current month. It subtracts (Day - 1) days, so for
                     // example the 17th goes back 16 days to the 1st, while the time of day is
                     // kept. Any other prefix leaves the start date at today.
-                    dtfil =dtfil.AddDays((double)((dtfil.Day-1)* -1));
+                    dtfil =dtfil.AddDays((dtfil.Day-1)* -1);
                 }
 
                 edDTA_INI.Date = dtfil;
@@ -553,7 +553,7 @@ namespace ZenroRix
                         grdTOTAL,
                         new Grid
                         {
-                            HeightRequest = (double)ZenroRix.Aplicacao.Funcoes.ResizeWindow(560),
+                            HeightRequest = ZenroRix.Aplicacao.Funcoes.ResizeWindow(560),
                             Children= { lstPEDF }
                         }
                     }

@@ -36,7 +36,7 @@ public partial class EditarOrdemServ : TabbedPage
             {
                 // This needs a selected OperFat. With none selected the cast result is null, and
                 // the exception is shown as a message by the catch below.
-                if ((((EditarOrdemServ)this).os_opft_id.SelectedItem as OperFat).opft_descr.ToUpper().StartsWith("REMESSA"))
+                if ((this.os_opft_id.SelectedItem as OperFat).opft_descr.ToUpper().StartsWith("REMESSA"))
                 {
                     // Client id 0 marks equipment not yet tied to any client.
                     tb = tb.Where(x => x.eqpt_cli_id == 0).ToList();
@@ -50,7 +50,7 @@ public partial class EditarOrdemServ : TabbedPage
             tb = tb.OrderByDescending(o => o.eqpt_cli_id).ToList();
             tb = tb.OrderBy(o => o.eqpt_descr).ToList();
 
-            ((EditarOrdemServ)this).lstEQPT.ItemsSource = tb.Take(20).ToList();
+            this.lstEQPT.ItemsSource = tb.Take(20).ToList();
         }
         catch (Exception ex)
         {
@@ -80,82 +80,82 @@ public partial class EditarOrdemServ : TabbedPage
             // Ids are shown padded to six digits, e.g. 42 becomes "000042".
             if (App.OS.os_id > 0)
             {
-                ((EditarOrdemServ)this).os_id.Text = App.OS.os_id.ToString("000000");
-                ((EditarOrdemServ)this).os_cli_nome.Text = App.CLI.cli_fantasia;
-                ((EditarOrdemServ)this).os_dta_emis.Date = DateTime.Parse(App.OS.os_dta_emis);
+                this.os_id.Text = App.OS.os_id.ToString("000000");
+                this.os_cli_nome.Text = App.CLI.cli_fantasia;
+                this.os_dta_emis.Date = DateTime.Parse(App.OS.os_dta_emis);
                 // Only users above level "1" see the extra dates. A missing forecast date falls
                 // back to the emission date, and the other dates fall back to today.
                 if (Funcoes.Get_Int(App.USR.usr_nivel_serv) > 1)
                 {
                     if (Funcoes.IsDate(Funcoes.Get_Str(App.OS.os_dta_prev)))
                     {
-                        ((EditarOrdemServ)this).os_dta_prev.Date = DateTime.Parse(App.OS.os_dta_prev);
+                        this.os_dta_prev.Date = DateTime.Parse(App.OS.os_dta_prev);
                     }
                     else
                     {
-                        ((EditarOrdemServ)this).os_dta_prev.Date = DateTime.Parse(App.OS.os_dta_emis);
+                        this.os_dta_prev.Date = DateTime.Parse(App.OS.os_dta_emis);
                     }
 
                     if (Funcoes.IsDate(Funcoes.Get_Str(App.OS.os_dta_aprov)))
                     {
-                        ((EditarOrdemServ)this).os_dta_aprov.Date = DateTime.Parse(App.OS.os_dta_aprov);
+                        this.os_dta_aprov.Date = DateTime.Parse(App.OS.os_dta_aprov);
                     }
                     else
                     {
-                        ((EditarOrdemServ)this).os_dta_aprov.Date = DateTime.Now;
+                        this.os_dta_aprov.Date = DateTime.Now;
                     }
 
                     if (Funcoes.IsDate(Funcoes.Get_Str(App.OS.os_dta_ent)))
                     {
-                        ((EditarOrdemServ)this).os_dta_ent.Date = DateTime.Parse(App.OS.os_dta_ent);
+                        this.os_dta_ent.Date = DateTime.Parse(App.OS.os_dta_ent);
                     }
                     else
                     {
-                        ((EditarOrdemServ)this).os_dta_ent.Date = DateTime.Now;
+                        this.os_dta_ent.Date = DateTime.Now;
                     }
 
                     if (Funcoes.IsDate(Funcoes.Get_Str(App.OS.os_dta_enc)))
                     {
-                        ((EditarOrdemServ)this).os_dta_enc.Date = DateTime.Parse(App.OS.os_dta_enc);
+                        this.os_dta_enc.Date = DateTime.Parse(App.OS.os_dta_enc);
                     }
                     else
                     {
-                        ((EditarOrdemServ)this).os_dta_enc.Date = DateTime.Now;
+                        this.os_dta_enc.Date = DateTime.Now;
                     }
                 }
-                ((EditarOrdemServ)this).os_obs_defeito.Text = App.OS.os_obs_defeito;
-                ((EditarOrdemServ)this).os_obs_diag.Text = App.OS.os_obs_diag;
-                ((EditarOrdemServ)this).os_obs_causa.Text = App.OS.os_obs_causa;
-                ((EditarOrdemServ)this).os_obs_solucao.Text = App.OS.os_obs_solucao;
-                ((EditarOrdemServ)this).os_obs.Text = App.OS.os_obs;
-                ((EditarOrdemServ)this).os_cto_id.Text = App.OS.os_cto_id.ToString();
-                ((EditarOrdemServ)this).os_token.Text = App.OS._token_ret;
-                ((EditarOrdemServ)this).os_os_id.Text = App.OS.os_os_id.ToString("000000");
+                this.os_obs_defeito.Text = App.OS.os_obs_defeito;
+                this.os_obs_diag.Text = App.OS.os_obs_diag;
+                this.os_obs_causa.Text = App.OS.os_obs_causa;
+                this.os_obs_solucao.Text = App.OS.os_obs_solucao;
+                this.os_obs.Text = App.OS.os_obs;
+                this.os_cto_id.Text = App.OS.os_cto_id.ToString();
+                this.os_token.Text = App.OS._token_ret;
+                this.os_os_id.Text = App.OS.os_os_id.ToString("000000");
 
                 // VALORES VINDO DO BANCO DE DADOS                 
-                Funcoes.PosicionaPicker(((EditarOrdemServ)this).os_tipo, App.OS.os_tipo_descr);
+                Funcoes.PosicionaPicker(this.os_tipo, App.OS.os_tipo_descr);
                 // Pickers are positioned by the stored description text, not by id.
-                Funcoes.PosicionaPicker(((EditarOrdemServ)this).os_status, App.OS.os_status_descr);
-                Funcoes.PosicionaPicker(((EditarOrdemServ)this).os_vend_id, App.OS.os_vend_descr);
-                Funcoes.PosicionaPicker(((EditarOrdemServ)this).os_opft_id, App.OS.os_opft_descr);
-                Funcoes.PosicionaPicker(((EditarOrdemServ)this).os_fpg_id, App.OS.os_fpg_descr);
-                Funcoes.PosicionaPicker(((EditarOrdemServ)this).os_cvto_id, App.OS.os_cvto_descr);
+                Funcoes.PosicionaPicker(this.os_status, App.OS.os_status_descr);
+                Funcoes.PosicionaPicker(this.os_vend_id, App.OS.os_vend_descr);
+                Funcoes.PosicionaPicker(this.os_opft_id, App.OS.os_opft_descr);
+                Funcoes.PosicionaPicker(this.os_fpg_id, App.OS.os_fpg_descr);
+                Funcoes.PosicionaPicker(this.os_cvto_id, App.OS.os_cvto_descr);
 
                 // Seller rule: "1" and "2" allow choosing the seller, and "3" locks the picker.
                 // Any other value leaves the picker as it was.
                 if (sREGRA_VEND == "1")
                 {
-                    ((EditarOrdemServ)this).os_vend_id.IsEnabled = true;
+                    this.os_vend_id.IsEnabled = true;
                 }
 
                 if (sREGRA_VEND == "2")
                 {
-                    ((EditarOrdemServ)this).os_vend_id.IsEnabled = true;
+                    this.os_vend_id.IsEnabled = true;
                 }
 
                 if (sREGRA_VEND == "3")
                 {
-                    ((EditarOrdemServ)this).os_vend_id.IsEnabled = false;
+                    this.os_vend_id.IsEnabled = false;
                 }
 
                 // Loads the labour and product items, which also recompute the order total that
@@ -213,13 +213,13 @@ public partial class EditarOrdemServ : TabbedPage
 
             // These null checks must run before the casts below, which would otherwise throw on an
             // empty picker.
-            if (((EditarOrdemServ)this).os_fpg_id.SelectedItem == null)
+            if (this.os_fpg_id.SelectedItem == null)
             {
                 await Funcoes.Mensagem("FORMAS DE PAGAMENTO INDISPONÍVEIS !!!", "ATENÇÃO");
                 return false;
             }
 
-            if (((EditarOrdemServ)this).os_cvto_id.SelectedItem == null)
+            if (this.os_cvto_id.SelectedItem == null)
             {
                 await Funcoes.Mensagem("CONDIÇÕES DE VENCIMENTO INDISPONÍVEIS !!!", "ATENÇÃO");
                 return false;
@@ -238,25 +238,25 @@ public partial class EditarOrdemServ : TabbedPage
 
             // These casts assume every picker has a selection. A null selection throws, the catch
             // shows the message, and the method returns false.
-            string os_tipo = ((OrdemServT)((EditarOrdemServ)this).os_tipo.SelectedItem).ost_id.ToString();
-            string os_status = ((TabGen)((EditarOrdemServ)this).os_status.SelectedItem).tb_id.ToString();
-            string os_vend_id = ((EstrCom)((EditarOrdemServ)this).os_vend_id.SelectedItem).ec_id.ToString();
-            string os_vend_descr = ((EstrCom)((EditarOrdemServ)this).os_vend_id.SelectedItem).ec_descr;
-            string os_opft_id = ((OperFat)((EditarOrdemServ)this).os_opft_id.SelectedItem).opft_id.ToString();
-            string os_opft_tipo_fat = ((OperFat)((EditarOrdemServ)this).os_opft_id.SelectedItem).opft_tipo_fat.ToString();
-            string os_opft_flg_vda = ((OperFat)((EditarOrdemServ)this).os_opft_id.SelectedItem).opft_flg_vda.ToString();
-            string os_opft_descr = ((OperFat)((EditarOrdemServ)this).os_opft_id.SelectedItem).opft_descr;
+            string os_tipo = ((OrdemServT)this.os_tipo.SelectedItem).ost_id.ToString();
+            string os_status = ((TabGen)this.os_status.SelectedItem).tb_id.ToString();
+            string os_vend_id = ((EstrCom)this.os_vend_id.SelectedItem).ec_id.ToString();
+            string os_vend_descr = ((EstrCom)this.os_vend_id.SelectedItem).ec_descr;
+            string os_opft_id = ((OperFat)this.os_opft_id.SelectedItem).opft_id.ToString();
+            string os_opft_tipo_fat = ((OperFat)this.os_opft_id.SelectedItem).opft_tipo_fat.ToString();
+            string os_opft_flg_vda = ((OperFat)this.os_opft_id.SelectedItem).opft_flg_vda.ToString();
+            string os_opft_descr = ((OperFat)this.os_opft_id.SelectedItem).opft_descr;
             string os_nr_ctrl = "";
-            if (((EditarOrdemServ)this).os_nr_ctrl.SelectedItem != null)
+            if (this.os_nr_ctrl.SelectedItem != null)
             {
                 // Keeps the first 8 characters of the chosen control entry. Substring throws if
                 // the text is shorter.
-                os_nr_ctrl = ((EditarOrdemServ)this).os_nr_ctrl.SelectedItem.ToString().Substring(0, 8);
+                os_nr_ctrl = this.os_nr_ctrl.SelectedItem.ToString().Substring(0, 8);
             }
-            string os_forma = ((FormaPgto)((EditarOrdemServ)this).os_fpg_id.SelectedItem).fpg_id.ToString();
-            string os_fpg_descr = ((FormaPgto)((EditarOrdemServ)this).os_fpg_id.SelectedItem).fpg_descr;
-            string os_cvto_id = ((CondVcto)((EditarOrdemServ)this).os_cvto_id.SelectedItem).cvto_id.ToString();
-            string os_cvto_descr = ((CondVcto)((EditarOrdemServ)this).os_cvto_id.SelectedItem).cvto_descr;
+            string os_forma = ((FormaPgto)this.os_fpg_id.SelectedItem).fpg_id.ToString();
+            string os_fpg_descr = ((FormaPgto)this.os_fpg_id.SelectedItem).fpg_descr;
+            string os_cvto_id = ((CondVcto)this.os_cvto_id.SelectedItem).cvto_id.ToString();
+            string os_cvto_descr = ((CondVcto)this.os_cvto_id.SelectedItem).cvto_descr;
 
             // CONTROLE OS EXISTENTE
             int dCODIGO = Funcoes.Get_Int(App.OS.os_id);
@@ -299,9 +299,9 @@ public partial class EditarOrdemServ : TabbedPage
             // The id is assigned before writing, so child rows saved afterwards can reference it.
             App.OS.os_id = dCODIGO;
             App.OS.os_tipo = Funcoes.Get_Int(os_tipo);
-            App.OS.os_tipo_descr = ((OrdemServT)((EditarOrdemServ)this).os_tipo.SelectedItem).ost_descr;
+            App.OS.os_tipo_descr = ((OrdemServT)this.os_tipo.SelectedItem).ost_descr;
             App.OS.os_status = Funcoes.Get_Int(os_status);
-            App.OS.os_status_descr = ((TabGen)((EditarOrdemServ)this).os_status.SelectedItem).tb_descr;
+            App.OS.os_status_descr = ((TabGen)this.os_status.SelectedItem).tb_descr;
             App.OS.os_cli_emp_id = App.EMP.emp_id;
             App.OS.os_cli_id = App.CLI.cli_id;
             App.OS.os_cli_nome = App.CLI.cli_fantasia;
@@ -319,14 +319,14 @@ public partial class EditarOrdemServ : TabbedPage
             App.OS.os_dta_emis = Funcoes.Get_Date(this.os_dta_emis.Date, "dd/MM/yyyy");
             App.OS.os_dta_prev = Funcoes.Get_Date(this.os_dta_prev.Date, "dd/MM/yyyy");
             // Free-text fields are stored without accents.
-            App.OS.os_obs_defeito = Funcoes.RemoverAcentuacao(((EditarOrdemServ)this).os_obs_defeito.Text);
-            App.OS.os_obs_diag = Funcoes.RemoverAcentuacao(((EditarOrdemServ)this).os_obs_diag.Text);
-            App.OS.os_obs_causa = Funcoes.RemoverAcentuacao(((EditarOrdemServ)this).os_obs_causa.Text);
-            App.OS.os_obs_solucao = Funcoes.RemoverAcentuacao(((EditarOrdemServ)this).os_obs_solucao.Text);
-            App.OS.os_obs = Funcoes.RemoverAcentuacao(((EditarOrdemServ)this).os_obs.Text);
-            App.OS.os_os_id = Funcoes.Get_Int(((EditarOrdemServ)this).os_os_id.Text);
+            App.OS.os_obs_defeito = Funcoes.RemoverAcentuacao(this.os_obs_defeito.Text);
+            App.OS.os_obs_diag = Funcoes.RemoverAcentuacao(this.os_obs_diag.Text);
+            App.OS.os_obs_causa = Funcoes.RemoverAcentuacao(this.os_obs_causa.Text);
+            App.OS.os_obs_solucao = Funcoes.RemoverAcentuacao(this.os_obs_solucao.Text);
+            App.OS.os_obs = Funcoes.RemoverAcentuacao(this.os_obs.Text);
+            App.OS.os_os_id = Funcoes.Get_Int(this.os_os_id.Text);
             App.OS.os_nr_ctrl = os_nr_ctrl;
-            App.OS.os_cto_id = Funcoes.Get_Int(((EditarOrdemServ)this).os_cto_id.Text);
+            App.OS.os_cto_id = Funcoes.Get_Int(this.os_cto_id.Text);
             App.OS.os_lat = _lat;
             App.OS.os_lng = _lng;
             App.OS.os_usr_id = Funcoes.Get_Int(App.USR.usr_id);
@@ -422,7 +422,7 @@ public partial class EditarOrdemServ : TabbedPage
 
                 // DISPARA A ATULIZAÇÃO DA OS
                 await ATUALIZAR_EQPT();
-                ((EditarOrdemServ)this).edEQPT_DESCR.Text = "";
+                this.edEQPT_DESCR.Text = "";
             }
 
         }
@@ -449,7 +449,7 @@ public partial class EditarOrdemServ : TabbedPage
             // EXCLUIR
             using (SQLiteConnection conexao = new SQLiteConnection(App.DatabaseLocation, true))
             {
-                foreach (object item in ((EditarOrdemServ)this).lstOSE.ItemsSource)
+                foreach (object item in this.lstOSE.ItemsSource)
                 {
                     OrdemServE obj = item as OrdemServE;
                     // _flag is the row's selection tick.
@@ -486,7 +486,7 @@ public partial class EditarOrdemServ : TabbedPage
 
             using (SQLiteConnection conexao = new SQLiteConnection(App.DatabaseLocation, true))
             {
-                foreach (object item in ((EditarOrdemServ)this).lstOSE.ItemsSource)
+                foreach (object item in this.lstOSE.ItemsSource)
                 {
                     OrdemServE obj = item as OrdemServE;
                     DB.Update<OrdemServE>(ref obj);
@@ -517,7 +517,7 @@ public partial class EditarOrdemServ : TabbedPage
                 List<OrdemServE> tb = conexao.Table<OrdemServE>().ToList();
                 tb = tb.Where(i => i.ose_os_id == App.OS.os_id).ToList();
 
-                ((EditarOrdemServ)this).lstOSE.ItemsSource = tb;
+                this.lstOSE.ItemsSource = tb;
             }
 
         }
@@ -728,7 +728,7 @@ public partial class EditarOrdemServ : TabbedPage
             // EXCLUIR
             using (SQLiteConnection conexao = new SQLiteConnection(App.DatabaseLocation, true))
             {
-                foreach (object item in ((EditarOrdemServ)this).lstOSM.ItemsSource)
+                foreach (object item in this.lstOSM.ItemsSource)
                 {
                     OrdemServM obj = item as OrdemServM;
                     if (obj._flag)
@@ -762,7 +762,7 @@ public partial class EditarOrdemServ : TabbedPage
                 List<OrdemServM> tb = conexao.Table<OrdemServM>().ToList();
                 tb = tb.Where(i => i.osm_os_id == App.OS.os_id).ToList();
 
-                ((EditarOrdemServ)this).lstOSM.ItemsSource = tb;
+                this.lstOSM.ItemsSource = tb;
 
                 // The total is recomputed after each list refresh, so it always reflects the rows
                 // just loaded.

@@ -202,7 +202,7 @@ public partial class EditarPedido : TabbedPage
                 }
                 sql.AppendLine("ORDER BY prod_descr");
                 var TPRODUTO = cn.Query<ZenroRix.Models.Produto>(sql.ToString(), lstParam.ToArray());
-                lstPROD.ItemsSource = (System.Collections.IEnumerable)TPRODUTO;
+                lstPROD.ItemsSource = TPRODUTO;
                 // Clears the selected product, so a product chosen from an earlier result list is
                 // not carried over.
                 App.ProdutoApp = new ZenroRix.Models.Produto();

@@ -167,7 +167,7 @@ public partial class EditarPedido : TabbedPage
     /// </summary>
     private double ObterDesconto(int _prod, double _qtde)
     {
-        double _vlr_unit = (double)Funcoes.Get_Number(pedi_vlr_unit.Text);
+        double _vlr_unit = Funcoes.Get_Number(pedi_vlr_unit.Text);
 
         try
         {

@@ -179,14 +179,14 @@ public class EditarClienteVis : TabbedPage
         };
         cli_cep_c.TextChanged += (s, e) => { Utils.SetCursorToEnd(cli_cep_c); };
 
-        Microsoft.Maui.Controls.Picker _cli_vend_id = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(5, 0) }; cli_vend_id = _cli_vend_id;
-        Microsoft.Maui.Controls.Picker _cli_rot_id = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(5, 0) }; cli_rot_id = _cli_rot_id;
-        Microsoft.Maui.Controls.Picker _cli_seg_id = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(5, 0) }; cli_seg_id = _cli_seg_id;
-        Microsoft.Maui.Controls.Picker _cli_ratv_id = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(5, 0) }; cli_ratv_id = _cli_ratv_id;
+        cli_vend_id = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(5, 0) };
+        cli_rot_id = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(5, 0) };
+        cli_seg_id = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(5, 0) };
+        cli_ratv_id = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(5, 0) };
 
-        Microsoft.Maui.Controls.Picker _cli_freq_vis = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(0, 0) }; cli_freq_vis = _cli_freq_vis;
-        Microsoft.Maui.Controls.Picker _cli_dia_vis = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(0, 0) }; cli_dia_vis = _cli_dia_vis;
-        Microsoft.Maui.Controls.Picker _cli_sem_vis = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(0, 0) }; cli_sem_vis = _cli_sem_vis;
+        cli_freq_vis = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(0, 0) };
+        cli_dia_vis = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(0, 0) };
+        cli_sem_vis = new Microsoft.Maui.Controls.Picker() { IsVisible = true, Margin = new Thickness(0, 0) };
         var g3 = new Microsoft.Maui.Controls.Grid();
         g3.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
         g3.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });

@@ -451,7 +451,6 @@ public partial class EditarPedido : TabbedPage
     {
         if (App.ProdutoApp == null) { return; }
 
-        int _pPROD_ID = App.ProdutoApp.prod_id;
 
         await Get_MVDA_PM(App.CLI, App.ProdutoApp);
     }
@@ -471,7 +470,6 @@ public partial class EditarPedido : TabbedPage
     {
         if (App.ProdutoApp == null) { return; }
 
-        int _pPROD_ID = App.ProdutoApp.prod_id;
 
         await Get_MVDA(App.CLI, App.ProdutoApp);
     }

@@ -1298,7 +1298,6 @@ namespace ZenroRix
 
                     if (_prod != null)
                     {
-                        int _id_prod = _prod.prod_id;
 
                         await Get_MVDA_PM(App.CLI, App.ProdutoApp);
                     }
@@ -1321,7 +1320,6 @@ namespace ZenroRix
 
                     if (_prod != null)
                     {
-                        int _id_prod = _prod.prod_id;
                         await Get_MVDA(App.CLI, App.ProdutoApp);
                     }
                 });

@@ -19,10 +19,14 @@ public class OrderEditorTests(ServerFixture server)
     string Run(string cli, Action prep, params object[] cmds)
     {
         _data = server.Carregado();
+        Hoje(_data);
         prep?.Invoke();
         var ini = new[] { "tap Clientes", "type edCNPJ " + cli, "tap " + (cli == "EMPORIO" ? "JOSE DA SILVA" : "MERCADO BOA VISTA LTDA") };
         return AppRun.Run(_data, server.Prefs(), ServerFixture.Entrar.Concat(ini).Concat(cmds.SelectMany(x => x as string[] ?? new[] { (string)x })).ToArray());
     }
+
+    /// <summary>Every customer is visited on today's weekday, so saving an order asks no off-route reason.</summary>
+    public static void Hoje(string data) => ServerFixture.Query($"Data Source={data}/zenrorix.db3;Pooling=False", "UPDATE Cliente SET cli_dia_vis=$1", (int)DateTime.Now.DayOfWeek + 1);
 
     List<object[]> Local(string sql, params object[] args) => ServerFixture.Query($"Data Source={_data}/zenrorix.db3;Pooling=False", sql, args);
 

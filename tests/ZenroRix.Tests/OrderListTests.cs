@@ -60,7 +60,9 @@ public class OrderListTests(ServerFixture server)
     [Fact]
     public void NovoPedido_ClienteEditor_ListaComOPedidoSalvo()
     {
-        var o = Pedidos(server.Carregado(), "tap NOVO", "type edCNPJ MERCADO", "tap MERCADO BOA VISTA LTDA", "tap Novo Pedido", "tap Produtos",
+        var data = server.Carregado();
+        OrderEditorTests.Hoje(data);
+        var o = Pedidos(data, "tap NOVO", "type edCNPJ MERCADO", "tap MERCADO BOA VISTA LTDA", "tap Novo Pedido", "tap Produtos",
             "tap ARROZ TIPO 1 5KG", "tap INCLUIR", "tap Total", "tap GRAVAR PEDIDO", "answer OK", "back", "back");
         Assert.Contains("=== Pedidos", AppRun.Last(o));
         Assert.Contains(Tot(1, "873,00"), AppRun.Last(o));

@@ -197,6 +197,7 @@ public class AcaoCliente : ContentPage
             sREGRA_SUG_PEDF = Funcoes.Get_Str(Funcoes.Get_Parametro("PMOB","REGRA_SUG_PEDF"));
             sREGRA_MARGEM = Funcoes.Get_Str(Funcoes.Get_Parametro("PMOB", "REGRA_MARGEM"));
             sREGRA_PEDF_INAT = Funcoes.Get_Str(Funcoes.Get_Parametro("PMOB", "REGRA_PEDF_INAT"));
+            sREGRA_PEDF_SUP = Funcoes.Get_Str(Funcoes.Get_Parametro("PMOB", "REGRA_PEDF_SUP"));
         }
         catch (Exception)
         {

@@ -661,9 +661,16 @@ public class ConsClienteVis : ContentPage
             }
 
             //FILTRO VISITAS
-            if (sit == 2)
+            if (sit == 1)
+            {
+                var _hoje = DB.GetTable<ClienteJornada>().Where(j => j.clij_tipo == "S" && j.clij_data == DateTime.Now.ToString("dd/MM/yyyy")).Select(j => j.clij_cli_id).ToList();
+                LISTA = LISTA.Where(x => _hoje.Contains(x.cli_guid)).ToList();
+            } else if (sit == 2)
             {
                 LISTA = LISTA.Where(x => x.cli_flg_vis == "S").ToList();
+            } else if (sit == 3)
+            {
+                LISTA = LISTA.Where(x => x.cli_flg_vis != "S").ToList();
             } else if (sit == 4)
             {
                 LISTA = LISTA.Where(x => x.cli_flg_vis == "C").ToList();

@@ -67,12 +67,17 @@ public class CustomerTests(ServerFixture server)
             db.Execute("UPDATE AppMenu SET appm_ativo='N' WHERE appm_obj='btCONT'");
             db.Execute("UPDATE AppMenu SET appm_visivel='N' WHERE appm_obj='btGPS'");
             db.Execute("INSERT INTO Pedido (pedf_emp_id, pedf_cli_id, pedf_dta_emis) VALUES (1, 4, strftime('%d/%m/%Y', 'now', 'localtime'))");
+            // a supervisor (EC level 2) whose company keeps him to his portfolio: customer 1 is of another seller
+            db.Execute("UPDATE Usuario SET usr_nivel_ec = '2'");
+            db.Execute("UPDATE Cliente SET cli_vend_id = 11 WHERE cli_id = 1");
+            db.Execute("INSERT INTO Parametro (sys_emp_id, sys_tabela, sys_campo, sys_valor) VALUES (1, 'PMOB', 'REGRA_PEDF_SUP', 'N')");
         }
-        var o = Run(d, Cli4, "back", "type edCNPJ ESTRELA", "tap COMERCIAL ESTRELA LTDA");
+        var o = Run(d, Cli4, "back", "type edCNPJ ESTRELA", "tap COMERCIAL ESTRELA LTDA", "back", "type edCNPJ BOA VISTA", "tap MERCADO BOA VISTA LTDA");
         var jose = After(o, "tap JOSE DA SILVA");
         Has(jose, "(btPEDF)\n", "(btNCOM) (disabled)", "(btCONT) (disabled)");
         Assert.DoesNotContain("btGPS", jose);
-        foreach (var b in "btPEDF btPEDF_Corte btPEDF_Esp btNCOM btHIST btFIN btOS".Split()) Has(AppRun.Last(o), $"({b}) (disabled)");
+        foreach (var b in "btPEDF btPEDF_Corte btPEDF_Esp btNCOM btHIST btFIN btOS".Split()) Has(After(o, "tap COMERCIAL ESTRELA LTDA"), $"({b}) (disabled)");
+        Has(AppRun.Last(o), "(btPEDF) (disabled)", "(btOS) (disabled)", "AÇÕES BLOQUEADAS");
     }
 
     [Fact]
@@ -117,6 +122,16 @@ public class CustomerTests(ServerFixture server)
         Assert.DoesNotContain("btCHECK", acao);
         Assert.Equal("I4 RICARDO", Row("SELECT cli_contato FROM CLIENTE_VIS WHERE cli_guid='PRSP0001'")[0]);
         Assert.Equal(1, Local<int>(d, "SELECT COUNT(*) FROM ClienteVis WHERE cli_guid='PRSP0001' AND cli_contato='I4 RICARDO'"));
+    }
+
+    [Fact]
+    public void Prospects_VisitFilters_DayAndNotVisited()
+    {
+        var d = server.Carregado();
+        using (var db = Db(d)) db.Execute("INSERT INTO ClienteJornada (clij_cli_emp_id, clij_cli_id, clij_tipo, clij_data) VALUES (1, 'PRSP0001', 'S', ?)", DateTime.Now.ToString("dd/MM/yyyy"));
+        var o = Run(d, "tap Prospecção", "tap filter.png", "pick dpSit 1.Visitas do Dia", "pick dpSit 3.Não Visitados Mês");
+        Has(After(o, "pick dpSit 1.Visitas do Dia"), "(lstCLI): 1 rows", "CASA DE CARNES TOURO LTDA");
+        Has(After(o, "pick dpSit 3.Não Visitados Mês"), "(lstCLI): 1 rows", "ANTONIO FERREIRA");
     }
 
     [Fact]

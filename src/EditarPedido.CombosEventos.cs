@@ -290,6 +290,7 @@ public partial class EditarPedido : TabbedPage
 
         double _vlr_tot = 0;
         double _peso_tot = 0;
+        double _vol_tot = 0;
 
         _conn.BeginTransaction();
         try
@@ -314,6 +315,7 @@ public partial class EditarPedido : TabbedPage
 
             _vlr_tot += _vlr_liq;
             _peso_tot += _peso;
+            _vol_tot += _qtde;
 
             PedidoItem _pedi = new PedidoItem();
             // The item's company comes from the combo line, while the header uses the source
@@ -349,6 +351,7 @@ public partial class EditarPedido : TabbedPage
         Pedido _dados = _pedf;
         _dados.pedf_vlr_tot = _vlr_tot;
         _dados.pedf_peso_tot = _peso_tot;
+        _dados.pedf_vol_tot = _vol_tot;
         pRetorno = DB.Update(ref _dados);
 
         return pRetorno;

@@ -117,9 +117,9 @@ public class OrderEditorTests(ServerFixture server)
         var o = Run("MERCADO", () => { Frete(); Anterior(); }, Novo, "tap Total", "tap GRAVAR PEDIDO", Ok, "tap Pedido", "pick pedf_opft_id VENDA", Arroz, P, "tap FEIJAO CARIOCA 1KG", Inc,
             "tap ENTREGA", "type Contato JOANA", "pick 1-NORMAL 2-URGENTE", "tap Total", "tap GRAVAR PEDIDO");
         InOrder(o, "PEDIDO ZERADO OU SEM ITENS", "(AcaoCliente)", "PEDIDO SALVO E COMBOS CRIADOS");
-        var p = Local("SELECT pedf_id, pedf_opft_descr, pedf_flg_end, pedf_custom_fields, pedf_nr_ctrl_vda, _token_org, pedf_id_pai FROM Pedido WHERE pedf_id>$1 ORDER BY pedf_id", 1);
+        var p = Local("SELECT pedf_id, pedf_opft_descr, pedf_flg_end, pedf_custom_fields, pedf_nr_ctrl_vda, _token_org, pedf_id_pai, pedf_vol_tot FROM Pedido WHERE pedf_id>$1 ORDER BY pedf_id", 1);
         Assert.Equal(new object[] { "VENDA DE MERCADORIA", "S", "CONTATO_REC:JOANA;TIPO_ENTREGA:2;", "" }, p[0][1..5]); // a sale, linked to no other
-        Assert.Equal(new[] { "BONIFICACAO", p[0][5], p[0][0] }, new[] { p[1][1], p[1][4], p[1][6] }); // linked to the sale
+        Assert.Equal(new[] { "BONIFICACAO", p[0][5], p[0][0], 3.0 }, new[] { p[1][1], p[1][4], p[1][6], p[1][7] }); // linked to the sale, its own volume
         Assert.Equal(new object[] { 2L, 3.0, 18.0, 0.96 }, // min(6/2, 10/2) at 18,00, freight 6,4 kg x 0,15 apart
             Local("SELECT pedi_prod_id, pedi_qtde, round(pedi_vlr_unit,2), round(pedi_vlr_frete,2) FROM PedidoItem WHERE pedi_pedf_id=$1", p[1][0])[0]);
         Assert.Equal("S", Local("SELECT cli_flg_pos FROM Cliente WHERE cli_id=$1", 1)[0][0]);

@@ -345,10 +345,14 @@ public partial class ColetaConsignado : ContentPage
 
                 string result = await EmailService.SendEmail("coleta@empresa.example", "COLETA CONSIGNADO", body, "");
                 await Funcoes.Mensagem(result, "ATENÇÃO");
+                if (result != "OK EMAIL ENVIADO COM SUCESSO")
+                    return;
             }
+            else
+                return;
 
-            // The list is cleared and the page closed whatever option was chosen. This includes
-            // choices that send nothing and a dismissed prompt.
+            // The list is cleared and the page closed only once the e-mail went out; the other
+            // choices send nothing and keep the collection.
             lstProd.Clear();
             slColeta.Children.Clear();
             edScan.Text = "";

@@ -99,7 +99,8 @@ public class SalesConsignmentTests(ServerFixture server)
     {
         var outp = Run(server.Carregado(), Coleta.Concat(new[] {
             "type edScan P0001L2025001", "type edScan P0099L2025099", "type edScan P0002L2025", "tap Limpar COLETA",
-            "type edScan P0002L2025002", "tap FINALIZAR COLETA", "answer 1-Email", "answer OK" }).ToArray());
+            "type edScan P0002L2025002", "tap FINALIZAR COLETA", "answer 2-Api", "tap FINALIZAR COLETA", "answer 1-Email", "answer OK" }).ToArray());
+        Assert.Contains(@"""P0002L2025002\nAGUA MINERAL 500ML""", Tela(outp, "answer 2-Api")); // nothing sent: the collection stays
         Assert.Contains("\"PRODUTO OK\" (lbPROD)", Tela(outp, "type edScan P0001L2025001"));
         Assert.Contains(@"""P0001L2025001\nREFRIGERANTE COLA 2L""", Tela(outp, "type edScan P0001L2025001"));
         Assert.Contains("\"NÃO LOCALIZADO BASE BRILERA\" (lbPROD)", Tela(outp, "type edScan P0099L2025099"));

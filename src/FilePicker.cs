@@ -224,8 +224,6 @@ public class FilePicker : ContentPage
 
 
                         var x = new FileStorage();
-                        // Only "cli" and "cliv" set the link fields; an "os" upload is stored
-                        // without a link type or id, so the album filter below never shows it.
                         if (_file_origem == "cli")
                         {
                             x.fsto_lnk_tipo = "cli";
@@ -241,6 +239,13 @@ public class FilePicker : ContentPage
                             x.fsto_lnk_id = App.CLIV.cli_guid;
                         }
 
+                        if (_file_origem == "os")
+                        {
+                            x.fsto_lnk_tipo = "os";
+                            x.fsto_hash = App.OS.os_os_id.ToString();
+                            x.fsto_lnk_id = App.OS.os_os_id.ToString();
+                        }
+
                         x.fsto_arq = _file_name;
                         // The description keeps the value sent to the service, so for "cliv" it
                         // includes the timestamp while the link id is the bare guid.
@@ -248,6 +253,8 @@ public class FilePicker : ContentPage
                          
                         DB.Insert(ref x);
                     }
+                    else
+                        await Aplicacao.Funcoes.Mensagem(status.message, "ATENÇÃO");
 
                 }
 
@@ -258,7 +265,11 @@ public class FilePicker : ContentPage
             file = null;
 
         }
-        catch (Exception f) { }
+        catch (Exception f)
+        {
+            Aplicacao.Funcoes.HidePopup();
+            await Aplicacao.Funcoes.Mensagem(f.Message, "ATENÇÃO");
+        }
 
         CARREGAR_ALBUM();
     }
@@ -288,6 +299,11 @@ public class FilePicker : ContentPage
                 {
                     dados = dados.Where(x => x.fsto_lnk_tipo == "cliv" && x.fsto_lnk_id == App.CLIV.cli_guid).ToList();
 
+                }
+
+                if (_file_origem == "os")
+                {
+                    dados = dados.Where(x => x.fsto_lnk_tipo == "os" && x.fsto_lnk_id == App.OS.os_os_id.ToString()).ToList();
                 }
 
 

@@ -170,6 +170,8 @@ public class VisitPhotoTests(ServerFixture server)
         var f = server.Rows("SELECT arq_caminho, arq_tipo, arq_hash FROM ARQUIVO WHERE arq_origem = 'CLI' AND arq_descr = 'Anexos i5anexo.pdf'").Last();
         Assert.Equal(new object[] { "pdf", "1" }, f[1..]);
         Assert.Equal(bytes, File.ReadAllBytes(Files((string)f[0])));
+        var off = AppRun.Run(Pick("i5.pdf", bytes), new[] { "ZenroRix:UrlBase=http://127.0.0.1:" + AppRun.FreePort() }, [.. Cliente, "tap Anexos", "tap ENVIAR DOCUMENTOS", "answer SIM"]);
+        Assert.Contains("SISTEMA EM MANUTENÇÃO", AppRun.Last(off)); // the server is unreachable: the failure is shown
     }
 
     [Fact]

@@ -859,10 +859,9 @@ await HideKeyboard();
                 Aplicacao.Funcoes.HidePopup();
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            
-            
+            _ret = ex.Message;
         }
 
         Aplicacao.Funcoes.HidePopup();
@@ -872,8 +871,8 @@ await HideKeyboard();
 
     /// <summary>
     /// Sends the stock request and writes each returned balance onto the matching local product. It
-    /// returns "" on success, when offline, or on an exception, and returns the message when the
-    /// server sends no rows or the call fails.
+    /// returns "" on success or when offline, and returns the message when the server sends no rows,
+    /// the call fails or an exception is thrown.
     /// </summary>
     private async Task<string> GET_ESTOQUE_PROD(List<ProdutoEstoque> _prod_estq)
     {
@@ -907,10 +906,9 @@ await HideKeyboard();
                 Aplicacao.Funcoes.HidePopup();
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            
-            
+            _ret = ex.Message;
         }
 
         return _ret;

@@ -667,7 +667,7 @@ public class ConsProduto : ContentPage
     /// Fetches current stock and writes it into local products, with an auth mode read from
     /// PMOB/REGRA_AUTH_ESTOQUE ("1" none, "2" basic, "3" bearer). Returns an empty string on
     /// success or when offline, and a user-facing message otherwise; exceptions are logged and
-    /// yield whatever message was set before the throw.
+    /// yield their message.
     /// </summary>
     private async Task<String> GET_ESTOQUE_PROD_TOTVS(List<ProdutoEstoque> _prod_estq)
     {
@@ -743,6 +743,7 @@ public class ConsProduto : ContentPage
         catch (Exception ex)
         {
             Debug.WriteLine("Erro insert ... " + ex.Message);
+            _ret = ex.Message;
         }
         Funcoes.HidePopup();
         return _ret;
@@ -789,6 +790,7 @@ public class ConsProduto : ContentPage
         catch (Exception ex)
         {
             Debug.WriteLine("Erro insert ... " + ex.Message);
+            _ret = ex.Message;
         }
         return _ret;
     }

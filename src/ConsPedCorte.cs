@@ -361,15 +361,18 @@ namespace ZenroRix
                         Funcoes.ShowPopup("Aguarde. Enviando Cortes...", "", true, true);
 
                         PedidoCorteRet _ret = await _db.Enviar_PedidoCorte(_COLC);
-                        if (_ret.pedidocorte == null) { await Funcoes.Mensagem("ERRO NO ENVIO DO CORTE!!!", "ATENÇÃO"); _pedi = new List<PedidoItem>(); }
+                        if (_ret?.pedidocorte == null) { await Funcoes.Mensagem("ERRO NO ENVIO DO CORTE!!!", "ATENÇÃO"); _pedi = new List<PedidoItem>(); }
 
                         Funcoes.HidePopup();
                     }
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Funcoes.HidePopup();
+                await Funcoes.Mensagem("ERRO NO ENVIO DO CORTE!!!\n" + ex.Message, "ATENÇÃO");
+                _pedi = new List<PedidoItem>();
             }
             return _pedi;
         }

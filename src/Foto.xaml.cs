@@ -134,7 +134,7 @@ namespace ZenroRix
                         HorizontalTextAlignment = TextAlignment.Center
                     };
                 }
-                if (_origem_foto == "pksu")
+                if (_origem_foto == "psku")
                 {
                     lbTIT = new Label
                     {
@@ -511,7 +511,7 @@ namespace ZenroRix
                     reg.fsto_hash = App.CLIP.cli_hash_pesq.ToString();
                     reg.fsto_lnk_id = App.PESC.pesc_id.ToString();
                 }
-                if (_origem_foto == "pesp")
+                if (_origem_foto == "psku")
                 {
                     reg.fsto_lnk_tipo = "pesp";
                     reg.fsto_hash = App.CLIP.cli_hash_pesq.ToString();

@@ -1473,9 +1473,9 @@ namespace ZenroRix.Aplicacao
         }
 
         /// <summary>
-        /// Pads the text with repl and cuts it to tam minus 1 characters, not tam. Example: ("ab",
-        /// 5, " ") gives "ab  " with length 4. If tam is zero or less, the Substring call throws
-        /// and the input is returned unchanged.
+        /// Pads the text with repl and cuts it to tam characters. Example: ("ab", 5, " ") gives
+        /// "ab   ". If tam is less than zero, the Substring call throws and the input is returned
+        /// unchanged.
         /// </summary>
         public static string CompletaStr(string texto, int tam, string repl)
         {
@@ -1488,7 +1488,7 @@ namespace ZenroRix.Aplicacao
                 }
 
 
-                _ret = texto.Substring(0, tam - 1);
+                _ret = texto.Substring(0, tam);
             }
             catch (System.Exception ex) { }
 

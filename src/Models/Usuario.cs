@@ -171,11 +171,9 @@ namespace ZenroRix.Models
         public bool authenticated { get; set; }
 
         // Clone
-        public Cliente Clone()
+        public Usuario Clone()
         {
-            // Note the cast: MemberwiseClone returns a Usuario, and casting it to Cliente works
-            // only if that conversion exists.
-            return (Cliente)MemberwiseClone();
+            return (Usuario)MemberwiseClone();
         }
     }
 

@@ -386,13 +386,13 @@ public partial class EditarPedido : TabbedPage
 
             switch ((pedf_tfre_id.SelectedItem as TipoFrete).tfre_id)
             {
-                case 1: //PADRAO
+                case 1: //CIF PROPRIO
                     pedf_flg_frete.IsToggled = false;
                     pedf_flg_retira.IsToggled = false;
                     pedf_tipo_frete.IsToggled = false;
                     break;
 
-                case 2: //FROTA PROPRIA
+                case 2: //CIF TERCEIRO
                     pedf_flg_frete.IsToggled = false;
                     pedf_flg_retira.IsToggled = false;
                     pedf_tipo_frete.IsToggled = true;

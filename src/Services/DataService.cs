@@ -324,9 +324,11 @@ namespace ZenroRix.Services
 
                     if (_response.StatusCode == System.Net.HttpStatusCode.OK)
                         _dtRet = Utils.JsonToDataTable(await _response.Content.ReadAsStringAsync());
+                    else
+                        throw new HttpRequestException("ERRO NA CONSULTA AO SERVIDOR " + (int)_response.StatusCode);
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
 
             return await Task.FromResult(_dtRet);
         }
@@ -350,9 +352,11 @@ namespace ZenroRix.Services
 
                     if (_response.StatusCode == System.Net.HttpStatusCode.OK)
                         _dtRet = Utils.JsonToDataTable(await _response.Content.ReadAsStringAsync());
+                    else
+                        throw new HttpRequestException("ERRO NA CONSULTA AO SERVIDOR " + (int)_response.StatusCode);
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
 
             return await Task.FromResult(_dtRet);
         }

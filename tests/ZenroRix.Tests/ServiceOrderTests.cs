@@ -63,8 +63,8 @@ public class ServiceOrderTests(ServerFixture server)
     {
         var data = Baixado();
         var o = AppRun.Run(data, new[] { "ZenroRix:UrlBase=http://127.0.0.1:" + AppRun.FreePort() },
-            ServerFixture.Entrar.Concat(A("tap Ordens de Serviço", "tap download.png", "answer SIM", "answer OK")).ToArray());
-        Assert.Contains("ERRO DE CARGA DE OS", AppRun.Last(o));
+            ServerFixture.Entrar.Concat(A("tap Ordens de Serviço", "tap download.png", "answer SIM")).ToArray());
+        Assert.Contains("ERRO DE CARGA DE OS", AppRun.Last(o)); // the first request that fails, the query of the types, stops the download
         Assert.DoesNotContain("Carregando Dados", AppRun.Last(o));
         Assert.Equal(1, Local<int>(data, "SELECT COUNT(*) FROM OrdemServ WHERE os_id = 2"));
     }

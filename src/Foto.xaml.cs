@@ -24,7 +24,7 @@ namespace ZenroRix
         Button btSEND_FOTO;
         Button btCLEAR_FOTO;
         Label lbTIT;
-        VerticalStackLayout cvALBUM;
+        HorizontalStackLayout cvALBUM;
 
         Services.DataService _db = new Services.DataService();
         Image imgFOTO = new Image
@@ -66,7 +66,7 @@ namespace ZenroRix
             {
                 _origem_foto = origemFoto;
                 _descr_foto = descrFoto;
-                cvALBUM = new VerticalStackLayout { HeightRequest = 250, HorizontalOptions = LayoutOptions.Fill, Margin = 5 };
+                cvALBUM = new HorizontalStackLayout { HeightRequest = 250, HorizontalOptions = LayoutOptions.Fill, Margin = 5 };
 
 
                 // The signature icon is made visible only for the "cli", "os", "orc" and "vis"
@@ -631,45 +631,55 @@ namespace ZenroRix
 
                     foreach (var _file in _files)
                     {
-                        // The test is a case-insensitive substring match on the whole path, not a
-                        // check of the extension alone.
-                        if (_file.fsto_arq.ToUpper().Contains("JPEG") || _file.fsto_arq.ToUpper().Contains("JPG") || _file.fsto_arq.ToUpper().Contains("PNG"))
+                        try
                         {
-                            byte[] _send_list = File.ReadAllBytes(_file.fsto_arq);
-                            // The default id is the hash, an underscore, and then the current day,
-                            // month, year and time to the second. For example, hash "123" gives
-                            // "123_" followed by that stamp.
-                            string _id_hash = _file.fsto_hash + "_" + DateTime.Now.ToString("ddMMyyyy HHmmss");
-                            // For these origins the server id is the bare link id (for a visit,
-                            // the server's visit id), with no time stamp.
-                            if (_origem_foto == "cliv")
-                                _id_hash = _file.fsto_lnk_id;
-                            if (_origem_foto == "os")
-                                _id_hash = _file.fsto_lnk_id;
-                            if (_origem_foto == "orc")
-                                _id_hash = _file.fsto_lnk_id;
-                            if (_origem_foto == "vis")
-                                _id_hash = Funcoes.Get_Str(App.VIS.vis_vis_id);
-                            // A row whose id comes out empty is skipped without an upload and
-                            // stays in the table.
-                            if (!Funcoes.Vazio(_id_hash))
+                            // The test is a case-insensitive substring match on the whole path, not a
+                            // check of the extension alone.
+                            if (_file.fsto_arq.ToUpper().Contains("JPEG") || _file.fsto_arq.ToUpper().Contains("JPG") || _file.fsto_arq.ToUpper().Contains("PNG"))
                             {
-                                Funcoes.ShowPopup("Aguarde. Enviando Foto...", "", true, true);
-                                var r = new StatusService();
-                                // The type is always sent as "jpeg", including for PNG signatures.
-                                var ret_exec = await _db.Send_File(_file.fsto_lnk_tipo, Funcoes.RemoverAcentuacao(_descr_foto), "jpeg", _id_hash, _send_list);
-                                // Only the exact string "true" counts as success. Any other status
-                                // keeps both the file and the row.
-                                if (ret_exec.status == "true")
+                                byte[] _send_list = File.ReadAllBytes(_file.fsto_arq);
+                                // The default id is the hash, an underscore, and then the current day,
+                                // month, year and time to the second. For example, hash "123" gives
+                                // "123_" followed by that stamp.
+                                string _id_hash = _file.fsto_hash + "_" + DateTime.Now.ToString("ddMMyyyy HHmmss");
+                                // For these origins the server id is the bare link id (for a visit,
+                                // the server's visit id), with no time stamp.
+                                if (_origem_foto == "cliv")
+                                    _id_hash = _file.fsto_lnk_id;
+                                if (_origem_foto == "os")
+                                    _id_hash = _file.fsto_lnk_id;
+                                if (_origem_foto == "orc")
+                                    _id_hash = _file.fsto_lnk_id;
+                                if (_origem_foto == "vis")
+                                    _id_hash = Funcoes.Get_Str(App.VIS.vis_vis_id);
+                                // A row whose id comes out empty is skipped without an upload and
+                                // stays in the table.
+                                if (!Funcoes.Vazio(_id_hash))
                                 {
-                                    File.Delete(_file.fsto_arq);
-                                    var _del = _file;
-                                    DB.Delete(ref _del);
-                                    _ct++;
+                                    Funcoes.ShowPopup("Aguarde. Enviando Foto...", "", true, true);
+                                    var r = new StatusService();
+                                    // The type is always sent as "jpeg", including for PNG signatures.
+                                    var ret_exec = await _db.Send_File(_file.fsto_lnk_tipo, Funcoes.RemoverAcentuacao(_descr_foto), "jpeg", _id_hash, _send_list);
+                                    // Only the exact string "true" counts as success. Any other status
+                                    // keeps both the file and the row.
+                                    if (ret_exec.status == "true")
+                                    {
+                                        File.Delete(_file.fsto_arq);
+                                        var _del = _file;
+                                        DB.Delete(ref _del);
+                                        _ct++;
+                                    }
+                                    // The wait popup is opened and closed once for each file.
+                                    Funcoes.HidePopup();
                                 }
-                                // The wait popup is opened and closed once for each file.
-                                Funcoes.HidePopup();
                             }
+                        }
+                        // A file that is gone or an upload that throws is reported, and the files
+                        // after it are still sent.
+                        catch (Exception ex)
+                        {
+                            Funcoes.HidePopup();
+                            await Funcoes.Mensagem(ex.Message, "ATENÇÃO");
                         }
                     }
                 }

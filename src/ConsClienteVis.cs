@@ -663,7 +663,8 @@ public class ConsClienteVis : ContentPage
             //FILTRO VISITAS
             if (sit == 1)
             {
-                var _hoje = DB.GetTable<ClienteJornada>().Where(j => j.clij_tipo == "S" && j.clij_data == DateTime.Now.ToString("dd/MM/yyyy")).Select(j => j.clij_cli_id).ToList();
+                var _dia = DateTime.Now.ToString("dd/MM/yyyy");
+                var _hoje = DB.GetTable<ClienteJornada>().Where(j => j.clij_tipo == "S" && j.clij_data == _dia).Select(j => j.clij_cli_id).ToList();
                 LISTA = LISTA.Where(x => _hoje.Contains(x.cli_guid)).ToList();
             } else if (sit == 2)
             {

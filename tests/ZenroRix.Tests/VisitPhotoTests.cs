@@ -159,9 +159,8 @@ public class VisitPhotoTests(ServerFixture server)
         Assert.Matches(@"^77\.888\.999/0001-81_\d{8} \d{6}$", (string)f[1]);
 
         // A stored photo whose file is gone is reported, and the photos after it are still sent.
-        var db = new SQLite.SQLiteConnection(Path.Combine(data, "zenrorix.db3"));
-        db.Execute("INSERT INTO FileStorage (fsto_hash, fsto_arq, fsto_lnk_tipo, fsto_lnk_id) VALUES (?, ?, ?, ?)", "x", Path.Combine(data, "gone.jpg"), "cli", "77.888.999/0001-81");
-        db.Close();
+        ServerFixture.Query($"Data Source={data}/zenrorix.db3;Pooling=False", "INSERT INTO FileStorage (fsto_hash, fsto_arq, fsto_lnk_tipo, fsto_lnk_id) VALUES ($1, $2, $3, $4)",
+            "x", Path.Combine(data, "gone.jpg"), "cli", "77.888.999/0001-81");
         outp = Run(data, [.. ServerFixture.Entrar, "tap Clientes", "type edCNPJ SÃO JOÃO", "tap COMERCIAL SÃO JOÃO LTDA",
             "tap Documentos", "tap camera_add.png", "tap ENVIAR", "answer SIM", "answer OK"]);
         Assert.Contains("Could not find file", outp);
